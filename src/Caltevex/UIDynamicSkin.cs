@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Caltevex
+{
+	public class UIDynamicSkin : MonoBehaviour 
+	{		
+		public UISkin skin;
+	}
+}

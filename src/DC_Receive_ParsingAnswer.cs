@@ -1,0 +1,4 @@
+public class DC_Receive_ParsingAnswer
+{
+    public string response;
+}

@@ -1,0 +1,6 @@
+public class DC_RegisterFB
+{
+    public string provider;
+    public string userId;
+    public string accessToken;
+}

@@ -1,0 +1,6 @@
+public class DC_RegisterVK
+{
+    public string provider;
+    public string userId;
+    public string accessToken;
+}

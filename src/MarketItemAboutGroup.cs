@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class MarketItemAboutGroup : MonoBehaviour
+{
+    public MarketItemAboutGroup()
+    {
+    }
+
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class OverLineIteration : MonoBehaviour
+{
+    public int category;
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+using Caltevex;
+
+public class Parsing : MonoBehaviour
+{
+    void Awake()
+    {
+        EventDispatcher.Add(EventName.ParsingAsk, ParsingAsk);
+        
+        EventDispatcher.Add(EventName.JobResult, JobResult);
+    }
+
+    void ParsingAsk(object[] args)
+    {
+        string result = "{\"txt\":\"" + (string)args[0] + "\",\"fixOmonims\":1}";
+        EventDispatcher.SendEvent(EventName.Request, new object[] { Agent.PARSING, Method.ASK_PERFECT_QUESTION, result });
+    }
+
+
+
+
+    void JobResult(object[] args)
+    {
+        DC_Job job = (DC_Job)args[0];
+        if (job.method.agentName != Agent.PARSING) return;
+
+        string jsonStr = Lib.DecodeJsonString(job.result);
+
+        DC_Parsing parsingAnswer = (DC_Parsing)DataClass.ToObject<DC_Parsing>(jsonStr);
+
+        EventDispatcher.SendEvent(EventName.ParsingAnswer, new object[] { parsingAnswer });
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SynthPreset : MonoBehaviour {
+	public int synGroupID;
+	public string descGroup;
+	public string descMove;
+}

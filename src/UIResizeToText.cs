@@ -1,0 +1,66 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+[ExecuteInEditMode]
+public class UIResizeToText : MonoBehaviour 
+{	
+	public Text label;
+	public ResizeToText resizeToText;
+	public RectTransform rtWidthMax;
+	public int overWidth = 20;
+	public int overHeight = 20;
+	RectTransform component;
+	RectTransform labelRT;
+	UIDialogListItem dialog_data;
+	float add_height = 0f;
+
+	void Awake()
+    {
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+		if (label == null) return;
+		if(component == null || labelRT == null)
+		{
+			component = transform.parent.GetComponent<RectTransform>();
+			labelRT = label.GetComponent<RectTransform>();
+			if(component != null)
+			{
+				dialog_data = component.GetComponent<UIDialogListItem>();
+			}
+		}
+
+		if(component != null && labelRT != null) Resize();
+	}
+
+	void Resize()
+	{
+        if (dialog_data && add_height != dialog_data.additional_height)
+        {
+            add_height = dialog_data.additional_height;
+        }
+        if (resizeToText == ResizeToText.Width || resizeToText == ResizeToText.WidthHeight)
+		{
+			Vector2 w = component.sizeDelta;
+            w.x = label.preferredWidth + labelRT.offsetMin.x - labelRT.offsetMax.x + overWidth;			
+			component.sizeDelta = w;
+		}
+		if(rtWidthMax != null)
+		{
+			Vector2 w = component.sizeDelta;
+			if(w.x > rtWidthMax.rect.width)
+			{
+				w.x = rtWidthMax.rect.width;
+				component.sizeDelta = w;
+			}
+		}
+        if (resizeToText == ResizeToText.Height || resizeToText == ResizeToText.WidthHeight)
+		{
+			Vector2 h = component.sizeDelta;
+            h.y = label.preferredHeight + labelRT.offsetMin.y - labelRT.offsetMax.y + overHeight + add_height;
+			component.sizeDelta = h;
+		}
+	}
+}

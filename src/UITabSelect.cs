@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UITab = Caltevex.UIButton;
+
+public class UITabSelect : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using Caltevex;
+
+public class UITimeCategory : MonoBehaviour {
+    public UIPage_Statistic.TimeType time_type;
+}
