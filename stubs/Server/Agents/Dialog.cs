@@ -1,0 +1,28 @@
+// Stand-in of the Dialog agent, the assistant ("system") the user talks to.
+using System;
+
+namespace ServerStub
+{
+	public class Dialog : Agent
+	{
+		// {"loginDate": "...", "os": "..."}: remembers the client's login.
+		public string clientLogin(Job job)
+		{
+			string date = (string)job.Data["loginDate"] ?? DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+			string os = (string)job.Data["os"] ?? "";
+			Store.Change(d =>
+			{
+				UserRecord user = Store.FindUser(d, job.Login);
+				user.lastLogin = date;
+				user.os = os;
+			});
+			return Response("OK");
+		}
+
+		// A chat message a user sent to system over XMPP; the assistant's answers come with their own issue.
+		public void MessageFromUser(string from, string to, string body)
+		{
+			Console.WriteLine("dialog: " + from + " to " + to + ": " + body);
+		}
+	}
+}
