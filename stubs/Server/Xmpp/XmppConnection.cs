@@ -28,7 +28,7 @@ public class XmppConnection
 	public bool Bound;
 	// Set by XmppServer (under its lock): available presence sent, its last presence, the roster last sent.
 	public bool Available;
-	public XmlElement Presence;
+	public string Presence;
 	public Dictionary<string, string[]> Roster;
 
 	public string BareJid { get { return Login + "@" + Domain; } }

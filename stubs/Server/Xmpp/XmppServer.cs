@@ -1,5 +1,4 @@
-// XMPP server of the backend stand-in (plain TCP, no TLS): SASL PLAIN logins, roster from the user store, presence among friends,
-// message routing with offline storage, the message archive (urn:xmpp:archive list/retrieve) and the always-online "system" user.
+// XMPP server of the backend stand-in (plain TCP, no TLS): logins, roster, presence, message routing with offline storage, the message archive, and the always-online "system" user.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -114,6 +113,7 @@ public class XmppServer
 		lock (sync)
 		{
 			old = connections.FirstOrDefault(c => Same(c.Login, connection.Login) && c.Resource == connection.Resource);
+			connections.Remove(old);
 			connection.Bound = true;
 			connections.Add(connection);
 		}
@@ -215,7 +215,7 @@ public class XmppServer
 			lock (sync)
 			{
 				first = !from.Available;
-				from.Presence = presence;
+				from.Presence = presence.OuterXml;
 			}
 			BroadcastPresence(from, presence);
 			if (first)
@@ -482,7 +482,7 @@ public class XmppServer
 		}
 		foreach (XmppConnection source in sources)
 		{
-			target.Send(Address(source.Presence, source.Login, source.Resource, target));
+			target.Send(Address(Element(source.Presence), source.Login, source.Resource, target));
 		}
 	}
 
