@@ -360,7 +360,7 @@ public class FileSaver {
   {
 
     switch (type) {
-    case LocalSettingsType.UnreadStatus:
+    case LocalSettingsType.UNREAD_MESSAGES:
       if (File.Exists (MainModel.application_folder + FileSaver.SETTINGS_FILE)) {
         reader = File.OpenText (MainModel.application_folder + FileSaver.SETTINGS_FILE);
         string line = reader.ReadLine ();
@@ -389,7 +389,7 @@ public class FileSaver {
   public static void SaveLocalSettings (LocalSettingsType type)
   {
     switch (type) {
-    case LocalSettingsType.UnreadStatus:
+    case LocalSettingsType.UNREAD_MESSAGES:
       if (MainModel.instance.friends != null) {
         if (File.Exists (MainModel.application_folder + FileSaver.SETTINGS_FILE)) {
           File.Delete (MainModel.application_folder + FileSaver.SETTINGS_FILE);

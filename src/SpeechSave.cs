@@ -8,14 +8,6 @@
  */
 using UnityEngine;
 
-public enum SpeechSaveStatus
-{
-    Wait,
-    Ready,
-    Recording,
-    Working
-}
-
 public class SpeechSave : MonoBehaviour
 {
     public static SpeechSaveStatus status;

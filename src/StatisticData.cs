@@ -409,7 +409,7 @@ public class DC_RootStatisticAttr
 /// Расшатистка пришедшего с сервера ответа в виде корня+значения 
 /// </summary>
 [System.Serializable]
-public class DC_RootStatisticInfoAnswer
+public class DC_RootStatisticInfoAnswer : DataClass
 { 
     public List<DC_RootStatisticInfoItem> response;
 }

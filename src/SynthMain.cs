@@ -9,12 +9,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum SynthAnimGroup
-{
-    Phoneme,
-    Emo
-}
-
 public class SynthMain : MonoBehaviour
 {
     public static bool mute = false;

@@ -131,7 +131,7 @@ public class UIPage_FriendInfo : MonoBehaviour {
 		else buttonRemove.text = "Отменить заявку";
 		contentNoFriend.gameObject.SetActive(currentFriend.info.status != UserStatus.Friend);
 		contentMyFriend.gameObject.SetActive(currentFriend.info.status == UserStatus.Friend);
-		buttonRemove.gameObject.SetActive(currentFriend.info.status != UserStatus.NoFriend && currentFriend.info.status != UserStatus.Remove);
+		buttonRemove.gameObject.SetActive(currentFriend.info.status != UserStatus.None && currentFriend.info.status != UserStatus.Remove);
 		buttonSelect.gameObject.SetActive(currentFriend.info.status != UserStatus.Friend && currentFriend.info.status != UserStatus.Request_Out);
 		if(currentFriend.info.status == UserStatus.NoActive){
 			buttonSelect.gameObject.SetActive(false);

@@ -7,4 +7,5 @@ public class WindowName
 	public static string PAGE_FRIEND_INFO = "Page_FriendInfo";
 	public static string PAGE_3D_FRIEND_MESSAGES = "Page_3D_FriendMessages";
 	public static string PAGE_STATISTIC = "Page_Statistic";
+	public static string PAGE_TARGET_LIST = "Page_TargetList";
 }

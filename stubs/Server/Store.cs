@@ -55,10 +55,13 @@ namespace ServerStub
 		public string date;
 	}
 
+	// A user's avatar: the small image (avatar) and the big one, base64, with the SHA-1 hex the client sent for each.
 	public class AvatarRecord
 	{
 		public string avatar;
 		public string avatarhash;
+		public string big_avatar;
+		public string big_avatarhash;
 	}
 
 	public class StoreData
@@ -66,6 +69,7 @@ namespace ServerStub
 		public Dictionary<string, UserRecord> users = new Dictionary<string, UserRecord>();
 		public List<FriendRecord> friends = new List<FriendRecord>();
 		public Dictionary<string, JToken> groups = new Dictionary<string, JToken>();
+		// A user's own settings by "<login>/<agent>"; they override the defaults of Data/default-settings.json by name.
 		public Dictionary<string, List<SettingItem>> settings = new Dictionary<string, List<SettingItem>>();
 		public List<MessageRecord> messages = new List<MessageRecord>();
 		public Dictionary<string, AvatarRecord> avatars = new Dictionary<string, AvatarRecord>();

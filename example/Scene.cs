@@ -1,0 +1,65 @@
+// The main scene, as Unity would load it: its root objects with the components the code finds there.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public static class Scene
+{
+	// Builds the root objects inactive, sets their serialized defaults and placeholders, then activates them in this order (Awake runs in it).
+	public static void Build()
+	{
+		var scene = new List<GameObject>();
+		Add(scene, "EventSystem", typeof(EventSystem));
+		Add(scene, "Camera", typeof(Camera));
+		// ConnectManager hears ServerConnect before Server does, as in the app's scene.
+		Add(scene, "ConnectManager", typeof(ConnectManager));
+		Add(scene, "Server", typeof(Server), typeof(ServerSocket));
+		Add(scene, "ApiManager", typeof(ApiManager));
+		Add(scene, "UserData", typeof(UserData));
+		Add(scene, "Login", typeof(Login));
+		Add(scene, "xmpp", typeof(xmpp), typeof(CommandManager));
+		Add(scene, "Chat", typeof(Chat), typeof(TextTyping));
+		Add(scene, "AgentManager", typeof(AgentManager));
+		Add(scene, "Admin", typeof(Admin));
+		Add(scene, "Log", typeof(Log));
+		Add(scene, "DebugLog", typeof(DebugLog));
+		Add(scene, "FPS", typeof(FPS));
+		Add(scene, "SpellChecking", typeof(SpellChecking));
+		Add(scene, "DynamicElementPool", typeof(DynamicElementPool));
+		Add(scene, "SoundManager", typeof(SoundManager));
+		Add(scene, "CameraManager", typeof(CameraManager));
+		Add(scene, "Cube", typeof(Cube));
+		Add(scene, "PS_Manager", typeof(PS_Manager));
+		Add(scene, "Face", typeof(Face));
+		Add(scene, "Synthesis", typeof(Synthesis));
+		Add(scene, "SynthMain", typeof(SynthMain));
+		var head = Add(scene, "Head", typeof(SynthModel), typeof(SynthHead), typeof(SynthEyes));
+		var main = Add(scene, "Main", typeof(Main));
+		main.GetComponent<Main>().head = head;
+		Add(scene, "UIRoot3D", typeof(Canvas), typeof(UIRoot3D));
+		Add(scene, "UIRoot", typeof(Canvas), typeof(UIRoot));
+		Add(scene, "UIRootModal", typeof(Canvas), typeof(UIRootModal));
+		Add(scene, "UILoading", typeof(CanvasGroup), typeof(UILoading));
+		foreach (GameObject root in scene)
+		{
+			Player.Loaded(root);
+		}
+		foreach (GameObject root in scene)
+		{
+			root.SetActive(true);
+		}
+	}
+
+	static GameObject Add(List<GameObject> scene, string name, params Type[] components)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		scene.Add(go);
+		foreach (Type type in components)
+		{
+			go.AddComponent(type);
+		}
+		return go;
+	}
+}

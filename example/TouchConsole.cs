@@ -1,0 +1,186 @@
+// The touch console: in place of a screen and fingers, reads commands from standard input while the frame loop runs.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class TouchConsole
+{
+	public const string Help = "pages | show PAGE | type PAGE FIELD TEXT | tap PAGE|MainController METHOD [ARG...] | key KEY | wait SECONDS | quit";
+
+	// Reads lines on a thread of its own; each command runs on the main thread between frames.
+	public static void Start()
+	{
+		var thread = new Thread(() =>
+		{
+			string line;
+			while ((line = Console.ReadLine()) != null)
+			{
+				string[] words = Split(line);
+				if (words.Length == 0)
+				{
+					continue;
+				}
+				if (words[0] == "wait")
+				{
+					Thread.Sleep(TimeSpan.FromSeconds(double.Parse(words[1], CultureInfo.InvariantCulture)));
+					continue;
+				}
+				var done = new ManualResetEvent(false);
+				Player.Post(() =>
+				{
+					try
+					{
+						Console.WriteLine(Run(words));
+					}
+					catch (Exception e)
+					{
+						Console.WriteLine("console: " + (e.InnerException ?? e).Message);
+					}
+					done.Set();
+				});
+				done.WaitOne();
+			}
+		});
+		thread.IsBackground = true;
+		thread.Start();
+	}
+
+	public static string Run(params string[] words)
+	{
+		switch (words[0])
+		{
+			case "pages":
+				return string.Join("\n", Pages().Select(p => "page " + p.name));
+			case "show":
+				return Show(Page(words[1]));
+			case "type":
+				Field(Page(words[1]), words[2]).text = words.Length > 3 ? words[3] : string.Empty;
+				return "typed";
+			case "tap":
+				return Tap(words[1], words[2], words.Skip(3).ToArray());
+			case "key":
+				Player.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+				return "pressed " + words[1];
+			case "quit":
+				UnityEngine.Application.Quit();
+				return "quit";
+		}
+		return Help;
+	}
+
+	// The open pages: the active children of the three UI roots.
+	public static List<GameObject> Pages()
+	{
+		var pages = new List<GameObject>();
+		foreach (Component root in new Component[] { UnityEngine.Object.FindObjectOfType<UIRoot3D>(), UnityEngine.Object.FindObjectOfType<UIRoot>(), UnityEngine.Object.FindObjectOfType<UIRootModal>() })
+		{
+			foreach (Transform child in root.transform)
+			{
+				if (child.gameObject.activeSelf)
+				{
+					pages.Add(child.gameObject);
+				}
+			}
+		}
+		return pages;
+	}
+
+	public static GameObject Page(string name)
+	{
+		GameObject page = Pages().LastOrDefault(p => p.name == name) ?? Pages().LastOrDefault(p => p.name.StartsWith(name));
+		if (page == null)
+		{
+			throw new ArgumentException("no open page " + name);
+		}
+		return page;
+	}
+
+	// What a page shows: its texts, input fields and buttons.
+	public static string Show(GameObject page)
+	{
+		var lines = new List<string>();
+		foreach (Text text in page.GetComponentsInChildren<Text>())
+		{
+			if (text.text != string.Empty && text.GetComponentInParent<InputField>() == null)
+			{
+				lines.Add("text " + text.name + ": " + text.text);
+			}
+		}
+		foreach (InputField field in page.GetComponentsInChildren<InputField>())
+		{
+			lines.Add("field " + Name(field) + ": " + field.text);
+		}
+		foreach (Button button in page.GetComponentsInChildren<Button>())
+		{
+			lines.Add("button " + Name(button));
+		}
+		return string.Join("\n", lines);
+	}
+
+	// A control is named by the Caltevex control that holds it, else by its own object.
+	static string Name(Component control)
+	{
+		var holder = control.GetComponentInParent<Caltevex.UIComponent>();
+		return holder != null ? holder.name : control.name;
+	}
+
+	static InputField Field(GameObject page, string name)
+	{
+		foreach (InputField field in page.GetComponentsInChildren<InputField>())
+		{
+			if (Name(field) == name || field.name == name)
+			{
+				return field;
+			}
+		}
+		throw new ArgumentException("no field " + name);
+	}
+
+	// Calls the handler a page's button would call: a public method of a component on the page, or MainController's navigation.
+	static string Tap(string target, string method, string[] args)
+	{
+		if (target == "MainController")
+		{
+			return Invoke(null, typeof(MainController), method, args);
+		}
+		foreach (MonoBehaviour component in Page(target).GetComponentsInChildren<MonoBehaviour>())
+		{
+			if (component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Any(m => m.Name == method && m.GetParameters().Length == args.Length))
+			{
+				return Invoke(component, component.GetType(), method, args);
+			}
+		}
+		throw new ArgumentException("no handler " + method + " on " + target);
+	}
+
+	static string Invoke(object target, Type type, string method, string[] args)
+	{
+		BindingFlags flags = BindingFlags.Public | (target == null ? BindingFlags.Static : BindingFlags.Instance);
+		MethodInfo info = type.GetMethods(flags).First(m => m.Name == method && m.GetParameters().Length == args.Length);
+		ParameterInfo[] parameters = info.GetParameters();
+		var values = new object[args.Length];
+		for (int i = 0; i < args.Length; i++)
+		{
+			Type p = parameters[i].ParameterType;
+			values[i] = p.IsEnum ? Enum.Parse(p, args[i]) : Convert.ChangeType(args[i], p, CultureInfo.InvariantCulture);
+		}
+		info.Invoke(target, values);
+		return "tapped " + method;
+	}
+
+	// Words split at spaces; "double quotes" keep a word with spaces.
+	static string[] Split(string line)
+	{
+		var words = new List<string>();
+		foreach (string part in line.Split('"').Select((p, i) => new { p, i }).SelectMany(x => x.i % 2 == 1 ? new[] { x.p } : x.p.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)))
+		{
+			words.Add(part);
+		}
+		return words.ToArray();
+	}
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+using Caltevex;
+
+/// <summary>
+/// The cube face "Cube MainMenu". Its CubeItemMenu items send Select with their button; the
+/// button's value names the screen to open.
+/// </summary>
+public class CIMainMenu : MonoBehaviour {
+	void Awake() {
+		CubeInterface.setOffset = true;
+	}
+
+	void Select(object[] args) {
+		UIButton b = (UIButton)args[0];
+		switch(b.value) {
+			case "Friends":
+				CIGroups.mode = CIGroupsMode.Find;
+				MainController.Show_CubeGroups();
+				break;
+			case "Messages":
+				MainController.Show_FriendMessages();
+				break;
+			case "Statistic":
+				MainController.stat_controller.ShowStatisticList();
+				break;
+			case "Targets":
+				MainController.ShowTargetsList();
+				break;
+			case "Setup":
+				MainController.Show_Setup();
+				break;
+			case "Cabinet":
+				MainController.Show_Cabinet();
+				break;
+			case "Back":
+				EventDispatcher.SendEvent(EventName.ButtonBackSelect);
+				break;
+		}
+	}
+}
