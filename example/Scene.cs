@@ -29,14 +29,18 @@ public static class Scene
 		Add(scene, "DynamicElementPool", typeof(DynamicElementPool));
 		Add(scene, "SoundManager", typeof(SoundManager));
 		Add(scene, "CameraManager", typeof(CameraManager));
-		Add(scene, "Cube", typeof(Cube));
+		scene.Add(View("Cube"));
 		Add(scene, "PS_Manager", typeof(PS_Manager));
 		Add(scene, "Face", typeof(Face));
 		Add(scene, "Synthesis", typeof(Synthesis));
 		Add(scene, "SynthMain", typeof(SynthMain));
-		var head = Add(scene, "Head", typeof(SynthModel), typeof(SynthHead), typeof(SynthEyes));
+		// The head model: its art is missing; the placeholder view holds the bones and items the code indexes.
+		var head = View("Head");
+		scene.Add(head);
 		var main = Add(scene, "Main", typeof(Main));
 		main.GetComponent<Main>().head = head;
+		Add(scene, "MainModel", typeof(MainModel));
+		Add(scene, "LauncherConnector", typeof(LauncherConnector));
 		Add(scene, "UIRoot3D", typeof(Canvas), typeof(UIRoot3D));
 		Add(scene, "UIRoot", typeof(Canvas), typeof(UIRoot));
 		Add(scene, "UIRootModal", typeof(Canvas), typeof(UIRootModal));
@@ -49,6 +53,17 @@ public static class Scene
 		{
 			root.SetActive(true);
 		}
+	}
+
+	// A scene object whose art is missing, from its placeholder view in src/Resources.
+	static GameObject View(string name)
+	{
+		var template = Resources.Load<GameObject>(name);
+		template.SetActive(false);
+		var go = UnityEngine.Object.Instantiate(template);
+		template.SetActive(true);
+		go.name = name;
+		return go;
 	}
 
 	static GameObject Add(List<GameObject> scene, string name, params Type[] components)

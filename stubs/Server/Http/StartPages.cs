@@ -20,7 +20,8 @@ namespace ServerStub
 			http.Routes["plugins/caltevexRegistration/registration"] = Registration;
 		}
 
-		// The start configuration Main.CheckConfig reads: the current client version and a message ("" lets the app start).
+		// The start configuration Main.CheckConfig reads: the current client version and a message ("" lets the app start);
+		// a file ends with a line break, and Main.CheckConfig cuts its text after the "}".
 		void Version(HttpListenerContext context)
 		{
 			JObject config = new JObject
@@ -29,7 +30,7 @@ namespace ServerStub
 				["client_version_android"] = options.ClientVersion,
 				["message"] = options.StartMessage
 			};
-			HttpServer.WriteText(context, 200, config.ToString(Formatting.None));
+			HttpServer.WriteText(context, 200, config.ToString(Formatting.None) + "\n");
 		}
 
 		void Registration(HttpListenerContext context)

@@ -1,4 +1,5 @@
 // The stand-in's Instantiate: clones a whole object tree with its components and their serialized fields.
+using System;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -19,6 +20,10 @@ namespace UnityEngine
 
 		internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
 		{
+			if (original == null)
+			{
+				throw new ArgumentException("The Object you want to instantiate is null.");
+			}
 			GameObject go = original as GameObject;
 			Component comp = original as Component;
 			if (go == null && comp == null)

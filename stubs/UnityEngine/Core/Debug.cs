@@ -1,5 +1,6 @@
 // Stand-in of Unity's Debug: log lines to standard output with a level prefix.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -39,9 +40,18 @@ namespace UnityEngine
 			Write("[Error] ", message);
 		}
 
+		// The exception and its stack, without the frames of the stand-in's reflective call.
 		public static void LogException(Exception exception)
 		{
-			Write("[Exception] ", exception);
+			List<string> lines = new List<string>();
+			foreach (string line in exception.ToString().Split('\n'))
+			{
+				if (!line.Contains("System.Reflection.RuntimeMethodInfo") && !line.Contains("System.Reflection.MethodBase.Invoke"))
+				{
+					lines.Add(line);
+				}
+			}
+			Write("[Exception] ", string.Join("\n", lines));
 		}
 	}
 }

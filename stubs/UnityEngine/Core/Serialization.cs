@@ -68,10 +68,12 @@ namespace UnityEngine
 			return IsPlainClass(t);
 		}
 
-		// A [Serializable] class that is not a Unity object, a delegate or a collection, with a parameterless constructor.
+		// A [Serializable] class of the app or the stand-ins (not .NET's own) that is not a Unity object, a delegate or a
+		// collection, with a parameterless constructor.
 		static bool IsPlainClass(Type t)
 		{
-			return t.IsClass && !t.IsAbstract && !t.IsGenericType && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+			string ns = t.Namespace ?? "";
+			return t.IsClass && t != typeof(object) && !ns.StartsWith("System") && !ns.StartsWith("Microsoft") && !ns.StartsWith("Mono") && !t.IsAbstract && !t.IsGenericType && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 		}
 
 		// Element type of T[] or List<T>, else null.
@@ -205,6 +207,7 @@ namespace UnityEngine
 		// A loaded object (a view, or the scene the start builds): defaults, then placeholders for its unset references.
 		internal static void Load(GameObject root)
 		{
+			bool scene = !Player.IsTemplate(root);
 			List<Component> all = new List<Component>();
 			foreach (Component c in root.GetComponentsInChildren<Component>(true))
 			{
@@ -216,15 +219,16 @@ namespace UnityEngine
 			}
 			foreach (Component c in all)
 			{
-				Placeholders(c, 0);
+				Placeholders(c, 0, scene);
 			}
 		}
 
 		// Where a serialized Component or GameObject field is null: a descendant named as the field, else the first matching
-		// component among the descendants (depth first), then on the object itself, else (for the app's own MonoBehaviour types)
-		// one elsewhere in the scene, else a new active child named after the field carrying it (a GameObject field: a new child).
+		// component among the descendants (depth first), then on the object itself, else one elsewhere in the scene (for a scene
+		// object: any component type but Transform; for a view: only the app's own MonoBehaviour types, so that no second
+		// singleton is made), else a new active child named after the field carrying it (a GameObject field: a new child).
 		// Asset fields (Sprite, Texture2D, AudioClip ...) get a blank asset. Placeholders' own fields go down MaxPlaceholderDepth levels.
-		static void Placeholders(Component c, int depth)
+		static void Placeholders(Component c, int depth, bool scene)
 		{
 			GameObject go = c.gameObject;
 			foreach (FieldInfo f in Fields(c.GetType()))
@@ -242,7 +246,7 @@ namespace UnityEngine
 				}
 				else if (typeof(Component).IsAssignableFrom(t))
 				{
-					value = FindComponent(go, t, f.Name);
+					value = FindComponent(go, t, f.Name, scene);
 					if (value == null && !t.IsAbstract && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour))
 					{
 						GameObject child = NewChild(go, f.Name);
@@ -250,7 +254,7 @@ namespace UnityEngine
 						value = added;
 						if (depth < MaxPlaceholderDepth)
 						{
-							Placeholders(added, depth + 1);
+							Placeholders(added, depth + 1, scene);
 						}
 					}
 				}
@@ -289,7 +293,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		static Component FindComponent(GameObject go, Type t, string fieldName)
+		static Component FindComponent(GameObject go, Type t, string fieldName, bool scene)
 		{
 			Transform named = Named(go.transform, fieldName);
 			if (named != null && named.gameObject.GetComponent(t) != null)
@@ -309,7 +313,8 @@ namespace UnityEngine
 			{
 				return own;
 			}
-			if (typeof(MonoBehaviour).IsAssignableFrom(t) && t.Assembly != typeof(Object).Assembly)
+			bool appType = typeof(MonoBehaviour).IsAssignableFrom(t) && t.Assembly != typeof(Object).Assembly;
+			if ((scene && !typeof(Transform).IsAssignableFrom(t)) || appType)
 			{
 				return Player.FindInScene(t);
 			}

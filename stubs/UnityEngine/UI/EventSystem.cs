@@ -3,19 +3,10 @@ namespace UnityEngine.EventSystems
 {
 	public class EventSystem : UIBehaviour
 	{
-		[SerializeField]
-		bool m_sendNavigationEvents = true;
-
 		GameObject m_CurrentSelected;
 		bool m_SelectionGuard;
 
 		public static EventSystem current { get; set; }
-
-		public bool sendNavigationEvents
-		{
-			get { return m_sendNavigationEvents; }
-			set { m_sendNavigationEvents = value; }
-		}
 
 		public GameObject currentSelectedGameObject
 		{

@@ -8,32 +8,15 @@ namespace UnityEngine.UI
 		[SerializeField]
 		Color m_Color = Color.white;
 
-		[SerializeField]
-		bool m_RaycastTarget = true;
-
 		public virtual Color color
 		{
 			get { return m_Color; }
 			set { m_Color = value; }
 		}
 
-		public virtual bool raycastTarget
-		{
-			get { return m_RaycastTarget; }
-			set { m_RaycastTarget = value; }
-		}
-
 		public RectTransform rectTransform
 		{
 			get { return GetComponent<RectTransform>(); }
-		}
-
-		public virtual void SetAllDirty()
-		{
-		}
-
-		public virtual void SetVerticesDirty()
-		{
 		}
 
 		public virtual void SetNativeSize()
@@ -43,13 +26,5 @@ namespace UnityEngine.UI
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		[SerializeField]
-		bool m_Maskable = true;
-
-		public bool maskable
-		{
-			get { return m_Maskable; }
-			set { m_Maskable = value; }
-		}
 	}
 }

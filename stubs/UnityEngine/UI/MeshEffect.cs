@@ -24,11 +24,6 @@ namespace UnityEngine.UI
 		{
 			m_Stream.AddRange(verts);
 		}
-
-		public void Clear()
-		{
-			m_Stream.Clear();
-		}
 	}
 
 	public abstract class BaseMeshEffect : UIBehaviour

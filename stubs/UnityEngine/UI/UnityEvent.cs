@@ -1,6 +1,8 @@
-// Stand-in of Unity's UnityEvent and UnityAction: runtime listeners called in order; listeners are not cloned.
+// Stand-in of Unity's UnityEvent and UnityAction: runtime listeners called in order, then the stored (persistent) ones; runtime listeners are not cloned.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -13,9 +15,13 @@ namespace UnityEngine.Events
 	[Serializable]
 	public abstract class UnityEventBase
 	{
-		// Runtime listeners only: not serialized, so a clone starts with none.
+		// Runtime listeners: not serialized, so a clone starts with none.
 		[NonSerialized]
 		protected List<Delegate> m_Calls = new List<Delegate>();
+
+		// The listeners a prefab (a view) stores, copied with it: called after the runtime listeners.
+		[SerializeField]
+		protected List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
 		protected void AddCall(Delegate call)
 		{
@@ -36,6 +42,56 @@ namespace UnityEngine.Events
 		protected Delegate[] PrepareInvoke()
 		{
 			return m_Calls.ToArray();
+		}
+
+		protected void InvokePersistent(object[] args)
+		{
+			foreach (PersistentCall call in m_PersistentCalls.ToArray())
+			{
+				call.Invoke(args);
+			}
+		}
+	}
+
+	// A stored listener: the public method of that name on the first component of target that has it, given the
+	// event's argument, else the stored argument, when it takes one.
+	[Serializable]
+	public class PersistentCall
+	{
+		public GameObject target;
+		public string method;
+		public string argument;
+
+		internal void Invoke(object[] args)
+		{
+			if (target == null)
+			{
+				return;
+			}
+			foreach (Component component in target.GetComponents<Component>())
+			{
+				foreach (MethodInfo info in component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
+				{
+					ParameterInfo[] parameters = info.GetParameters();
+					if (info.Name != method || parameters.Length > 1)
+					{
+						continue;
+					}
+					if (parameters.Length == 0)
+					{
+						info.Invoke(component, null);
+					}
+					else if (args.Length == 1 && parameters[0].ParameterType.IsInstanceOfType(args[0]))
+					{
+						info.Invoke(component, args);
+					}
+					else
+					{
+						info.Invoke(component, new[] { Convert.ChangeType(argument, parameters[0].ParameterType, CultureInfo.InvariantCulture) });
+					}
+					return;
+				}
+			}
 		}
 	}
 
@@ -58,6 +114,7 @@ namespace UnityEngine.Events
 			{
 				((UnityAction)call)();
 			}
+			InvokePersistent(new object[0]);
 		}
 	}
 
@@ -80,6 +137,7 @@ namespace UnityEngine.Events
 			{
 				((UnityAction<T0>)call)(arg0);
 			}
+			InvokePersistent(new object[] { arg0 });
 		}
 	}
 }
