@@ -23,7 +23,7 @@ public static class Scene
 		Add(scene, "AgentManager", typeof(AgentManager));
 		Add(scene, "Admin", typeof(Admin));
 		Add(scene, "Log", typeof(Log));
-		Add(scene, "DebugLog", typeof(DebugLog));
+		scene.Add(View("DebugLog"));
 		Add(scene, "FPS", typeof(FPS));
 		Add(scene, "SpellChecking", typeof(SpellChecking));
 		Add(scene, "DynamicElementPool", typeof(DynamicElementPool));

@@ -3,7 +3,7 @@ using System;
 
 namespace ServerStub
 {
-	public class Dialog : Agent
+	public partial class Dialog : Agent
 	{
 		// {"loginDate": "...", "os": "..."}: remembers the client's login.
 		public string clientLogin(Job job)

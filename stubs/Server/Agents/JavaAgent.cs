@@ -1,7 +1,7 @@
 // Stand-in of the Java agent: client releases (friend requests follow in their own issue).
 namespace ServerStub
 {
-	public class JavaAgent : Agent
+	public partial class JavaAgent : Agent
 	{
 		// {"oldRelease": "...", "newRelease": "..."}: remembers the client release of the user.
 		public string updateRelease(Job job)

@@ -1,7 +1,7 @@
 // The licence server stand-in: it refuses every job, so the app's own licence flow takes over.
 namespace ServerStub
 {
-	public class LicenseAgent : Agent
+	public partial class LicenseAgent : Agent
 	{
 		public override string Run(string method, Job job)
 		{

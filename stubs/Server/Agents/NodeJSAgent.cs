@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 
 namespace ServerStub
 {
-	public class NodeJSAgent : Agent
+	public partial class NodeJSAgent : Agent
 	{
 		// The host the clients connect to: the part after @ of every roster name.
 		public const string Domain = "localhost";

@@ -1,7 +1,7 @@
 // Stand-in of the chat server's plug-in agent: account changes of the logged-in user.
 namespace ServerStub
 {
-	public class OpenfirePluginAgent : Agent
+	public partial class OpenfirePluginAgent : Agent
 	{
 		// Password recovery and change: the payload is the new password as plain text.
 		public string updateUserPassword(Job job)
