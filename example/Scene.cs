@@ -16,7 +16,7 @@ public static class Scene
 		Add(scene, "ConnectManager", typeof(ConnectManager));
 		Add(scene, "Server", typeof(Server), typeof(ServerSocket));
 		Add(scene, "ApiManager", typeof(ApiManager));
-		Add(scene, "UserData", typeof(UserData));
+		scene.Add(View("UserData"));
 		Add(scene, "Login", typeof(Login));
 		Add(scene, "xmpp", typeof(xmpp), typeof(CommandManager));
 		Add(scene, "Chat", typeof(Chat), typeof(TextTyping));

@@ -405,7 +405,7 @@ public class Chat : MonoBehaviour {
                         0,
                         message_obj.text,
                         new Action(UnblockChatInputText));
-                    EventDispatcher.SendEvent(EventName.LicenseNo);
+                    EventDispatcher.SendEvent(EventName.LicenseNo, message_obj.command);
                     break;
                 }
             case "stat":

@@ -31,7 +31,7 @@ public class PushNotificationModel : MonoBehaviour {
 	{
 		string strJson = string.Empty;		
 		strJson = 	"{\"regId\":\"" + plugin_id + "\", " +
-					"\"push\":\"" + (PlayerPrefs.GetInt(MainModel.SetupFlags.OFFLINE_NOTIFICATION.ToString(), 1) == 1).ToString().ToLower() + "\", \"os\":\"Android\"}";
+					"\"push\":\"" + (PlayerPrefs.GetInt(UserData.ownerUser.id + MainModel.SetupFlags.OFFLINE_NOTIFICATION.ToString(), 1) == 1).ToString().ToLower() + "\", \"os\":\"Android\"}";
 		if (plugin_id == string.Empty) {
 			Debug.LogError (" Plugin_id in PushModel is empty! ");
 			return;
@@ -72,7 +72,7 @@ public class PushNotificationModel : MonoBehaviour {
     {
 		string strJson = string.Empty;		
 		strJson = "{\"regId\":\"" + plugin_id + "\", " +
-			"\"push\":\"" + (PlayerPrefs.GetInt(MainModel.SetupFlags.OFFLINE_NOTIFICATION.ToString(), 1) == 1).ToString().ToLower() + "\", \"os\":\"Android\"}";
+			"\"push\":\"" + (PlayerPrefs.GetInt(UserData.ownerUser.id + MainModel.SetupFlags.OFFLINE_NOTIFICATION.ToString(), 1) == 1).ToString().ToLower() + "\", \"os\":\"Android\"}";
 		
 		QueueServerRequestData data = new QueueServerRequestData();
 		data.queueAgent = Agent.JAVA_AGENT;

@@ -74,6 +74,13 @@ public class UIPage_3D_BottomMenu : MonoBehaviour
 		EventDispatcher.Add (EventName.CubeGroupHide, CubeGroupHide);
 		EventDispatcher.Add(EventName.CubeHide,CubeGroupHide);
 		EventDispatcher.Add (EventName.JobResult, JobResult);
+		EventDispatcher.Add (EventName.BottomMenu3DButton, BottomMenu3DButton);
+		EventDispatcher.Add (EventName.BottomMenu2DButton, BottomMenu2DButton);
+		EventDispatcher.Add (EventName.BottomMenuStatisticPie, BottomMenuStatisticPie);
+		EventDispatcher.Add (EventName.BottomMenuStatisticLine, BottomMenuStatisticLine);
+		EventDispatcher.Add (EventName.BottomMenuTargetWords, BottomMenuTargetWords);
+		EventDispatcher.Add (EventName.BottomMenuTargetRoots, BottomMenuTargetRoots);
+		EventDispatcher.Add (EventName.BottomMenuTargetChat, BottomMenuTargetChat);
 		Messenger.AddListener("go_to_main_screen", GotoTargetChat);
 
 		grid = window.GetComponentInChildren<UnityEngine.UI.GridLayoutGroup> ();
@@ -186,7 +193,7 @@ public class UIPage_3D_BottomMenu : MonoBehaviour
 			FileSaver.GetLocalDictionary ();
 			FileSaver.GetUserDictionary ();
 			MainController.UserInit ();
-			if (PlayerPrefs.GetInt(MainModel.SetupFlags.OFFLINE_NOTIFICATION.ToString(),1)==1) {
+			if (PlayerPrefs.GetInt(UserData.ownerUser.id + MainModel.SetupFlags.OFFLINE_NOTIFICATION.ToString(),1)==1) {
 				LauncherConnector.instance.SendUserDataToLauncher (Login.login, Login.pass, Login.server);
 			}
 			EventDispatcher.Add(EventName.ChatStatusChanged,ChatStatusChanged);
@@ -247,7 +254,7 @@ public class UIPage_3D_BottomMenu : MonoBehaviour
 	string current_friend = string.Empty;
 	string next_selected_friend = string.Empty;
 	void ChatStatusChanged(object[] args){
-		if (PlayerPrefs.GetInt(MainModel.SetupFlags.ONLINE_NOTIFICATION.ToString(),1)==0){
+		if (PlayerPrefs.GetInt(UserData.ownerUser.id + MainModel.SetupFlags.ONLINE_NOTIFICATION.ToString(),1)==0){
 			return;
 		}
 		DC_UserRoster user =  (DC_UserRoster)args[0];

@@ -310,7 +310,7 @@ public class UIPage_Dialog : MonoBehaviour {
 				EventDispatcher.SendEvent (EventName.ChatSendMessage, "chs:c");
 			}
 		}
-		if (PlayerPrefs.GetInt (MainModel.SetupFlags.TYPING_NOTIFICATION.ToString (), 1) == 1 && input_field.text != string.Empty) {
+		if (PlayerPrefs.GetInt (UserData.ownerUser.id + MainModel.SetupFlags.TYPING_NOTIFICATION.ToString (), 1) == 1 && input_field.text != string.Empty) {
 			if (Chat.currentUser != null && !is_typing_event_send && Chat.instance.CheckCurrentUserActivity()) {
 				is_typing_event_send = true;
 				EventDispatcher.SendEvent (EventName.ChatSendMessage, "chs:t");

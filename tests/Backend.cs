@@ -1,0 +1,168 @@
+// Test fixture: the backend stand-in as a process of its own on the app's fixed ports, seeded with two users; and the app's scene as the start builds it.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class Backend : IDisposable
+{
+	public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", ".."));
+	public const string Http = "http://127.0.0.1:8080";
+	public readonly string DataDir = Temp("server");
+	readonly Process server;
+	readonly StringBuilder output = new StringBuilder();
+
+	public Backend() : this(new string[0])
+	{
+	}
+
+	Backend(string[] options)
+	{
+		Run("--add-user", "alice", "secret", "--data", DataDir).WaitForExit();
+		Run("--add-user", "bob", "secret2", "--data", DataDir).WaitForExit();
+		var ready = new ManualResetEvent(false);
+		server = Run(new[] { "--data", DataDir }.Concat(options).ToArray());
+		server.OutputDataReceived += (s, e) =>
+		{
+			lock (output)
+			{
+				output.AppendLine(e.Data);
+			}
+			if (e.Data == "server ready")
+			{
+				ready.Set();
+			}
+		};
+		server.ErrorDataReceived += (s, e) =>
+		{
+			lock (output)
+			{
+				output.AppendLine(e.Data);
+			}
+		};
+		server.BeginOutputReadLine();
+		server.BeginErrorReadLine();
+		if (!ready.WaitOne(TimeSpan.FromSeconds(30)))
+		{
+			Dispose();
+			throw new Exception("the server stand-in did not start (ports 5000, 5222, 8080 free?):\n" + output);
+		}
+	}
+
+	// A server with start-up options (--message M, --client-version V).
+	public static Backend With(params string[] options)
+	{
+		return new Backend(options);
+	}
+
+	public void Dispose()
+	{
+		if (!server.HasExited)
+		{
+			server.Kill();
+		}
+		server.WaitForExit();
+	}
+
+	static Process Run(params string[] args)
+	{
+		var info = new ProcessStartInfo("mono", "\"" + Path.Combine(Root, "stubs/Server/bin/Debug/Server.exe") + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")));
+		info.UseShellExecute = false;
+		info.RedirectStandardOutput = true;
+		info.RedirectStandardError = true;
+		return Process.Start(info);
+	}
+
+	public static string Temp(string name)
+	{
+		string path = Path.Combine(Path.GetTempPath(), "tests-" + name + "-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(path);
+		return path;
+	}
+}
+
+[CollectionDefinition("backend")]
+public class BackendCollection : ICollectionFixture<Backend>
+{
+}
+
+// The app as the start joins it: a fresh scene on blank PlayerPrefs, driven by frames and the touch console.
+public static class App
+{
+	static readonly string dataPath = Backend.Temp("player");
+
+	// Before the engine first runs: its data folder and the redirect of every URL to the stand-in.
+	static App()
+	{
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
+		Environment.SetEnvironmentVariable("WWW_REDIRECT", Backend.Http);
+	}
+
+	// Builds the scene on blank PlayerPrefs and runs frames until the start-up check has opened the login page (true), a message (false) or time is out.
+	public static bool Open()
+	{
+		File.Delete(Path.Combine(dataPath, "PlayerPrefs.json"));
+		Player.Reset();
+		PlayerPrefs.SetString("login_server", "localhost");
+		Scene.Build();
+		Player.RunUntil(() => IsOpen("Page_3D_Login") || IsOpen("Modal_Message"), 15);
+		return IsOpen("Page_3D_Login");
+	}
+
+	// Closes the bus connection as the app does (ServerDisconnect), then ends the scene.
+	public static void Close()
+	{
+		if (!Player.IsQuitting)
+		{
+			EventDispatcher.SendEvent(EventName.ServerDisconnect);
+			Player.RunFrames(2);
+		}
+		Player.Reset();
+	}
+
+	// Types the login and password into the login page and taps its login button.
+	public static void Login(string login, string password)
+	{
+		TouchConsole.Run("type", "Page_3D_Login", "labelLogin", login);
+		TouchConsole.Run("type", "Page_3D_Login", "labelPass", password);
+		TouchConsole.Run("tap", "Page_3D_Login", "LoginSend");
+	}
+
+	public static bool IsOpen(string page)
+	{
+		return TouchConsole.Pages().Any(p => p.name == page);
+	}
+
+	public static string Shown(string page)
+	{
+		return TouchConsole.Run("show", page);
+	}
+}
+
+// Hears an app event from a scene object of its own, so that its listener goes with the scene (EventDispatcher drops a destroyed target's listeners).
+public class Probe : MonoBehaviour
+{
+	public readonly List<object[]> Heard = new List<object[]>();
+	public Action<object[]> Then;
+
+	public static Probe Listen(EventName name)
+	{
+		Probe probe = new GameObject("Probe " + name).AddComponent<Probe>();
+		EventDispatcher.Add(name, (Action<object[]>)probe.Hear);
+		return probe;
+	}
+
+	void Hear(object[] args)
+	{
+		Heard.Add(args);
+		if (Then != null)
+		{
+			Then(args);
+		}
+	}
+}

@@ -1,0 +1,99 @@
+// The backend through the app (issue 6): login with SET_UID, SET_ROLE and XMPP; a wrong password; the licence server's refusal; XMPP messages, offline too.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+[Collection("backend")]
+public class BackendTests : IDisposable
+{
+	public BackendTests()
+	{
+		Assert.True(App.Open(), "the login page did not open");
+	}
+
+	public void Dispose()
+	{
+		App.Close();
+	}
+
+	static ConnectManager Connect
+	{
+		get { return UnityEngine.Object.FindObjectOfType<ConnectManager>(); }
+	}
+
+	static void LogIn(string login, string password)
+	{
+		App.Login(login, password);
+		Assert.True(Player.RunUntil(() => Connect.statusXMPP == ConnectStatus.Success, 20), "XMPP did not connect");
+	}
+
+	[Fact]
+	public void LoginGetsUidRoleAndXmpp()
+	{
+		Server.sourceAgentUid = string.Empty;
+		LogIn("alice", "secret");
+		Assert.NotEqual(string.Empty, Server.sourceAgentUid);
+		Assert.Contains("USER", UserData.accessLevel);
+		Assert.Equal(1, PlayerPrefs.GetInt("login_autoConnect", 0));
+	}
+
+	[Fact]
+	public void WrongPasswordIsRefused()
+	{
+		App.Login("alice", "wrong");
+		Assert.True(Player.RunUntil(() => App.IsOpen("Modal_Message"), 10));
+		Assert.Contains("Неверный пароль", App.Shown("Modal_Message"));
+		Assert.NotEqual(ConnectStatus.Success, Connect.statusLogin);
+	}
+
+	[Fact]
+	public void LicenceJobIsRefusedAndThePaymentFlowStarts()
+	{
+		LogIn("alice", "secret");
+		Probe results = Probe.Listen(EventName.JobResult);
+		Probe requests = Probe.Listen(EventName.Request);
+		EventDispatcher.SendEvent(EventName.Request, "LicenseAgent", "getTargets", "{}");
+		// ApiManager's licence branch asks the Dialog agent for payment a second after the refusal.
+		Assert.True(Player.RunUntil(() => requests.Heard.Any(r => (string)r[0] == "Dialog"), 10));
+		Assert.Equal(new object[] { "Dialog", "payProcess", "getTargets" }, requests.Heard.Last());
+		Assert.DoesNotContain(results.Heard, r => ((DC_Job)r[0]).method.agentName == "LicenseAgent");
+	}
+
+	[Fact]
+	public void UsersExchangeMessagesAlsoOffline()
+	{
+		var bob = new nsoftware.IPWorks.Xmpp();
+		var toBob = new List<string>();
+		bob.OnMessageIn += (s, e) =>
+		{
+			lock (toBob)
+			{
+				toBob.Add(e.MessageText);
+			}
+		};
+		bob.IMServer = "localhost";
+		bob.Connect("bob", "secret2");
+		try
+		{
+			// Alice is offline: the server keeps the message until she logs in through the app.
+			bob.MessageText = "hello alice";
+			bob.MessageType = nsoftware.IPWorks.XmppMessageTypes.mtChat;
+			bob.SendMessage("alice@localhost");
+			Probe received = Probe.Listen(EventName.RosterReceiveMessage);
+			LogIn("alice", "secret");
+			Assert.True(Player.RunUntil(() => received.Heard.Count > 0, 20), "the offline message did not arrive");
+			Assert.StartsWith("bob", (string)received.Heard[0][0]);
+			Assert.Equal("hello alice", received.Heard[0][1]);
+
+			xmpp.instance.Send("bob@localhost", "hello bob");
+			Assert.True(SpinWait.SpinUntil(() => { lock (toBob) { return toBob.Contains("hello bob"); } }, 5000));
+		}
+		finally
+		{
+			bob.Disconnect();
+		}
+	}
+}
