@@ -177,9 +177,17 @@ public static class TouchConsole
 	static string[] Split(string line)
 	{
 		var words = new List<string>();
-		foreach (string part in line.Split('"').Select((p, i) => new { p, i }).SelectMany(x => x.i % 2 == 1 ? new[] { x.p } : x.p.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)))
+		string[] parts = line.Split('"');
+		for (int i = 0; i < parts.Length; i++)
 		{
-			words.Add(part);
+			if (i % 2 == 1)
+			{
+				words.Add(parts[i]);
+			}
+			else
+			{
+				words.AddRange(parts[i].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+			}
 		}
 		return words.ToArray();
 	}
