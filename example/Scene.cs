@@ -26,7 +26,7 @@ public static class Scene
 		scene.Add(View("DebugLog"));
 		Add(scene, "FPS", typeof(FPS));
 		Add(scene, "SpellChecking", typeof(SpellChecking));
-		Add(scene, "DynamicElementPool", typeof(DynamicElementPool));
+		scene.Add(View("DynamicElementPool"));
 		Add(scene, "SoundManager", typeof(SoundManager));
 		Add(scene, "CameraManager", typeof(CameraManager));
 		scene.Add(View("Cube"));

@@ -13,6 +13,9 @@ public class DynamicElementPool : MonoBehaviour
     {
         container = SpriteContainer.GetContainer(this.gameObject);
         instance = this;
+        // The samples stand as children named by their UIElementID.
+        foreach (Transform sample in transform)
+            createBufferElement(sample.gameObject, sample.name, 0);
     }
 
     public void createBufferElement(GameObject node,string key,int count)

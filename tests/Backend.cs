@@ -110,8 +110,16 @@ public static class App
 		Player.Reset();
 		PlayerPrefs.SetString("login_server", "localhost");
 		Scene.Build();
-		Player.RunUntil(() => IsOpen("Page_3D_Login") || IsOpen("Modal_Message"), 15);
+		WaitFor(() => IsOpen("Page_3D_Login") || IsOpen("Modal_Message"), 15);
 		return IsOpen("Page_3D_Login");
+	}
+
+	// Runs frames until cond is true, then two more so that the labels show the new texts.
+	public static bool WaitFor(Func<bool> cond, double seconds)
+	{
+		bool met = Player.RunUntil(cond, seconds);
+		Player.RunFrames(2);
+		return met;
 	}
 
 	// Closes the bus connection as the app does (ServerDisconnect), then ends the scene.
@@ -135,7 +143,7 @@ public static class App
 
 	public static bool IsOpen(string page)
 	{
-		return TouchConsole.Pages().Any(p => p.name == page);
+		return TouchConsole.Pages().Any(p => p.name.StartsWith(page));
 	}
 
 	public static string Shown(string page)

@@ -44,7 +44,7 @@ public class BackendTests : IDisposable
 	public void WrongPasswordIsRefused()
 	{
 		App.Login("alice", "wrong");
-		Assert.True(Player.RunUntil(() => App.IsOpen("Modal_Message"), 10));
+		Assert.True(App.WaitFor(() => App.IsOpen("Modal_Message"), 10));
 		Assert.Contains("Неверный пароль", App.Shown("Modal_Message"));
 		Assert.NotEqual(ConnectStatus.Success, Connect.statusLogin);
 	}
@@ -57,8 +57,8 @@ public class BackendTests : IDisposable
 		Probe requests = Probe.Listen(EventName.Request);
 		EventDispatcher.SendEvent(EventName.Request, "LicenseAgent", "getTargets", "{}");
 		// ApiManager's licence branch asks the Dialog agent for payment a second after the refusal.
-		Assert.True(Player.RunUntil(() => requests.Heard.Any(r => (string)r[0] == "Dialog"), 10));
-		Assert.Equal(new object[] { "Dialog", "payProcess", "getTargets" }, requests.Heard.Last());
+		Assert.True(Player.RunUntil(() => requests.Heard.Any(r => (string)r[1] == "payProcess"), 10));
+		Assert.Equal(new object[] { "Dialog", "payProcess", "getTargets" }, requests.Heard.Single(r => (string)r[1] == "payProcess"));
 		Assert.DoesNotContain(results.Heard, r => ((DC_Job)r[0]).method.agentName == "LicenseAgent");
 	}
 

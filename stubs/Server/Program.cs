@@ -20,10 +20,13 @@ namespace ServerStub
 
 			HttpServer http = new HttpServer(options.HttpPort);
 			new StartPages(http, store, options);
+			new Places(http);
 			http.Start();
 
 			XmppServer xmpp = new XmppServer(options.XmppPort, options.DataDir, store);
+			JavaAgent.Xmpp = xmpp;
 			xmpp.MessageToSystem += ((Dialog)bus.FindAgent("Dialog")).MessageFromUser;
+			ChatWiring.Join(bus, http, xmpp, options);
 			xmpp.Start();
 
 			Console.WriteLine("server ready");

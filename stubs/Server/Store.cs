@@ -64,7 +64,7 @@ namespace ServerStub
 		public string big_avatarhash;
 	}
 
-	public class StoreData
+	public partial class StoreData
 	{
 		public Dictionary<string, UserRecord> users = new Dictionary<string, UserRecord>();
 		public List<FriendRecord> friends = new List<FriendRecord>();

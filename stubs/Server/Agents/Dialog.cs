@@ -19,10 +19,11 @@ namespace ServerStub
 			return Response("OK");
 		}
 
-		// A chat message a user sent to system over XMPP; the assistant's answers come with their own issue.
+		// A chat message a user sent to system over XMPP, answered by the assistant (Dialog.Answers.cs).
 		public void MessageFromUser(string from, string to, string body)
 		{
 			Console.WriteLine("dialog: " + from + " to " + to + ": " + body);
+			Answer(from, body);
 		}
 	}
 }
