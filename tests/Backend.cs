@@ -146,6 +146,12 @@ public static class App
 		return TouchConsole.Pages().Any(p => p.name.StartsWith(page));
 	}
 
+	// What the user sees: the open pages and their texts (for failure messages).
+	public static string Screen()
+	{
+		return "quitting " + Player.IsQuitting + "\n" + string.Join("\n", TouchConsole.Pages().Select(p => "page " + p.name + "\n" + TouchConsole.Show(p)));
+	}
+
 	public static string Shown(string page)
 	{
 		return TouchConsole.Run("show", page);

@@ -11,7 +11,7 @@ public class BackendTests : IDisposable
 {
 	public BackendTests()
 	{
-		Assert.True(App.Open(), "the login page did not open");
+		Assert.True(App.Open(), App.Screen());
 	}
 
 	public void Dispose()

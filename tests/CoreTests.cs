@@ -9,7 +9,7 @@ public class CoreTests : System.IDisposable
 {
 	public CoreTests()
 	{
-		Assert.True(App.Open(), "the login page did not open");
+		Assert.True(App.Open(), App.Screen());
 	}
 
 	public void Dispose()

@@ -8,7 +8,7 @@ public class StartTests : IDisposable
 {
 	public StartTests()
 	{
-		Assert.True(App.Open(), "the login page did not open");
+		Assert.True(App.Open(), App.Screen());
 	}
 
 	public void Dispose()

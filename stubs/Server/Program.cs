@@ -20,6 +20,7 @@ namespace ServerStub
 
 			HttpServer http = new HttpServer(options.HttpPort);
 			new StartPages(http, store, options);
+			new LocationApis(http, store, bus);
 			new Places(http);
 			http.Start();
 

@@ -149,7 +149,8 @@ namespace ServerStub
 				List<string[]> rows = new List<string[]> { new[] { SystemLogin, SystemLogin, "both" } };
 				foreach (FriendRecord f in d.friends)
 				{
-					if (f.owner != login)
+					// A removed or cancelled record leaves the roster, so the push removes the contact.
+					if (f.owner != login || f.status == "None" || f.status == "Remove")
 						continue;
 					UserRecord friend = FindUser(d, f.friend);
 					string subscription = f.status == "Friend" || f.status == "Confirm" ? "both" : "none";

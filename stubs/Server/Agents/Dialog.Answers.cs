@@ -106,32 +106,21 @@ namespace ServerStub
 					}
 					Lexicon.Entry(d, w);
 				}
-				JObject stats = UserWords(d, login);
-				string day = DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-				foreach (string w in words)
-				{
-					LexiconWord entry = d.lexicon[w];
-					JObject item = stats[w] as JObject;
-					if (item == null)
-					{
-						stats[w] = item = new JObject { ["word_id"] = entry.id, ["syn_group"] = entry.group, ["count"] = 0, ["days"] = new JObject() };
-					}
-					item["count"] = (int)item["count"] + 1;
-					item["days"][day] = ((int?)item["days"][day] ?? 0) + 1;
-				}
+				UserWords.Add(d, login, words, DateTime.UtcNow);
+				Dictionary<string, int> used = UserWords.Uses(d, login).GroupBy(u => u.Word).ToDictionary(g => g.Key, g => g.Count());
 				foreach (string w in distinct)
 				{
 					LexiconWord entry = d.lexicon[w];
 					parsed.Add(new JObject { ["word"] = w, ["word_id"] = entry.id, ["syn_group"] = entry.group });
-					counts[w] = (int)stats[w]["count"];
-					List<string> used = Lexicon.Kin(d, w).Where(k => stats[k] != null).ToList();
-					if (kin == null && used.Count > 0)
+					counts[w] = used[w];
+					List<string> similar = Lexicon.Kin(d, w).Where(used.ContainsKey).ToList();
+					if (kin == null && similar.Count > 0)
 					{
-						kin = used;
+						kin = similar;
 						kinWord = w;
 					}
 				}
-				total = stats.Properties().Sum(p => (int)p.Value["count"]);
+				total = used.Values.Sum();
 			});
 
 			string subject = distinct.OrderByDescending(w => counts[w]).First();
@@ -205,8 +194,7 @@ namespace ServerStub
 				int count = 0;
 				JArray parsed = Parsed(label, d =>
 				{
-					JToken item = d.wordStats.ContainsKey(login) ? d.wordStats[login][label.ToLowerInvariant()] : null;
-					count = item == null ? 0 : (int)item["count"];
+					count = UserWords.Uses(d, login).Count(u => u.Word == label.ToLowerInvariant());
 				});
 				pack.Add(TextMessage("Вы выбрали «" + label + "». Это слово встречается в ваших сообщениях " + count + " раз.", label.ToLowerInvariant(), parsed));
 			}
@@ -297,17 +285,6 @@ namespace ServerStub
 				return 0;
 			});
 			return parsed;
-		}
-
-		// The user's word statistics: {"<word>": {word_id, syn_group, count, days: {"yyyy-MM-dd": n}}}.
-		static JObject UserWords(StoreData d, string login)
-		{
-			JObject stats = d.wordStats.ContainsKey(login) ? d.wordStats[login] as JObject : null;
-			if (stats == null)
-			{
-				d.wordStats[login] = stats = new JObject();
-			}
-			return stats;
 		}
 	}
 }

@@ -19,7 +19,8 @@
 // - Fields (or writable properties) are set by name, from "fields" and from any other key of the component entry.
 //   Values: numbers, strings, booleans; enums by name or number; Vector2/3/4, Color, Rect and other structs as
 //   [x, y, ...] in field order or {"x": ..}; lists and arrays as [...]; [Serializable] classes as {...};
-//   a GameObject or Component field as a path from the view's root ("" = the root, "A/B" = child B of child A);
+//   a GameObject or Component field as a path from the view's root ("" = the root, "A/B" = child B of child A),
+//   or as "Resources:<path>" for another view (a separate prefab): that view's root, or its component of the field's type;
 //   an asset field (Sprite, Texture2D, AudioClip ...) as any string: a blank asset of that name.
 // - Then, as for any loaded object, null strings become "", null lists/arrays empty, and unset references get
 //   placeholders (see Serialization.Placeholders).
@@ -305,7 +306,16 @@ namespace UnityEngine
 			if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
 			{
 				string path = (string)v;
-				Transform at = path == "" ? root.transform : root.transform.Find(path);
+				Transform at;
+				if (path.StartsWith("Resources:"))
+				{
+					GameObject other = View(path.Substring("Resources:".Length));
+					at = other == null ? null : other.transform;
+				}
+				else
+				{
+					at = path == "" ? root.transform : root.transform.Find(path);
+				}
 				if (at == null)
 				{
 					Debug.LogWarning("Resources: no object " + path + " in view " + root.name);
