@@ -32,8 +32,11 @@ public static class Scene
 		scene.Add(View("Cube"));
 		Add(scene, "PS_Manager", typeof(PS_Manager));
 		Add(scene, "Face", typeof(Face));
-		Add(scene, "Synthesis", typeof(Synthesis));
-		Add(scene, "SynthMain", typeof(SynthMain));
+		// The pauses are asset data of the synthesis object, from their placeholder view.
+		var synthesis = Add(scene, "Synthesis", typeof(Synthesis), typeof(SynthMain));
+		var pauses = View("Pauses");
+		pauses.transform.SetParent(synthesis.transform, false);
+		pauses.SetActive(true);
 		// The head model: its art is missing; the placeholder view holds the bones and items the code indexes.
 		var head = View("Head");
 		scene.Add(head);
@@ -44,7 +47,8 @@ public static class Scene
 		Add(scene, "UIRoot3D", typeof(Canvas), typeof(UIRoot3D));
 		Add(scene, "UIRoot", typeof(Canvas), typeof(UIRoot));
 		Add(scene, "UIRootModal", typeof(Canvas), typeof(UIRootModal));
-		Add(scene, "UILoading", typeof(CanvasGroup), typeof(UILoading));
+		scene.Add(View("UILoading"));
+		Add(scene, "GoogleAnalyticEvent", typeof(GoogleAnalyticEvent));
 		foreach (GameObject root in scene)
 		{
 			Player.Loaded(root);

@@ -27,6 +27,9 @@ namespace ServerStub
 			{ "друг", "friends" }
 		};
 
+		// A word of this stem makes the assistant ask for a feedback picture (answered by sendFeedback).
+		const string FeedbackStem = "отзы";
+
 		// A body the user sent to system: Base64 of UTF-8 text, or chat states and answers as sent.
 		void Answer(string login, string body)
 		{
@@ -152,6 +155,12 @@ namespace ServerStub
 					choices.Add(new JObject { ["name"] = parsed.First(p => (string)p["word"] == w)["word_id"].ToString(), ["label"] = w });
 				}
 				pack.Add(new JObject { ["command"] = "select", ["text"] = question, ["value"] = choices });
+			}
+			else if (distinct.Any(w => Lexicon.Stem(w) == FeedbackStem))
+			{
+				string quest = "Приложить картинку к отзыву «" + text.Trim() + "»?";
+				pack.Add(TextMessage(quest, null, parsed));
+				pack.Add(new JObject { ["command"] = "feedback", ["text"] = quest, ["quest"] = quest });
 			}
 			else if (kin != null)
 			{

@@ -8,12 +8,14 @@ namespace ServerStub
 {
 	public partial class Parsing : Agent
 	{
-		enum Kind { Noun, Pronoun, Adjective, Verb, Auxiliary, Preposition, Conjunction, Particle, Question }
+		enum Kind { Noun, Pronoun, Adjective, Verb, Auxiliary, Preposition, Conjunction, Particle, Question, Adverb }
 
 		static readonly string[] Prepositions = { "в", "во", "на", "с", "со", "к", "ко", "по", "о", "об", "обо", "от", "до", "из", "у", "за", "над", "под", "при", "про", "без", "для", "через", "между", "перед", "около" };
 		static readonly string[] Conjunctions = { "и", "а", "но", "или", "да", "что", "чтобы", "если", "когда" };
 		static readonly string[] Particles = { "не", "ни", "ли", "же", "бы", "ведь", "только" };
 		static readonly string[] Pronouns = { "я", "ты", "он", "она", "оно", "мы", "вы", "они", "кто", "меня", "тебя", "его", "её", "нас", "вас", "их", "мне", "тебе", "ему", "ей", "нам", "вам", "им" };
+		static readonly string[] Possessives = { "мой", "моя", "моё", "мое", "мои", "твой", "твоя", "твоё", "твои", "наш", "наша", "наше", "наши", "ваш", "ваша", "ваше", "ваши", "свой", "своя", "своё", "свои", "этот", "эта", "это", "эти", "тот", "та", "те" };
+		static readonly string[] Adverbs = { "вчера", "сегодня", "завтра", "сейчас", "теперь", "тогда", "здесь", "там", "тут", "очень", "уже", "ещё", "еще", "всегда", "никогда", "часто", "редко", "быстро", "медленно", "хорошо", "плохо", "много", "мало" };
 		static readonly string[] Questions = { "где", "куда", "откуда", "почему", "зачем", "как", "сколько", "какой", "какая", "какое", "какие", "чей" };
 		static readonly string[] Auxiliaries = { "буду", "будешь", "будет", "будем", "будете", "будут" };
 		static readonly string[] VerbEndings = { "ться", "тся", "ть", "ти", "ешь", "ёшь", "ишь", "ете", "ёте", "ите", "ет", "ёт", "ит", "ем", "ём", "им", "ют", "ут", "ат", "ят", "ла", "ло", "ли", "лся", "лась", "лось", "лись", "ал", "ял", "ил", "ел", "ыл", "ул", "ол" };
@@ -97,6 +99,10 @@ namespace ServerStub
 				return Kind.Pronoun;
 			if (Questions.Contains(w))
 				return Kind.Question;
+			if (Possessives.Contains(w))
+				return Kind.Adjective;
+			if (Adverbs.Contains(w))
+				return Kind.Adverb;
 			if (Auxiliaries.Contains(w))
 				return Kind.Auxiliary;
 			if (w.Length > 3 && AdjectiveEndings.Any(e => w.EndsWith(e)))
