@@ -17,14 +17,18 @@ namespace ServerStub
 		// The questions a select offers at most.
 		const int MaxChoices = 5;
 
-		// Words whose stem asks the assistant for a page of the app: the command it sends.
+		// Words that ask the assistant for a page of the app: the command it sends.
 		static readonly Dictionary<string, string> PageCommands = new Dictionary<string, string>
 		{
-			{ "стат", "stat" },
+			{ "статистика", "stat" },
+			{ "статистику", "stat" },
+			{ "статистики", "stat" },
 			{ "цель", "viewTargets" },
 			{ "цели", "viewTargets" },
-			{ "друз", "friends" },
-			{ "друг", "friends" }
+			{ "целей", "viewTargets" },
+			{ "друзья", "friends" },
+			{ "друзей", "friends" },
+			{ "друга", "friends" }
 		};
 
 		// A word of this stem makes the assistant ask for a feedback picture (answered by sendFeedback).
@@ -178,7 +182,7 @@ namespace ServerStub
 			foreach (string w in distinct)
 			{
 				string command;
-				if (PageCommands.TryGetValue(Lexicon.Stem(w), out command))
+				if (PageCommands.TryGetValue(w, out command))
 				{
 					JObject page = new JObject { ["command"] = command, ["text"] = "" };
 					if (command == "friends")

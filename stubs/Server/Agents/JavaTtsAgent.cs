@@ -1,5 +1,7 @@
 // Stand-in of the TTS agent: makes each word's .wav and .dur with espeak-ng (Http/SpeechFiles.cs) and answers the URL the app appends the file names to.
 using System;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace ServerStub
 {
@@ -9,12 +11,12 @@ namespace ServerStub
 		public string getOpenMaryAudioAndDurationFromId(Job job)
 		{
 			string sentence = (string)job.Data["sentence"] ?? "";
-			foreach (string name in sentence.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
-			{
-				string error = SpeechFiles.Instance.Make(name);
-				if (error != null)
-					throw new JobError(error);
-			}
+			string[] names = sentence.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Distinct().ToArray();
+			string[] errors = new string[names.Length];
+			Parallel.For(0, names.Length, i => errors[i] = SpeechFiles.Instance.Make(names[i]));
+			string error = errors.FirstOrDefault(e => e != null);
+			if (error != null)
+				throw new JobError(error);
 			return SpeechFiles.Instance.BaseUrl;
 		}
 	}

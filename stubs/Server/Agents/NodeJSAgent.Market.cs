@@ -7,6 +7,9 @@ namespace ServerStub
 {
 	public partial class NodeJSAgent : Agent
 	{
+		// The id of the market's lecture category (the app's MarketModel.lecture_default_id).
+		public const int LectureCategory = 33;
+
 		public static readonly string MarketFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "market.json");
 
 		// {"categories":[{mc_*, shop_items:[{mi_*, mi_subscriptions:[{ms_*, mp_*, mpt_*}]}]}], "currencies":[{mcr_*}], "pay_types":[{mps_*}]}

@@ -149,12 +149,13 @@ namespace ServerStub
 			WriteJson(context, new JObject { ["status"] = "OK", ["results"] = results });
 		}
 
-		// localhost/pay?order=N&...: the page the PayPal URL of JavaAgent.getPaymentUrl opens; the stand-in takes no payment.
+		// localhost/pay?...: the payment page the PayPal URL of JavaAgent.getPaymentUrl (order=N) and the assistant's licence offer open;
+		// the stand-in takes no payment.
 		void Pay(HttpListenerContext context)
 		{
-			string order = HttpServer.Query(context, "order") ?? "";
-			bool known = store.Read(d => d.paymentOrders.Any(o => (string)o["id"] == order));
-			HttpServer.WriteText(context, known ? 200 : 404, known ? "Заказ " + order + " не оплачен: здесь оплата не принимается" : "Нет заказа " + order);
+			string order = HttpServer.Query(context, "order");
+			bool known = order != null && store.Read(d => d.paymentOrders.Any(o => (string)o["id"] == order));
+			HttpServer.WriteText(context, 200, (known ? "Заказ " + order + " не оплачен" : "Оплата") + ": здесь платежи не принимаются");
 		}
 
 		static Town Nearest(double lat, double lng)

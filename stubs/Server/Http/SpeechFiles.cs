@@ -1,5 +1,6 @@
 // The TTS word files of the backend stand-in: for a word ("w-<word>") or a lexicon id ("id-<n>") espeak-ng makes the .wav, and the .dur holds "<end time in seconds> <phoneme>" lines from espeak-ng's phonemes spread over the voiced part of the audio.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
@@ -22,7 +23,8 @@ namespace ServerStub
 
 		readonly Store store;
 		readonly string dir;
-		readonly object sync = new object();
+		// One lock per word name, so that different words are made at the same time.
+		readonly ConcurrentDictionary<string, object> locks = new ConcurrentDictionary<string, object>();
 
 		// The URL the word file names are appended to (the app fetches it through WWW_REDIRECT).
 		public readonly string BaseUrl;
@@ -65,7 +67,7 @@ namespace ServerStub
 			}
 			string wav = Path.Combine(dir, name + ".wav");
 			string dur = Path.Combine(dir, name + ".dur");
-			lock (sync)
+			lock (locks.GetOrAdd(name, _ => new object()))
 			{
 				if (File.Exists(wav) && File.Exists(dur))
 				{
