@@ -42,6 +42,9 @@ public static class Scene
 		scene.Add(head);
 		var main = Add(scene, "Main", typeof(Main));
 		main.GetComponent<Main>().head = head;
+		// The head's parts that the synthesis holds from the start (Main.MainInit wires them again).
+		synthesis.GetComponent<SynthMain>().synthHead = head.GetComponent<SynthHead>();
+		synthesis.GetComponent<SynthMain>().synthEyes = head.GetComponent<SynthEyes>();
 		Add(scene, "MainModel", typeof(MainModel));
 		Add(scene, "LauncherConnector", typeof(LauncherConnector));
 		Add(scene, "UIRoot3D", typeof(Canvas), typeof(UIRoot3D));

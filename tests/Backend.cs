@@ -62,7 +62,11 @@ public class Backend : IDisposable
 
 	public void Dispose()
 	{
-		if (!server.HasExited)
+		if (server.HasExited)
+		{
+			Console.WriteLine("the server stand-in ended by itself:\n" + output);
+		}
+		else
 		{
 			server.Kill();
 		}
