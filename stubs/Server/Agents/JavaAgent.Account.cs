@@ -19,7 +19,7 @@ namespace ServerStub
 				foreach (string key in d.settings.Keys.Where(k => k.StartsWith(login + "/")).ToList())
 					d.settings.Remove(key);
 			});
-			Bus.Log("AUTH", "User " + login + " deleted his account");
+			Bus.Log("AUTH", "User " + login + " deleted the account");
 			return Response("OK");
 		}
 	}
