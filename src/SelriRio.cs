@@ -1,22 +1,20 @@
 /*
- * Developer log sinks, the same as RomanStaticInfo under another name.
+ * Developer log sinks under another name: the same as RomanStaticInfo, which does the work.
  */
-using UnityEngine;
-
 public static class SelriRio
 {
 	public static void ErrorLog(string text)
 	{
-		Debug.LogError(text);
+		RomanStaticInfo.ErrorLog(text);
 	}
 
 	public static void InfoLog(string text)
 	{
-		Debug.Log(text);
+		RomanStaticInfo.InfoLog(text);
 	}
 
 	public static void Log(string text)
 	{
-		Debug.Log(text);
+		RomanStaticInfo.Log(text);
 	}
 }
