@@ -25,18 +25,30 @@ public static class Scene
 		Add(scene, "Log", typeof(Log));
 		scene.Add(View("DebugLog"));
 		Add(scene, "FPS", typeof(FPS));
-		Add(scene, "SpellChecking", typeof(SpellChecking));
+		// The spell-check's built-in main dictionary: a plain word list.
+		Add(scene, "SpellChecking", typeof(SpellChecking)).GetComponent<SpellChecking>().dictionary = Resources.Load<TextAsset>("main_dictionary");
 		scene.Add(View("DynamicElementPool"));
 		Add(scene, "SoundManager", typeof(SoundManager));
 		Add(scene, "CameraManager", typeof(CameraManager));
 		scene.Add(View("Cube"));
 		Add(scene, "PS_Manager", typeof(PS_Manager));
+		scene.Add(View("Jarvis"));
+		Add(scene, "Statistic", typeof(Statistic));
+		Add(scene, "Parsing", typeof(Parsing));
 		Add(scene, "Face", typeof(Face));
 		// The pauses are asset data of the synthesis object, from their placeholder view.
 		var synthesis = Add(scene, "Synthesis", typeof(Synthesis), typeof(SynthMain));
 		var pauses = View("Pauses");
 		pauses.transform.SetParent(synthesis.transform, false);
 		pauses.SetActive(true);
+		// The face's animation data (phonemes and emotions by ID, and the blend shapes they move), and the speeds of their changes.
+		var synthData = View("SynthData");
+		synthData.transform.SetParent(synthesis.transform, false);
+		synthData.SetActive(true);
+		var synthMain = synthesis.GetComponent<SynthMain>();
+		synthMain.speedPhonemeChangeIn = 10f;
+		synthMain.speedPhonemeChangeOut = 5f;
+		synthMain.speedEmoChange = 2f;
 		// The head model: its art is missing; the placeholder view holds the bones and items the code indexes.
 		var head = View("Head");
 		scene.Add(head);
@@ -48,9 +60,22 @@ public static class Scene
 		Add(scene, "MainModel", typeof(MainModel));
 		Add(scene, "LauncherConnector", typeof(LauncherConnector));
 		Add(scene, "UIRoot3D", typeof(Canvas), typeof(UIRoot3D));
-		Add(scene, "UIRoot", typeof(Canvas), typeof(UIRoot));
-		Add(scene, "UIRootModal", typeof(Canvas), typeof(UIRootModal));
+		var uiRoot = Add(scene, "UIRoot", typeof(Canvas), typeof(UIRoot));
+		// The speech window (UISpeech with its recorder SpeechSave) is a window of the scene, closed until its event opens it.
+		var speech = View("UISpeech");
+		speech.transform.SetParent(uiRoot.transform, false);
+		speech.SetActive(true);
+		var modal = Add(scene, "UIRootModal", typeof(Canvas), typeof(UIRootModal));
+		// The scene's own windows, waiting for their show events: the server log and the text editor.
+		foreach (string window in new[] { "UILog", "UIEditText" })
+		{
+			var go = View(window);
+			go.transform.SetParent(modal.transform, false);
+			go.SetActive(true);
+		}
 		scene.Add(View("UILoading"));
+		// The splitter moves the three UI roots, so it wakes after them.
+		scene.Add(View("UISplitter"));
 		Add(scene, "GoogleAnalyticEvent", typeof(GoogleAnalyticEvent));
 		foreach (GameObject root in scene)
 		{

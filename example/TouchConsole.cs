@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 public static class TouchConsole
 {
-	public const string Help = "pages | show PAGE | type PAGE FIELD TEXT | tap PAGE|MainController METHOD [ARG...] | key KEY | wait SECONDS | quit";
+	public const string Help = "pages | show PAGE | type PAGE FIELD TEXT | check PAGE BOX | tap PAGE|MainController METHOD [ARG...] | key KEY | wait SECONDS | quit";
 
 	// Reads lines on a thread of its own; each command runs on the main thread between frames.
 	public static void Start()
@@ -55,12 +55,18 @@ public static class TouchConsole
 		switch (words[0])
 		{
 			case "pages":
-				return string.Join("\n", Pages().Select(p => "page " + p.name));
+				// The pages, and the connect-error indicator while it shows.
+				UILoading loading = UnityEngine.Object.FindObjectOfType<UILoading>();
+				return string.Join("\n", Pages().Select(p => "page " + p.name)) + (loading != null && loading.connectError.activeSelf ? "\nindicator connectError" : "");
 			case "show":
 				return Show(Page(words[1]));
 			case "type":
 				Field(Page(words[1]), words[2]).text = words.Length > 3 ? words[3] : string.Empty;
 				return "typed";
+			case "check":
+				Toggle toggle = Box(Page(words[1]), words[2]);
+				toggle.isOn = !toggle.isOn;
+				return toggle.isOn ? "checked" : "unchecked";
 			case "tap":
 				return Tap(words[1], words[2], words.Skip(3).ToArray());
 			case "key":
@@ -87,11 +93,31 @@ public static class TouchConsole
 				}
 			}
 		}
+		// The face of the cube that shows, with its items.
+		Cube cube = UnityEngine.Object.FindObjectOfType<Cube>();
+		if (cube != null && Cube.active)
+		{
+			foreach (Transform child in cube.rootInterface)
+			{
+				pages.Add(child.gameObject);
+			}
+		}
 		return pages;
 	}
 
 	public static GameObject Page(string name)
 	{
+		// "PAGE/CHILD/...": an object of a page, e.g. one item of a cube face.
+		int slash = name.IndexOf('/');
+		if (slash > 0)
+		{
+			Transform part = Page(name.Substring(0, slash)).transform.Find(name.Substring(slash + 1));
+			if (part == null)
+			{
+				throw new ArgumentException("no " + name);
+			}
+			return part.gameObject;
+		}
 		GameObject page = Pages().LastOrDefault(p => p.name == name) ?? Pages().LastOrDefault(p => p.name.StartsWith(name));
 		if (page == null)
 		{
@@ -113,11 +139,17 @@ public static class TouchConsole
 		}
 		foreach (InputField field in page.GetComponentsInChildren<InputField>())
 		{
-			lines.Add("field " + Name(field) + ": " + field.text);
+			// With the field's check icons that show (a page's own input checks).
+			string icons = string.Join(" ", field.GetComponentsInChildren<Image>().Select(i => i.name));
+			lines.Add("field " + Name(field) + ": " + field.text + (icons.Length > 0 ? " [" + icons + "]" : ""));
+		}
+		foreach (Toggle toggle in page.GetComponentsInChildren<Toggle>())
+		{
+			lines.Add("box " + Name(toggle) + ": " + (toggle.isOn ? "on" : "off"));
 		}
 		foreach (Button button in page.GetComponentsInChildren<Button>())
 		{
-			lines.Add("button " + Name(button));
+			lines.Add("button " + Name(button) + (button.interactable ? "" : " (disabled)"));
 		}
 		return string.Join("\n", lines);
 	}
@@ -139,6 +171,19 @@ public static class TouchConsole
 			}
 		}
 		throw new ArgumentException("no field " + name);
+	}
+
+	// A check box, named as a field is: a click on it flips it.
+	static Toggle Box(GameObject page, string name)
+	{
+		foreach (Toggle toggle in page.GetComponentsInChildren<Toggle>())
+		{
+			if (Name(toggle) == name || toggle.name == name)
+			{
+				return toggle;
+			}
+		}
+		throw new ArgumentException("no box " + name);
 	}
 
 	// Calls the handler a page's button would call: a public method of a component on the page, or MainController's navigation.
@@ -167,10 +212,24 @@ public static class TouchConsole
 		for (int i = 0; i < args.Length; i++)
 		{
 			Type p = parameters[i].ParameterType;
-			values[i] = p.IsEnum ? Enum.Parse(p, args[i]) : Convert.ChangeType(args[i], p, CultureInfo.InvariantCulture);
+			values[i] = p.IsEnum ? Enum.Parse(p, args[i]) : typeof(Component).IsAssignableFrom(p) ? Control((Component)target, p, args[i]) : Convert.ChangeType(args[i], p, CultureInfo.InvariantCulture);
 		}
 		info.Invoke(target, values);
 		return "tapped " + method;
+	}
+
+	// A control that a button passes to its handler (itself): the control of that type on the handler's screen named so or showing that text.
+	static Component Control(Component handler, Type type, string name)
+	{
+		foreach (Component control in handler.transform.root.gameObject.GetComponentsInChildren(type, false))
+		{
+			Text text = control.GetComponentInChildren<Text>();
+			if (control.name == name || (text != null && text.text == name))
+			{
+				return control;
+			}
+		}
+		throw new ArgumentException("no " + type.Name + " " + name);
 	}
 
 	// Words split at spaces; "double quotes" keep a word with spaces.

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using Caltevex;
 
@@ -32,9 +33,21 @@ public class CIMainMenu : MonoBehaviour {
 			case "Cabinet":
 				MainController.Show_Cabinet();
 				break;
+			case "Admin":
+				StartCoroutine(AdminRulesShow());
+				break;
+			case "Log":
+				EventDispatcher.SendEvent(EventName.LogWindowShow);
+				break;
 			case "Back":
 				EventDispatcher.SendEvent(EventName.ButtonBackSelect);
 				break;
 		}
+	}
+
+	// The item's Select hides the 2D windows after this handler returns, so the rules page opens a frame later.
+	IEnumerator AdminRulesShow() {
+		yield return null;
+		EventDispatcher.SendEvent(EventName.WindowShow, "Page_AdminRules", 0.5f);
 	}
 }

@@ -22,6 +22,18 @@ public class LauncherConnector : MonoBehaviour
 	public void ShowFileManager(string title, string pattern)
 	{
 		SendToLauncher("ShowFileManager", title + "|" + pattern);
+		StartCoroutine(FileChosen());
+	}
+
+	// Stand-in of the launcher's file manager: the file that PICK_TEXT names is chosen a frame later; without it the choice is cancelled.
+	System.Collections.IEnumerator FileChosen()
+	{
+		yield return null;
+		string path = System.Environment.GetEnvironmentVariable("PICK_TEXT");
+		if (!string.IsNullOrEmpty(path))
+		{
+			FileSaver.SetTextForParse(path);
+		}
 	}
 
 	// Данные для уведомлений без приложения; пустые строки - забыть

@@ -158,20 +158,20 @@ public class MainModel : MonoBehaviour
 
 	#region Targets
 
-	// Загрузка целей; ответ - Messenger "on_targets_list_loaded"
+	// Загрузка данных пользователя с его целями (UserDataInfo); ответ - Messenger "on_targets_list_loaded"
 	public void GetUserData()
 	{
-		EventDispatcher.SendEvent(EventName.Request, Agent.LICENSE_AGENT, Method.GET_TARGETS, "{}");
+		EventDispatcher.SendEvent(EventName.Request, Agent.NODE_JS_AGENT, Method.GET_USER_DATA, "{}");
 	}
 
 	public void SaveNewTarget(string target)
 	{
-		EventDispatcher.SendEvent(EventName.Request, Agent.LICENSE_AGENT, Method.ADD_NEW_TARGET, "{\"target\":\"" + target + "\"}");
+		EventDispatcher.SendEvent(EventName.Request, Agent.NODE_JS_AGENT, Method.ADD_NEW_TARGET, "{\"target\":\"" + target + "\"}");
 	}
 
 	public void DeleteTarget(string target)
 	{
-		EventDispatcher.SendEvent(EventName.Request, Agent.LICENSE_AGENT, Method.SET_TARGET_STATUS, "{\"target\":\"" + target + "\",\"state\":-1}");
+		EventDispatcher.SendEvent(EventName.Request, Agent.NODE_JS_AGENT, Method.SET_TARGET_STATUS, "{\"target\":\"" + target + "\",\"state\":-1}");
 	}
 
 	// Есть ли уже цель с таким именем (без учёта регистра)
@@ -263,7 +263,7 @@ public class MainModel : MonoBehaviour
 	void JobResult(object[] args)
 	{
 		DC_Job job = (DC_Job)args[0];
-		if (job.method.agentName == Agent.LICENSE_AGENT && job.method.name == Method.GET_TARGETS)
+		if (job.method.agentName == Agent.NODE_JS_AGENT && job.method.name == Method.GET_USER_DATA)
 		{
 			UserDataInfoParent data = DataClass.ToObject<UserDataInfoParent>(Lib.DecodeJsonString(job.result));
 			user_base_info = data.response;

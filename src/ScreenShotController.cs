@@ -29,6 +29,22 @@ public class ScreenShotController : MonoBehaviour
     private void Awake()
     {
         controlls.SetActive(false);
+        EventDispatcher.Add(EventName.ShowScreenShotController, Show);
+    }
+
+    private void Show()
+    {
+        this.gameObject.SetActive(true);
+        StartCoroutine(TakeScreen());
+    }
+
+    IEnumerator TakeScreen()
+    {
+        yield return new WaitForEndOfFrame();
+        var screen = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+        screen.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+        screen.Apply();
+        Init(screen);
     }
 
     public void Init(Texture2D texture)

@@ -119,6 +119,7 @@ public class ServerSocket : MonoBehaviour
         {
             // распаковка шифрованного трафика
             int numberOfBytesRead = sslStream.EndRead(result);
+            if (numberOfBytesRead == 0) throw new IOException("Connection closed");
 
             Array.Copy(_readBuffer, 0, _dataBuffer, this.numberOfBytesRead, numberOfBytesRead);
             this.numberOfBytesRead += numberOfBytesRead;

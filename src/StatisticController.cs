@@ -27,6 +27,7 @@ public class StatisticController {
 
 	public void ShowFriendStatisticList()
 	{
+		Main.SaveStackPages();
 		EventDispatcher.SendEvent(EventName.ButtonBackShow, MainController.current_action);
 		current_callback = ShowFriendStatisticList;
 		MainModel.instance.stat_model.is_full_friend_statistic = true;
@@ -96,6 +97,7 @@ public class StatisticController {
 	}
 
 	public void ShowFriendCompareStatisticList() {
+		Main.SaveStackPages();
 		EventDispatcher.SendEvent(EventName.ButtonBackShow, MainController.current_action);
 		current_callback = ShowFriendCompareStatisticList;
 		MainModel.instance.stat_model.is_friend_compare = true;

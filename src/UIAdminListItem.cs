@@ -117,6 +117,19 @@ public class UIAdminListItem : MonoBehaviour {
 	}
 
 
+	public void EditText() {
+
+		if (toggleLock.isOn)
+			return;
+
+		EventDispatcher.SendEvent(EventName.EditTextWindowShow, string.Empty, 0f, labelText.text, new System.Action<string>(text => {
+			labelText.text = text;
+			Changed();
+		}));
+
+	}
+
+
 	public void Changed() {
 
 		if (toggleLock.isOn)

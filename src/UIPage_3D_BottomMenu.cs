@@ -535,6 +535,12 @@ public class UIPage_3D_BottomMenu : MonoBehaviour
 		status = "Jarvis";
 		FriendStatusChanged ();
 		timerWait = timerSet;
+		EventDispatcher.SendEvent (EventName.WindowHide);
+		EventDispatcher.SendEvent (EventName.Window3DHide);
+		EventDispatcher.SendEvent (EventName.CubeInterfaceHide);
+		EventDispatcher.SendEvent (EventName.FaceHide);
+		EventDispatcher.SendEvent (EventName.CubeHide);
+		EventDispatcher.SendEvent (EventName.Window3DShow, "Page_3D_Jarvis", 0.5f);
 	}
 
 	public void Menu_Targets ()

@@ -140,7 +140,7 @@ public class UIPage_3D_Face : MonoBehaviour
 		else
 		{
 			// Открываем если закрыто
-			EventDispatcher.SendEvent(EventName.WindowModalShow, "Modal_Pauses", 0);
+			EventDispatcher.SendEvent(EventName.WindowModalShow, "Modal_Pauses", 0, FindObjectOfType<Synthesis>().synthData);
 		}
 	}
 

@@ -54,6 +54,7 @@ public class UIPage_3D_Jarvis : MonoBehaviour
 
 		EventDispatcher.Add(EventName.InputFieldChanged, InputFieldChanged);
 		EventDispatcher.Add(EventName.JarvisInputRoots, JarvisInputRoots);
+		EventDispatcher.Add(EventName.JarvisSetRoots, JarvisSetRoots);
 	}
 
 	public void Show(object[] args)
@@ -112,6 +113,11 @@ public class UIPage_3D_Jarvis : MonoBehaviour
 	{
 		inputRoot.gameObject.SetActive((bool)args[0]);
 		inputRoot.text = string.Empty;
+	}
+
+	private void JarvisSetRoots(object[] args)
+	{
+		GetRoots(((List<string>)args[0])[0]);
 	}
 
 	public void EnterRoot(UIInputField inputField)

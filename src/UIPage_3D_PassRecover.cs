@@ -147,7 +147,7 @@ public class UIPage_3D_PassRecover : MonoBehaviour
 		
 		Close();
 		
-		login = PlayerPrefs.GetString("login_login", string.Empty);
+		login = labelLogin.text;
 		login = login.ToLower();
 		code = labelCode.text;
 		pass = labelPassword.text;

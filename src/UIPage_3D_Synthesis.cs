@@ -49,6 +49,7 @@ public class UIPage_3D_Synthesis : MonoBehaviour
 		window.callHideEnd = Remove;		
 		synthesis = FindObjectOfType<Synthesis>();
 		synthMain = synthesis.GetComponent<SynthMain>();
+		audioSource = GetComponent<AudioSource>();
 		
 		sliderPhonemes.value = Main.setting.valuePhonemes;
 		sliderEmos.value     = Main.setting.valueEmos;

@@ -193,6 +193,7 @@ namespace ServerStub
 					break;
 				}
 			}
+			pack.AddRange(LectureAsked(text));
 			return pack;
 		}
 

@@ -15,12 +15,30 @@ namespace ServerStub
 		public string startLecture(Job job)
 		{
 			string name = (string)job.Data["name"] ?? "";
-			JToken item = NodeJSAgent.Market()["categories"].Where(c => (int)c["mc_id"] == NodeJSAgent.LectureCategory)
-				.SelectMany(c => c["shop_items"]).FirstOrDefault(i => (string)i["mi_name"] == name);
+			JToken item = Lectures().FirstOrDefault(i => (string)i["mi_name"] == name);
 			if (item == null)
 				throw new JobError("Нет лекции «" + name + "»");
-			Send(job.Login, new List<JObject> { new JObject { ["command"] = "lecture", ["l_id"] = item["mi_id"], ["ls_id"] = 0 } });
+			Send(job.Login, new List<JObject> { LectureCommand(item) });
 			return Response(new Dictionary<string, object> { ["l_id"] = (int)item["mi_id"] });
+		}
+
+		// A chat message that asks for a lecture ("лекция <name>", the name of a lecture of the market in any case): the command that
+		// sends it to the user's player, or none.
+		List<JObject> LectureAsked(string text)
+		{
+			string lower = text.ToLowerInvariant();
+			JToken item = lower.Contains("лекци") ? Lectures().FirstOrDefault(i => lower.Contains(((string)i["mi_name"]).ToLowerInvariant())) : null;
+			return item == null ? new List<JObject>() : new List<JObject> { LectureCommand(item) };
+		}
+
+		static IEnumerable<JToken> Lectures()
+		{
+			return NodeJSAgent.Market()["categories"].Where(c => (int)c["mc_id"] == NodeJSAgent.LectureCategory).SelectMany(c => c["shop_items"]);
+		}
+
+		static JObject LectureCommand(JToken item)
+		{
+			return new JObject { ["command"] = "lecture", ["l_id"] = item["mi_id"], ["ls_id"] = 0 };
 		}
 
 		// {"l_id":"<id>"} -> {"response":{"l_id":"<id>","state":"playing"}}

@@ -107,7 +107,8 @@ namespace ServerStub
 				return Kind.Auxiliary;
 			if (w.Length > 3 && AdjectiveEndings.Any(e => w.EndsWith(e)))
 				return Kind.Adjective;
-			if (w.Length > 2 && VerbEndings.Any(e => w.EndsWith(e)))
+			// A short word with a verb's ending is taken for a noun ("брат", "свет").
+			if (VerbEndings.Any(e => w.EndsWith(e) && w.Length >= e.Length + 3))
 				return Kind.Verb;
 			return Kind.Noun;
 		}

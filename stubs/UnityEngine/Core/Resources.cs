@@ -21,7 +21,8 @@
 //   [x, y, ...] in field order or {"x": ..}; lists and arrays as [...]; [Serializable] classes as {...};
 //   a GameObject or Component field as a path from the view's root ("" = the root, "A/B" = child B of child A),
 //   or as "Resources:<path>" for another view (a separate prefab): that view's root, or its component of the field's type;
-//   an asset field (Sprite, Texture2D, AudioClip ...) as any string: a blank asset of that name.
+//   an asset field (Sprite, Texture2D, AudioClip ...) as any string: a blank asset of that name; or as {...}: a blank
+//   asset with those fields (e.g. a Mesh's "m_BlendShapeNames").
 // - Then, as for any loaded object, null strings become "", null lists/arrays empty, and unset references get
 //   placeholders (see Serialization.Placeholders).
 using System;
@@ -325,7 +326,12 @@ namespace UnityEngine
 			}
 			if (typeof(Object).IsAssignableFrom(t))
 			{
-				return Serialization.Blank(t, v.IsString ? (string)v : t.Name);
+				Object asset = Serialization.Blank(t, v.IsString ? (string)v : t.Name);
+				if (asset != null && v.IsObject)
+				{
+					Apply(asset, v, root);
+				}
+				return asset;
 			}
 			Type element = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
 			if (element != null)

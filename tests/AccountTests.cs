@@ -1,0 +1,182 @@
+// Account jobs (issue 7) through the app's pages, each against a server of its own: remembered login, log out, reconnect, register (privacy policy), recover and change the password, server field, exit.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class AccountTests : IDisposable
+{
+	readonly Backend server = Backend.With();
+
+	public AccountTests()
+	{
+		Assert.True(App.Open(), App.Screen());
+	}
+
+	public void Dispose()
+	{
+		App.Close();
+		server.Dispose();
+	}
+
+	static ConnectManager Connect
+	{
+		get { return UnityEngine.Object.FindObjectOfType<ConnectManager>(); }
+	}
+
+	static void LogIn(string login, string password)
+	{
+		App.Login(login, password);
+		Assert.True(App.WaitFor(() => Connect.statusXMPP == ConnectStatus.Success && App.IsOpen("Page_3D_BottomMenu"), 20), App.Screen());
+	}
+
+	static string Modal(string name)
+	{
+		Assert.True(App.WaitFor(() => App.IsOpen(name), 10), App.Screen());
+		string text = App.Shown(name);
+		TouchConsole.Run("tap", name, "Close");
+		Player.RunFor(0.5);
+		return text;
+	}
+
+	static void LogOut()
+	{
+		TouchConsole.Run("tap", "Page_3D_BottomMenu", "LogOut");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Login") && !App.IsOpen("Page_3D_BottomMenu"), 15), App.Screen());
+	}
+
+	string Stored(string login, string field)
+	{
+		return (string)LitJson.JsonMapper.ToObject(File.ReadAllText(Path.Combine(server.DataDir, "store.json")))["users"][login][field];
+	}
+
+	[Fact]
+	public void RememberedLoginBringsTheNextStartIn()
+	{
+		TouchConsole.Run("check", "Page_3D_Login", "toggleAutoConnect");
+		LogIn("alice", "secret");
+		// The next start: the app quits (PlayerPrefs are saved) and the scene is built anew.
+		UnityEngine.Application.Quit();
+		Assert.True(Player.RunUntil(() => Player.IsQuitting, 3));
+		Player.Reset();
+		Scene.Build();
+		Assert.True(App.WaitFor(() => Connect.statusXMPP == ConnectStatus.Success && App.IsOpen("Page_3D_BottomMenu"), 25), App.Screen());
+	}
+
+	[Fact]
+	public void LogOutShowsTheLoginPageAndTheNextLoginWorks()
+	{
+		LogIn("alice", "secret");
+		LogOut();
+		Assert.Equal(0, PlayerPrefs.GetInt("login_autoConnect", 1));
+		LogIn("alice", "secret");
+	}
+
+	[Fact]
+	public void LostConnectionIsShownAndReconnects()
+	{
+		LogIn("alice", "secret");
+		GameObject error = UnityEngine.Object.FindObjectOfType<UILoading>().connectError;
+		server.Dispose();
+		Assert.True(App.WaitFor(() => error.activeSelf, 15));
+		using (Backend.With())
+		{
+			Assert.True(App.WaitFor(() => !error.activeSelf && Connect.statusXMPP == ConnectStatus.Success, 30), App.Screen());
+		}
+	}
+
+	static void Register(string login, string password)
+	{
+		TouchConsole.Run("tap", "Page_3D_Login", "Register");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Register"), 5));
+		foreach (string[] field in new[] { new[] { "labelLogin", login }, new[] { "labelPassword", password }, new[] { "labelPassword2", password }, new[] { "labelName", "Carol King" }, new[] { "labelEmail", "carol@example.com" } })
+		{
+			TouchConsole.Run("type", "Page_3D_Register", field[0], field[1]);
+		}
+		TouchConsole.Run("check", "Page_3D_Register", "checkboxPolicy");
+		Player.RunFrames(2);
+		TouchConsole.Run("tap", "Page_3D_Register", "Send");
+	}
+
+	[Fact]
+	public void NewAccountRegistersAndLogsIn()
+	{
+		Register("carol", "short");
+		TouchConsole.Run("tap", "Page_3D_Register", "ViewPolicy");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_PrivacyPolicy"), 5));
+		TouchConsole.Run("tap", "Page_3D_PrivacyPolicy", "Close");
+		Assert.True(App.WaitFor(() => !App.IsOpen("Page_3D_PrivacyPolicy"), 5));
+		// The page's own check: a password under 7 letters keeps the button off.
+		Assert.Contains("buttonRegister (disabled)", App.Shown("Page_3D_Register"));
+		TouchConsole.Run("type", "Page_3D_Register", "labelPassword", "carolpass");
+		TouchConsole.Run("type", "Page_3D_Register", "labelPassword2", "carolpass");
+		Player.RunFrames(2);
+		TouchConsole.Run("tap", "Page_3D_Register", "Send");
+		Assert.Contains("carol зарегистрирован", Modal("Modal_Login"));
+		LogIn("carol", "carolpass");
+	}
+
+	[Fact]
+	public void TakenLoginOffersFreeOnes()
+	{
+		Register("alice", "alicepass");
+		Assert.True(App.WaitFor(() => App.IsOpen("Modal_Login"), 10));
+		Assert.Contains("text Text: alice1\ntext Text: alice2\ntext Text: alice3", App.Shown("Modal_Login"));
+	}
+
+	[Fact]
+	public void RecoveredPasswordLogsIn()
+	{
+		TouchConsole.Run("tap", "Page_3D_Login", "PasswordRecover");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_PassRecover"), 5));
+		TouchConsole.Run("type", "Page_3D_PassRecover", "labelLogin", "bob");
+		TouchConsole.Run("tap", "Page_3D_PassRecover", "GetCode");
+		Assert.Contains("Код восстановления отправлен", Modal("Modal_Message"));
+		TouchConsole.Run("type", "Page_3D_PassRecover", "labelCode", Stored("bob", "activationCode"));
+		TouchConsole.Run("type", "Page_3D_PassRecover", "labelPassword", "newbobpass");
+		TouchConsole.Run("type", "Page_3D_PassRecover", "labelPassword2", "newbobpass");
+		Player.RunFrames(2);
+		TouchConsole.Run("tap", "Page_3D_PassRecover", "Recover");
+		Assert.Contains("Пароль изменён", Modal("Modal_Message"));
+		Assert.Equal("newbobpass", Stored("bob", "password"));
+		Assert.Equal("newbobpass", PlayerPrefs.GetString("login_pass"));
+	}
+
+	[Fact]
+	public void ChangedPasswordLogsInAndTheOldOneFails()
+	{
+		LogIn("alice", "secret");
+		MainController.Show_Cabinet();
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_Cabinet"), 5));
+		TouchConsole.Run("tap", "Page_Cabinet", "PasswordChange");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_PassChange"), 5));
+		TouchConsole.Run("type", "Page_PassChange", "labelPassword", "alicepass2");
+		TouchConsole.Run("type", "Page_PassChange", "labelPassword2", "alicepass2");
+		Player.RunFrames(2);
+		TouchConsole.Run("tap", "Page_PassChange", "ChangePass");
+		Assert.Contains("Пароль изменён", Modal("Modal_Message"));
+		LogOut();
+		App.Login("alice", "secret");
+		Assert.Contains("Неверный пароль", Modal("Modal_Message"));
+		LogIn("alice", "alicepass2");
+	}
+
+	[Fact]
+	public void ServerFieldPointsTheLogin()
+	{
+		TouchConsole.Run("tap", "Page_3D_Login", "ShowIP");
+		TouchConsole.Run("type", "Page_3D_Login", "labelIP", "nohost.invalid");
+		App.Login("alice", "secret");
+		Assert.True(App.WaitFor(() => UnityEngine.Object.FindObjectOfType<UILoading>().connectError.activeSelf, 15));
+		Assert.Equal("nohost.invalid", PlayerPrefs.GetString("login_server"));
+		TouchConsole.Run("type", "Page_3D_Login", "labelIP", "localhost");
+		LogIn("alice", "secret");
+	}
+
+	[Fact]
+	public void ExitQuits()
+	{
+		TouchConsole.Run("tap", "Page_3D_Login", "Exit");
+		Assert.True(Player.RunUntil(() => Player.IsQuitting, 3));
+	}
+}

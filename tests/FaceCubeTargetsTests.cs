@@ -1,0 +1,106 @@
+// Face, cube, targets and speech (issue 15): a target created on the NET page is listed again; the face mode and the synthesis panel's setting outlive a restart; a cube menu item opens its page; a recorded word is recognised.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using UnityEngine;
+using Xunit;
+
+[Collection("backend")]
+public class FaceCubeTargetsTests : IDisposable
+{
+	public void Dispose()
+	{
+		Environment.SetEnvironmentVariable("MIC_WAV", null);
+		App.Close();
+	}
+
+	static void LogIn()
+	{
+		Assert.True(App.Open(), App.Screen());
+		App.Login("alice", "secret");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_BottomMenu") && App.IsOpen("Page_Dialog"), 20), App.Screen());
+	}
+
+	[Fact]
+	public void TargetCreatedOnTheNetPageIsListedAgainAfterReopening()
+	{
+		LogIn();
+		TouchConsole.Run("tap", "Page_3D_BottomMenu", "Menu_Targets");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_TargetList"), 5), App.Screen());
+		TouchConsole.Run("tap", "Page_TargetList", "CreateNewTarget");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_NewEditTarget"), 5), App.Screen());
+		TouchConsole.Run("type", "Page_NewEditTarget", "input_word_label", "бизнес");
+		TouchConsole.Run("tap", "Page_NewEditTarget", "SaveTarget");
+		// One row a root letter of the word (б з н е с), each a fifth of it.
+		Assert.True(App.WaitFor(() => App.Shown("Page_NewEditTarget").Contains("text Text: 5"), 10), App.Screen());
+		Assert.Contains("text target_label: бизнес", App.Shown("Page_NewEditTarget"));
+		Assert.Contains("text Text: 20.0%", App.Shown("Page_NewEditTarget"));
+
+		TouchConsole.Run("tap", "Page_NewEditTarget", "CloseWindow");
+		Assert.True(App.WaitFor(() => !App.IsOpen("Page_NewEditTarget") && App.Shown("Page_TargetList").Contains("text Text: бизнес"), 10), App.Screen());
+
+		// The same name again is refused on the page, before any request.
+		TouchConsole.Run("tap", "Page_TargetList", "CreateNewTarget");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_NewEditTarget"), 5), App.Screen());
+		Probe errors = Probe.Listen(EventName.LoadingErrorShow);
+		TouchConsole.Run("type", "Page_NewEditTarget", "input_word_label", "Бизнес");
+		TouchConsole.Run("tap", "Page_NewEditTarget", "SaveTarget");
+		Assert.Equal("Цель должна быть уникальной!", (string)errors.Heard.Single()[0]);
+	}
+
+	[Fact]
+	public void FaceModeAndSynthesisSettingAreKeptAfterRestart()
+	{
+		LogIn();
+		TouchConsole.Run("tap", "Page_3D_BottomMenu", "Menu_Face");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Face"), 5), App.Screen());
+		TouchConsole.Run("tap", "Page_3D_Face/Window/dropDown", "Toggle");
+		TouchConsole.Run("tap", "Page_3D_Face/Window/dropDown", "Select", "mode1");
+		Assert.Equal("1", Chat.synthesMode);
+
+		TouchConsole.Run("tap", "Page_3D_Face", "ViewSynth");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Synthesis"), 5), App.Screen());
+		TouchConsole.Run("tap", "Page_3D_Synthesis/Window/sliderPhonemes", "set_value", "0.35");
+		Assert.True(App.WaitFor(() => App.Shown("Page_3D_Synthesis").Contains("text Text: 35"), 3), App.Screen());
+		TouchConsole.Run("tap", "Page_3D_Synthesis", "Close");
+		Assert.True(App.WaitFor(() => !App.IsOpen("Page_3D_Synthesis"), 5), App.Screen());
+
+		// A restart of the program on the same data folder reads both back.
+		Player.Reset();
+		Scene.Build();
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Login"), 15), App.Screen());
+		Assert.Equal(0.35f, Main.setting.valuePhonemes);
+		Assert.Equal("1", Chat.synthesMode);
+	}
+
+	[Fact]
+	public void CubeMenuItemSitsOnItsMeshAndOpensTheTargetList()
+	{
+		LogIn();
+		TouchConsole.Run("tap", "MainController", "Show_MainCube");
+		Assert.True(App.WaitFor(() => App.IsOpen("Cube MainMenu"), 5), App.Screen());
+		CubeItem item = TouchConsole.Page("Cube MainMenu/Item Targets").GetComponent<CubeItem>();
+		Assert.Equal("id (" + item.linkID + ")", item.linkMesh.name);
+		TouchConsole.Run("tap", "Cube MainMenu/Item Targets", "Select");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_TargetList"), 5), App.Screen());
+	}
+
+	[Fact]
+	public void RecordedWordIsSentForRecognitionAndTyped()
+	{
+		// The microphone hears the stand-in's own voice saying the word.
+		string wav = Path.Combine(Backend.Temp("mic"), "mic.wav");
+		new WebClient().DownloadFile(Backend.Http + "/localhost:8080/tts?file=w-" + Uri.EscapeDataString("привет") + ".wav", wav);
+		Environment.SetEnvironmentVariable("MIC_WAV", wav);
+		Assert.True(App.Open(), App.Screen());
+		TouchConsole.Run("tap", "UISpeech", "MicOn");
+		App.Login("alice", "secret");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_BottomMenu"), 20), App.Screen());
+		Probe requests = Probe.Listen(EventName.Request);
+		TouchConsole.Run("tap", "UISpeech", "MicOff");
+		Assert.True(App.WaitFor(() => App.Shown("UISpeech").Contains("field Skin: привет"), 10), App.Screen());
+		Assert.Equal("getYandexASR", (string)requests.Heard.Single()[1]);
+		Assert.Contains("text labelIndicator: Ready", App.Shown("UISpeech"));
+	}
+}

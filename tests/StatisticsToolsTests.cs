@@ -1,0 +1,140 @@
+// Statistics (issue 12) and the tool pages (issue 14) through the app, against a server stand-in seeded with a ROOT user and a plain one.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The server stand-in on the app's ports with "root" (ROOT) and "alice": the shared fixture seeds no ROOT user.
+public class RootBackend : IDisposable
+{
+	readonly Process server;
+
+	public RootBackend()
+	{
+		string dir = Backend.Temp("server");
+		Run("--add-user root pw ROOT --data " + dir).WaitForExit();
+		Run("--add-user alice secret --data " + dir).WaitForExit();
+		server = Run("--data " + dir);
+		var ready = new ManualResetEvent(false);
+		server.OutputDataReceived += (s, e) => { if (e.Data == "server ready") ready.Set(); };
+		server.BeginOutputReadLine();
+		Assert.True(ready.WaitOne(30000), "server stand-in did not start");
+	}
+
+	static Process Run(string args)
+	{
+		var info = new ProcessStartInfo("mono", "\"" + Path.Combine(Backend.Root, "stubs/Server/bin/Debug/Server.exe") + "\" " + args);
+		info.UseShellExecute = false;
+		info.RedirectStandardOutput = true;
+		return Process.Start(info);
+	}
+
+	public void Dispose()
+	{
+		server.Kill();
+		server.WaitForExit();
+	}
+}
+
+public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
+{
+	public StatisticsToolsTests()
+	{
+		Assert.True(App.Open(), App.Screen());
+	}
+
+	public void Dispose()
+	{
+		App.Close();
+	}
+
+	static void LogIn(string login, string password)
+	{
+		App.Login(login, password);
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_Dialog"), 20), App.Screen());
+	}
+
+	static string Tap(string page, string method)
+	{
+		return TouchConsole.Run("tap", page, method);
+	}
+
+	// Issue 12: an uploaded text becomes my words, the analysis of them is shown and read aloud; the root figures take the licence path.
+	[Fact]
+	public void UploadedWordsAreAnalysedAndReadAloudWhileTheLicenceRefusesTheRoots()
+	{
+		string file = Path.Combine(Backend.Temp("text"), "words.txt");
+		File.WriteAllText(file, "брат читает\nкнигу брата");
+		Environment.SetEnvironmentVariable("PICK_TEXT", file);
+		LogIn("root", "pw");
+		Probe requests = Probe.Listen(EventName.Request);
+		Probe analysis = Probe.Listen(EventName.ShowStatisticAnalysisData);
+		MainController.stat_controller.ShowStatisticList();
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_Statistic"), 5));
+		Tap("Page_Statistic", "LoadTextForParse");
+		Assert.True(App.WaitFor(() => App.IsOpen("Modal_Message") && App.Shown("Modal_Message").Contains("Файл отправлен"), 10), App.Screen());
+		// The licence server refuses getRoots: the page goes and the payment offer is asked for.
+		Assert.True(App.WaitFor(() => !App.IsOpen("Page_Statistic") && requests.Heard.Any(r => (string)r[1] == "payProcess"), 10), App.Screen());
+		MainController.stat_controller.ShowStatisticList();
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_Statistic"), 5));
+		Tap("Page_Statistic", "ShowAnalysis");
+		Assert.True(App.WaitFor(() => analysis.Heard.Count > 0, 10), App.Screen());
+		var data = (StatisticAnalysisData)analysis.Heard[0][0];
+		Assert.Contains("Слов: 4", data.hex_statInfo);
+		Assert.Contains(data.result, r => r.Contains("брат"));
+		Assert.Contains(requests.Heard, r => (string)r[1] == "sayToMe" && ((string)r[2]).Contains("Слов: 4"));
+		Environment.SetEnvironmentVariable("PICK_TEXT", null);
+	}
+
+	// Issue 14: Jarvis from the bottom menu, parsing with its tree image, and a ROOT user's rule kept after reopening, with the server log.
+	[Fact]
+	public void ToolPagesShowWhatTheServerComputed()
+	{
+		LogIn("root", "pw");
+		Tap("Page_3D_BottomMenu", "Menu_Jarvis");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_JarvisSetup") && App.Shown("Page_3D_Jarvis").Contains("Всего юзеров: 2"), 10), App.Screen());
+		TouchConsole.Run("type", "Page_3D_Jarvis", "inputRoot", "брат");
+		Assert.True(App.WaitFor(() => UnityEngine.Object.FindObjectsOfType<JarvisItem>().Any(i => i.label.text == "бр"), 10));
+
+		Tap("Page_Dialog", "Parsing");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_Parsing"), 5));
+		TouchConsole.Run("type", "Page_Parsing", "labelInput", "мой брат читает книгу");
+		Tap("Page_Parsing", "ParsingAsk");
+		Assert.True(App.WaitFor(() => App.Shown("Page_Parsing").Contains("labelTheme: мой брат"), 10), App.Shown("Page_Parsing"));
+		Tap("Page_Parsing", "TreeWindow");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_Tree") && TouchConsole.Page("Page_Tree").GetComponent<UIPage_Tree>().image.sprite != null, 15));
+
+		TouchConsole.Run("tap", "MainController", "Show_MainCube");
+		Assert.True(App.WaitFor(() => App.IsOpen("Cube MainMenu"), 5));
+		Tap("Cube MainMenu/Item Admin", "Select");
+		Assert.True(App.WaitFor(() => App.Shown("Page_AdminRules").Contains("labelNumPage"), 10), App.Screen());
+		Tap("Page_AdminRules", "AddNewItem");
+		TouchConsole.Run("check", "Page_AdminRules", "toggleLock");
+		TouchConsole.Run("type", "Page_AdminRules", "labelName", "Правило");
+		Tap("Page_AdminRules", "Save");
+		Player.RunFrames(30);
+		Tap("Page_AdminRules", "MainMenu");
+		Tap("Cube MainMenu/Item Log", "Select");
+		Assert.True(App.WaitFor(() => App.Shown("UILog").Contains("setRules DONE"), 10), App.Shown("UILog"));
+		Tap("Cube MainMenu/Item Admin", "Select");
+		Assert.True(App.WaitFor(() => App.Shown("Page_AdminRules").Contains("labelName: Правило"), 10), App.Screen());
+	}
+
+	// A plain user sees no admin items on the cube, and the server keeps its rules from him.
+	[Fact]
+	public void PlainUserSeesNoAdminPartsAndCannotSetRules()
+	{
+		LogIn("alice", "secret");
+		TouchConsole.Run("tap", "MainController", "Show_MainCube");
+		Assert.True(App.WaitFor(() => App.IsOpen("Cube MainMenu"), 5));
+		Assert.False(TouchConsole.Page("Cube MainMenu").transform.Find("Item Admin").gameObject.activeSelf);
+		Assert.False(TouchConsole.Page("Cube MainMenu").transform.Find("Item Log").gameObject.activeSelf);
+		Probe results = Probe.Listen(EventName.JobResult);
+		EventDispatcher.SendEvent(EventName.Request, "NodeJSAgent", "setRules", "{\"rules\":[{\"id\":0,\"name\":\"x\"}]}");
+		Player.RunUntil(() => results.Heard.Any(r => ((DC_Job)r[0]).method.name == "setRules"), 3);
+		Assert.DoesNotContain(results.Heard, r => ((DC_Job)r[0]).method.name == "setRules");
+	}
+}
