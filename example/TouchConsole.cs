@@ -107,17 +107,6 @@ public static class TouchConsole
 
 	public static GameObject Page(string name)
 	{
-		// "PAGE/CHILD/...": an object of a page, e.g. one item of a cube face.
-		int slash = name.IndexOf('/');
-		if (slash > 0)
-		{
-			Transform part = Page(name.Substring(0, slash)).transform.Find(name.Substring(slash + 1));
-			if (part == null)
-			{
-				throw new ArgumentException("no " + name);
-			}
-			return part.gameObject;
-		}
 		GameObject page = Pages().LastOrDefault(p => p.name == name) ?? Pages().LastOrDefault(p => p.name.StartsWith(name));
 		if (page == null)
 		{
@@ -187,14 +176,20 @@ public static class TouchConsole
 	}
 
 	// Calls the handler a page's button would call: a public method of a component on the page, or MainController's navigation.
+	// PAGE/ROW taps the row (a list item) named ROW or showing the text ROW.
 	static string Tap(string target, string method, string[] args)
 	{
 		if (target == "MainController")
 		{
 			return Invoke(null, typeof(MainController), method, args);
 		}
-		foreach (MonoBehaviour component in Page(target).GetComponentsInChildren<MonoBehaviour>())
+		string[] parts = target.Split(new[] { '/' }, 2);
+		foreach (MonoBehaviour component in Page(parts[0]).GetComponentsInChildren<MonoBehaviour>())
 		{
+			if (parts.Length == 2 && component.name != parts[1] && !component.GetComponentsInChildren<Text>().Any(t => t.text == parts[1]))
+			{
+				continue;
+			}
 			if (component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Any(m => m.Name == method && m.GetParameters().Length == args.Length))
 			{
 				return Invoke(component, component.GetType(), method, args);

@@ -272,6 +272,7 @@ public class MainModel : MonoBehaviour
 			if (word_from_create_target != string.Empty)
 			{
 				current_selected_user_target = FindTarget(word_from_create_target);
+				word_from_create_target = string.Empty;
 				Messenger.Broadcast(GlobalEvents.ON_TARGETS_LOAD);
 				EventDispatcher.SendEvent(EventName.OnTargetsLoad);
 			}

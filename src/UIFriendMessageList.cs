@@ -12,6 +12,14 @@ public class UIFriendMessageList : MonoBehaviour
 
     private List<UIFriendMessageNode> have_message_nodes;
     private Coroutine update_routine;
+
+    void Start()
+    {
+        CreateList();
+        EventDispatcher.Add(EventName.UpdateFriendMessagesVisual, UpdateVisuals);
+        EventDispatcher.Add(EventName.FriendStatusChanged, UpdateVisuals);
+    }
+
     public void CreateList()
     {
         RomanStaticInfo.ErrorLog("Start Parse");

@@ -19,6 +19,11 @@ public class AccountTests : IDisposable
 		server.Dispose();
 	}
 
+	static string Do(params string[] words)
+	{
+		return TouchConsole.Run(words);
+	}
+
 	static ConnectManager Connect
 	{
 		get { return UnityEngine.Object.FindObjectOfType<ConnectManager>(); }
@@ -34,14 +39,14 @@ public class AccountTests : IDisposable
 	{
 		Assert.True(App.WaitFor(() => App.IsOpen(name), 10), App.Screen());
 		string text = App.Shown(name);
-		TouchConsole.Run("tap", name, "Close");
+		Do("tap", name, "Close");
 		Player.RunFor(0.5);
 		return text;
 	}
 
 	static void LogOut()
 	{
-		TouchConsole.Run("tap", "Page_3D_BottomMenu", "LogOut");
+		Do("tap", "Page_3D_BottomMenu", "LogOut");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Login") && !App.IsOpen("Page_3D_BottomMenu"), 15), App.Screen());
 	}
 
@@ -53,7 +58,7 @@ public class AccountTests : IDisposable
 	[Fact]
 	public void RememberedLoginBringsTheNextStartIn()
 	{
-		TouchConsole.Run("check", "Page_3D_Login", "toggleAutoConnect");
+		Do("check", "Page_3D_Login", "toggleAutoConnect");
 		LogIn("alice", "secret");
 		// The next start: the app quits (PlayerPrefs are saved) and the scene is built anew.
 		UnityEngine.Application.Quit();
@@ -85,33 +90,38 @@ public class AccountTests : IDisposable
 		}
 	}
 
+	static void Passwords(string page, string password)
+	{
+		Do("type", page, "labelPassword", password);
+		Do("type", page, "labelPassword2", password);
+		Player.RunFrames(2);
+	}
+
 	static void Register(string login, string password)
 	{
-		TouchConsole.Run("tap", "Page_3D_Login", "Register");
+		Do("tap", "Page_3D_Login", "Register");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Register"), 5));
-		foreach (string[] field in new[] { new[] { "labelLogin", login }, new[] { "labelPassword", password }, new[] { "labelPassword2", password }, new[] { "labelName", "Carol King" }, new[] { "labelEmail", "carol@example.com" } })
-		{
-			TouchConsole.Run("type", "Page_3D_Register", field[0], field[1]);
-		}
-		TouchConsole.Run("check", "Page_3D_Register", "checkboxPolicy");
+		Do("type", "Page_3D_Register", "labelLogin", login);
+		Passwords("Page_3D_Register", password);
+		Do("type", "Page_3D_Register", "labelName", "Carol King");
+		Do("type", "Page_3D_Register", "labelEmail", "carol@example.com");
+		Do("check", "Page_3D_Register", "checkboxPolicy");
 		Player.RunFrames(2);
-		TouchConsole.Run("tap", "Page_3D_Register", "Send");
+		Do("tap", "Page_3D_Register", "Send");
 	}
 
 	[Fact]
 	public void NewAccountRegistersAndLogsIn()
 	{
 		Register("carol", "short");
-		TouchConsole.Run("tap", "Page_3D_Register", "ViewPolicy");
+		Do("tap", "Page_3D_Register", "ViewPolicy");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_PrivacyPolicy"), 5));
-		TouchConsole.Run("tap", "Page_3D_PrivacyPolicy", "Close");
+		Do("tap", "Page_3D_PrivacyPolicy", "Close");
 		Assert.True(App.WaitFor(() => !App.IsOpen("Page_3D_PrivacyPolicy"), 5));
 		// The page's own check: a password under 7 letters keeps the button off.
 		Assert.Contains("buttonRegister (disabled)", App.Shown("Page_3D_Register"));
-		TouchConsole.Run("type", "Page_3D_Register", "labelPassword", "carolpass");
-		TouchConsole.Run("type", "Page_3D_Register", "labelPassword2", "carolpass");
-		Player.RunFrames(2);
-		TouchConsole.Run("tap", "Page_3D_Register", "Send");
+		Passwords("Page_3D_Register", "carolpass");
+		Do("tap", "Page_3D_Register", "Send");
 		Assert.Contains("carol зарегистрирован", Modal("Modal_Login"));
 		LogIn("carol", "carolpass");
 	}
@@ -127,16 +137,14 @@ public class AccountTests : IDisposable
 	[Fact]
 	public void RecoveredPasswordLogsIn()
 	{
-		TouchConsole.Run("tap", "Page_3D_Login", "PasswordRecover");
+		Do("tap", "Page_3D_Login", "PasswordRecover");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_PassRecover"), 5));
-		TouchConsole.Run("type", "Page_3D_PassRecover", "labelLogin", "bob");
-		TouchConsole.Run("tap", "Page_3D_PassRecover", "GetCode");
+		Do("type", "Page_3D_PassRecover", "labelLogin", "bob");
+		Do("tap", "Page_3D_PassRecover", "GetCode");
 		Assert.Contains("Код восстановления отправлен", Modal("Modal_Message"));
-		TouchConsole.Run("type", "Page_3D_PassRecover", "labelCode", Stored("bob", "activationCode"));
-		TouchConsole.Run("type", "Page_3D_PassRecover", "labelPassword", "newbobpass");
-		TouchConsole.Run("type", "Page_3D_PassRecover", "labelPassword2", "newbobpass");
-		Player.RunFrames(2);
-		TouchConsole.Run("tap", "Page_3D_PassRecover", "Recover");
+		Do("type", "Page_3D_PassRecover", "labelCode", Stored("bob", "activationCode"));
+		Passwords("Page_3D_PassRecover", "newbobpass");
+		Do("tap", "Page_3D_PassRecover", "Recover");
 		Assert.Contains("Пароль изменён", Modal("Modal_Message"));
 		Assert.Equal("newbobpass", Stored("bob", "password"));
 		Assert.Equal("newbobpass", PlayerPrefs.GetString("login_pass"));
@@ -148,12 +156,10 @@ public class AccountTests : IDisposable
 		LogIn("alice", "secret");
 		MainController.Show_Cabinet();
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_Cabinet"), 5));
-		TouchConsole.Run("tap", "Page_Cabinet", "PasswordChange");
+		Do("tap", "Page_Cabinet", "PasswordChange");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_PassChange"), 5));
-		TouchConsole.Run("type", "Page_PassChange", "labelPassword", "alicepass2");
-		TouchConsole.Run("type", "Page_PassChange", "labelPassword2", "alicepass2");
-		Player.RunFrames(2);
-		TouchConsole.Run("tap", "Page_PassChange", "ChangePass");
+		Passwords("Page_PassChange", "alicepass2");
+		Do("tap", "Page_PassChange", "ChangePass");
 		Assert.Contains("Пароль изменён", Modal("Modal_Message"));
 		LogOut();
 		App.Login("alice", "secret");
@@ -164,19 +170,19 @@ public class AccountTests : IDisposable
 	[Fact]
 	public void ServerFieldPointsTheLogin()
 	{
-		TouchConsole.Run("tap", "Page_3D_Login", "ShowIP");
-		TouchConsole.Run("type", "Page_3D_Login", "labelIP", "nohost.invalid");
+		Do("tap", "Page_3D_Login", "ShowIP");
+		Do("type", "Page_3D_Login", "labelIP", "nohost.invalid");
 		App.Login("alice", "secret");
 		Assert.True(App.WaitFor(() => UnityEngine.Object.FindObjectOfType<UILoading>().connectError.activeSelf, 15));
 		Assert.Equal("nohost.invalid", PlayerPrefs.GetString("login_server"));
-		TouchConsole.Run("type", "Page_3D_Login", "labelIP", "localhost");
+		Do("type", "Page_3D_Login", "labelIP", "localhost");
 		LogIn("alice", "secret");
 	}
 
 	[Fact]
 	public void ExitQuits()
 	{
-		TouchConsole.Run("tap", "Page_3D_Login", "Exit");
+		Do("tap", "Page_3D_Login", "Exit");
 		Assert.True(Player.RunUntil(() => Player.IsQuitting, 3));
 	}
 }

@@ -11,7 +11,9 @@ using Xunit;
 
 public class Backend : IDisposable
 {
-	public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", ".."));
+	// The test assembly's folder, tests/bin/Debug/, and the repository root three levels up.
+	public static readonly string Bin = Path.GetDirectoryName(typeof(Backend).Assembly.Location);
+	public static readonly string Root = Path.GetFullPath(Path.Combine(Bin, "..", "..", ".."));
 	public const string Http = "http://127.0.0.1:8080";
 	public readonly string DataDir = Temp("server");
 	readonly Process server;
@@ -100,10 +102,11 @@ public static class App
 {
 	static readonly string dataPath = Backend.Temp("player");
 
-	// Before the engine first runs: its data folder and the redirect of every URL to the stand-in.
+	// Before the engine first runs: its data folder, its views (also when the runner loads the tests in its own app domain) and the redirect of every URL to the stand-in.
 	static App()
 	{
 		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath);
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES", Path.Combine(Backend.Bin, "Resources"));
 		Environment.SetEnvironmentVariable("WWW_REDIRECT", Backend.Http);
 	}
 

@@ -20,6 +20,8 @@ public class FaceCubeTargetsTests : IDisposable
 		Assert.True(App.Open(), App.Screen());
 		App.Login("alice", "secret");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_BottomMenu") && App.IsOpen("Page_Dialog"), 20), App.Screen());
+		// The menu takes taps again when its timer is out.
+		Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIPage_3D_BottomMenu>().timerWait <= 0, 5));
 	}
 
 	[Fact]
@@ -52,16 +54,16 @@ public class FaceCubeTargetsTests : IDisposable
 	[Fact]
 	public void FaceModeAndSynthesisSettingAreKeptAfterRestart()
 	{
+		// The main screen opens with the face page.
 		LogIn();
-		TouchConsole.Run("tap", "Page_3D_BottomMenu", "Menu_Face");
-		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Face"), 5), App.Screen());
-		TouchConsole.Run("tap", "Page_3D_Face/Window/dropDown", "Toggle");
-		TouchConsole.Run("tap", "Page_3D_Face/Window/dropDown", "Select", "mode1");
+		Assert.True(App.WaitFor(() => TouchConsole.Page("Page_3D_Face").transform.Find("Window/dropDown").gameObject.activeInHierarchy, 5), App.Screen());
+		TouchConsole.Run("tap", "Page_3D_Face/dropDown", "Toggle");
+		TouchConsole.Run("tap", "Page_3D_Face/dropDown", "Select", "mode1");
 		Assert.Equal("1", Chat.synthesMode);
 
 		TouchConsole.Run("tap", "Page_3D_Face", "ViewSynth");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Synthesis"), 5), App.Screen());
-		TouchConsole.Run("tap", "Page_3D_Synthesis/Window/sliderPhonemes", "set_value", "0.35");
+		TouchConsole.Run("tap", "Page_3D_Synthesis/sliderPhonemes", "set_value", "0.35");
 		Assert.True(App.WaitFor(() => App.Shown("Page_3D_Synthesis").Contains("text Text: 35"), 3), App.Screen());
 		TouchConsole.Run("tap", "Page_3D_Synthesis", "Close");
 		Assert.True(App.WaitFor(() => !App.IsOpen("Page_3D_Synthesis"), 5), App.Screen());
@@ -80,7 +82,7 @@ public class FaceCubeTargetsTests : IDisposable
 		LogIn();
 		TouchConsole.Run("tap", "MainController", "Show_MainCube");
 		Assert.True(App.WaitFor(() => App.IsOpen("Cube MainMenu"), 5), App.Screen());
-		CubeItem item = TouchConsole.Page("Cube MainMenu/Item Targets").GetComponent<CubeItem>();
+		CubeItem item = TouchConsole.Page("Cube MainMenu").transform.Find("Item Targets").GetComponent<CubeItem>();
 		Assert.Equal("id (" + item.linkID + ")", item.linkMesh.name);
 		TouchConsole.Run("tap", "Cube MainMenu/Item Targets", "Select");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_TargetList"), 5), App.Screen());
@@ -100,7 +102,7 @@ public class FaceCubeTargetsTests : IDisposable
 		Probe requests = Probe.Listen(EventName.Request);
 		TouchConsole.Run("tap", "UISpeech", "MicOff");
 		Assert.True(App.WaitFor(() => App.Shown("UISpeech").Contains("field Skin: привет"), 10), App.Screen());
-		Assert.Equal("getYandexASR", (string)requests.Heard.Single()[1]);
+		Assert.Equal("getYandexASR", (string)requests.Heard.Single(r => (string)r[0] == "JavaAsrAgent")[1]);
 		Assert.Contains("text labelIndicator: Ready", App.Shown("UISpeech"));
 	}
 }

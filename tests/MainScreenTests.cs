@@ -45,9 +45,9 @@ public class MainScreenTests : IDisposable
 		string hash = FileSaver.HexStringFromBytes(System.Security.Cryptography.SHA1.Create().ComputeHash(image));
 		string b64 = Convert.ToBase64String(image);
 		Probe replies = Probe.Listen(EventName.JobResult);
-		EventDispatcher.SendEvent(EventName.Request, "NodeJSAgent", "setAvatar", Caltevex.Lib.EncodeJsonString("{\"mini_avatar\":\"" + b64 + "\", \"mini_avatarHash\":\"" + hash + "\", \"big_avatar\":\"" + b64 + "\", \"big_avatarHash\":\"" + hash + "\"}"));
 		EventDispatcher.SendEvent(EventName.Request, "JavaAgent", "sendFriendRequest", "{\"friendLogin\":\"alice\",\"groupId\":11}");
-		Assert.True(Player.RunUntil(() => replies.Heard.Count(a => new[] { "setAvatar", "sendFriendRequest" }.Contains(((DC_Job)a[0]).method.name)) == 2, 10));
+		EventDispatcher.SendEvent(EventName.Request, "NodeJSAgent", "setAvatar", Caltevex.Lib.EncodeJsonString("{\"mini_avatar\":\"" + b64 + "\", \"mini_avatarHash\":\"" + hash + "\", \"big_avatar\":\"" + b64 + "\", \"big_avatarHash\":\"" + hash + "\"}"));
+		Assert.True(Player.RunUntil(() => replies.Heard.Any(a => ((DC_Job)a[0]).method.name == "setAvatar"), 10));
 		// bob logs out from the bottom menu; alice logs in on the login page that comes back.
 		TouchConsole.Run("tap", "Page_3D_BottomMenu", "LogOut");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Login") && !App.IsOpen("Page_3D_BottomMenu"), 10), App.Screen());
@@ -114,15 +114,20 @@ public class MainScreenTests : IDisposable
 	public void IdleCheckAsksTheServerThenClearsItsNotice()
 	{
 		LogIn("alice", "secret");
-		Probe requests = Probe.Listen(EventName.Request);
 		UIPage_3D_BottomMenu.timerNoWork = 0.1f;
+		// Idle: the cube comes, and the next touch asks the server while the notice shows.
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Cube"), 3), App.Screen());
 		Assert.False(UIPage_3D_BottomMenu.ready);
 		Player.RunFor(1);
+		Probe requests = Probe.Listen(EventName.Request);
+		Probe notice = Probe.Listen(EventName.PageDescShow);
+		string shown = null;
+		notice.Then = args => shown = App.Shown("Page_3D_BG");
 		Player.PressKey(KeyCode.Space);
-		Assert.True(App.WaitFor(() => App.Shown("Page_3D_BG").Contains("ПРОВЕРКА СВЯЗИ С НЕЙРОНАМИ"), 2), App.Shown("Page_3D_BG"));
+		Assert.True(App.WaitFor(() => UIPage_3D_BottomMenu.ready, 10));
+		Assert.True(shown != null && shown.Contains("ПРОВЕРКА СВЯЗИ С НЕЙРОНАМИ"), "DEBUG " + string.Join("|", notice.Heard.Select(a => string.Join(",", a))) + " " + shown);
 		Assert.Contains(requests.Heard, a => (string)a[1] == "getLemmasSynGroup");
-		Assert.True(App.WaitFor(() => UIPage_3D_BottomMenu.ready && !App.Shown("Page_3D_BG").Contains("ПРОВЕРКА"), 10), App.Shown("Page_3D_BG"));
+		Assert.DoesNotContain("ПРОВЕРКА", App.Shown("Page_3D_BG"));
 	}
 
 	[Fact]

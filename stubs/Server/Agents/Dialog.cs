@@ -1,11 +1,12 @@
 // Stand-in of the Dialog agent, the assistant ("system") the user talks to.
 using System;
+using System.Text;
 
 namespace ServerStub
 {
 	public partial class Dialog : Agent
 	{
-		// {"loginDate": "...", "os": "..."}: remembers the client's login.
+		// {"loginDate": "...", "os": "..."}: remembers the client's login; a device the user was logged in on before is told "relogin".
 		public string clientLogin(Job job)
 		{
 			string date = (string)job.Data["loginDate"] ?? DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
@@ -16,6 +17,7 @@ namespace ServerStub
 				user.lastLogin = date;
 				user.os = os;
 			});
+			Xmpp.SendFromSystemToOlder(job.Login, Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"command\":\"relogin\"}")));
 			return Response("OK");
 		}
 

@@ -1,4 +1,4 @@
-// The TTS word files of the backend stand-in: for a word ("w-<word>") or a lexicon id ("id-<n>") espeak-ng makes the .wav, and the .dur holds "<end time in seconds> <phoneme>" lines from espeak-ng's phonemes spread over the voiced part of the audio.
+// The TTS word files of the backend stand-in: for a word ("w-<word>") or a lexicon id ("id-<n>") espeak-ng makes the .wav, and the .dur holds "<end time in seconds> <phoneme>" lines from espeak-ng's phonemes spread over the voiced part of the audio, the last one ending with the audio.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -163,8 +163,9 @@ namespace ServerStub
 					last = n;
 				}
 			}
+			double length = (double)(wav.Length - data) / 2 / rate;
 			double start = first < 0 ? 0 : (double)first / rate;
-			double end = last < 0 ? (double)(wav.Length - data) / 2 / rate : (double)last / rate;
+			double end = last < 0 ? length : (double)last / rate;
 			int total = 0;
 			foreach (string p in phonemes)
 			{
@@ -175,7 +176,9 @@ namespace ServerStub
 			foreach (string p in phonemes)
 			{
 				done += Vowels.Contains(p) ? 2 : 1;
-				lines.Add((start + (end - start) * done / total).ToString("0.000", CultureInfo.InvariantCulture) + " " + p);
+				// The last phoneme lasts to the end of the audio, so that the app's lip-sync has a phoneme until the word's sound ends.
+				double time = done == total ? length : start + (end - start) * done / total;
+				lines.Add(time.ToString("0.000", CultureInfo.InvariantCulture) + " " + p);
 			}
 			return string.Join("\n", lines);
 		}

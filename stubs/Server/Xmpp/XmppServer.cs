@@ -69,6 +69,20 @@ public class XmppServer
 		Route(SystemLogin, null, toLogin, null, Element(xml.ToString()), true);
 	}
 
+	// Sends a chat message from system to each of the user's sessions but the newest one (the devices the user logged in on before), not kept offline.
+	public void SendFromSystemToOlder(string toLogin, string body)
+	{
+		XmlElement message = Element("<message type='chat' id='" + Guid.NewGuid().ToString("N") + "'><body>" + Esc(body) + "</body></message>");
+		lock (sync)
+		{
+			List<XmppConnection> sessions = Sessions(toLogin, false).ToList();
+			foreach (XmppConnection target in sessions.Take(sessions.Count - 1))
+			{
+				target.Send(Address(message, SystemLogin, null, target));
+			}
+		}
+	}
+
 	// Sends the user's changed roster items to each of their connections that asked for the roster.
 	public void PushRoster(string login)
 	{
