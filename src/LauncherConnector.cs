@@ -1,7 +1,7 @@
 /*
  * The app's bridge to the launcher that hosts it: the release numbers the launcher updated the
  * app between, the launcher's file manager, the user data it keeps for offline notifications,
- * log-out and notifications. Messages to the launcher go to the log.
+ * log-out and notifications. The launcher here is its plain host stand-in, LauncherHost.
  */
 using UnityEngine;
 
@@ -21,15 +21,14 @@ public class LauncherConnector : MonoBehaviour
 	// Лаунчер показывает выбор файла; выбранный файл он передаёт в FileSaver.SetTextForParse
 	public void ShowFileManager(string title, string pattern)
 	{
-		SendToLauncher("ShowFileManager", title + "|" + pattern);
-		StartCoroutine(FileChosen());
+		StartCoroutine(FileChosen(title, pattern));
 	}
 
-	// Stand-in of the launcher's file manager: the file that PICK_TEXT names is chosen a frame later; without it the choice is cancelled.
-	System.Collections.IEnumerator FileChosen()
+	// Выбор приходит от лаунчера в следующем кадре; без выбора ничего не передаётся
+	System.Collections.IEnumerator FileChosen(string title, string pattern)
 	{
 		yield return null;
-		string path = System.Environment.GetEnvironmentVariable("PICK_TEXT");
+		string path = LauncherHost.ChooseFile(title, pattern);
 		if (!string.IsNullOrEmpty(path))
 		{
 			FileSaver.SetTextForParse(path);
@@ -54,6 +53,6 @@ public class LauncherConnector : MonoBehaviour
 
 	void SendToLauncher(string command, string value)
 	{
-		Debug.Log("Launcher " + command + " " + value);
+		LauncherHost.Receive(command, value);
 	}
 }

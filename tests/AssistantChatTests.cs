@@ -45,7 +45,6 @@ public class AssistantChatTests : IDisposable
 
 	static float Weights()
 	{
-		foreach (Transform t in UnityEngine.Object.FindObjectOfType<Main>().head.GetComponentsInChildren<Transform>(true)) Console.WriteLine(t.name + ": " + string.Join(",", t.GetComponents<Component>().Select(c => c.GetType().Name)));
 		SkinnedMeshRenderer mesh = UnityEngine.Object.FindObjectOfType<Main>().head.GetComponentsInChildren<SkinnedMeshRenderer>(true)[0];
 		Console.WriteLine("active " + mesh.gameObject.activeInHierarchy + " shapes " + SynthMainShapes());
 		float sum = 0;
@@ -65,17 +64,14 @@ public class AssistantChatTests : IDisposable
 	[Fact]
 	public void TwoMessagesGetAnswersTypedAndSpoken()
 	{
-		foreach (Transform t in Resources.Load<GameObject>("Head").GetComponentsInChildren<Transform>(true)) Console.WriteLine("V " + t.name + ": " + string.Join(",", t.GetComponents<Component>().Select(c => c.GetType().Name)));
-		Console.WriteLine("L0 " + string.Join(" ", UnityEngine.Object.FindObjectOfType<Main>().head.GetComponentsInChildren<Transform>(true).Select(t => t.name)));
 		OpenDialog();
-		Console.WriteLine("L1 " + string.Join(" ", UnityEngine.Object.FindObjectOfType<Main>().head.GetComponentsInChildren<Transform>(true).Select(t => t.name)));
 		var moved = new List<float>();
 		Probe started = Probe.Listen(EventName.ChatMessageSpeechStart);
 		Probe ended = Probe.Listen(EventName.ChatMessageSpeechEnd);
 		Send("привет как дела");
 		Assert.True(Player.RunUntil(() => started.Heard.Count > 0, 20), App.Screen());
-		Player.RunUntil(() => { moved.Add(Weights()); return ended.Heard.Count > 0; }, 20);
-		Console.WriteLine(string.Join(" ", moved));
+		SynthTextTyping typing = SystemRows().Last().GetComponentInChildren<SynthTextTyping>();
+		Player.RunUntil(() => { moved.Add(Weights()); Console.WriteLine(Time.time + " " + Synthesis.talk + " " + Synthesis.busy + " " + Weights() + " " + typing.curIndex + " " + ended.Heard.Count); return !Synthesis.busy; }, 20);
 		Console.WriteLine(App.Screen());
 	}
 }
