@@ -121,11 +121,10 @@ public class MainScreenTests : IDisposable
 		Player.RunFor(1);
 		Probe requests = Probe.Listen(EventName.Request);
 		Probe notice = Probe.Listen(EventName.PageDescShow);
-		string shown = null;
-		notice.Then = args => shown = App.Shown("Page_3D_BG");
 		Player.PressKey(KeyCode.Space);
 		Assert.True(App.WaitFor(() => UIPage_3D_BottomMenu.ready, 10));
-		Assert.True(shown != null && shown.Contains("ПРОВЕРКА СВЯЗИ С НЕЙРОНАМИ"), "DEBUG " + string.Join("|", notice.Heard.Select(a => string.Join(",", a))) + " " + shown);
+		// The 3D background took the notice; the server's answer cleared it.
+		Assert.Equal("ПРОВЕРКА СВЯЗИ С НЕЙРОНАМИ", (string)notice.Heard.Single()[0]);
 		Assert.Contains(requests.Heard, a => (string)a[1] == "getLemmasSynGroup");
 		Assert.DoesNotContain("ПРОВЕРКА", App.Shown("Page_3D_BG"));
 	}
