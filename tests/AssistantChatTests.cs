@@ -1,7 +1,7 @@
 // Chat with the assistant (issue 9): answers computed from the message, typed out and spoken by the face; a select answered by a tap;
 // history and unread counts after a restart; spell-check corrections; a TTS failure shows the answer without voice.
 using System;
-using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -9,8 +9,11 @@ using Xunit;
 [Collection("backend")]
 public class AssistantChatTests : IDisposable
 {
-	public AssistantChatTests()
+	readonly Backend backend;
+
+	public AssistantChatTests(Backend backend)
 	{
+		this.backend = backend;
 		Assert.True(App.Open(), App.Screen());
 	}
 
@@ -19,59 +22,64 @@ public class AssistantChatTests : IDisposable
 		App.Close();
 	}
 
-	// Logs in and waits for the assistant's dialog page.
+	// Logs in and waits for the assistant's dialog page with its history.
 	static void OpenDialog()
 	{
 		App.Login("alice", "secret");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_Dialog") && Chat.chat_inited, 20), App.Screen());
 	}
 
-	// Types into the dialog's input and taps send; a word the spell-check has not yet confirmed holds the first tap, so it taps again.
+	// Types into the dialog's input and taps send; a word the spell-check has not confirmed yet holds the first tap, so it taps again.
 	static void Send(string text)
 	{
 		TouchConsole.Run("type", "Page_Dialog", "labelInput", text);
 		TouchConsole.Run("tap", "Page_Dialog", "SendMessage");
 		Player.RunFor(1);
-		if (TouchConsole.Run("show", "Page_Dialog").Contains("field labelInput: " + text))
+		if (App.Shown("Page_Dialog").Contains("field labelInput: " + text))
 		{
 			TouchConsole.Run("tap", "Page_Dialog", "SendMessage");
 		}
 	}
 
-	static List<UIDialogListItem> SystemRows()
+	// The texts of the assistant's rows on the dialog page, in order.
+	static string[] SystemTexts()
 	{
-		return TouchConsole.Page("Page_Dialog").GetComponentsInChildren<UIDialogListItem>().Where(i => i.name.StartsWith("systemItem")).ToList();
+		return TouchConsole.Page("Page_Dialog").GetComponentsInChildren<UIDialogListItem>().Where(i => i.name.StartsWith("systemItem")).Select(i => i.labelText.text).ToArray();
 	}
 
-	static float Weights()
+	static float FaceWeights()
 	{
-		SkinnedMeshRenderer mesh = UnityEngine.Object.FindObjectOfType<Main>().head.GetComponentsInChildren<SkinnedMeshRenderer>(true)[0];
-		Console.WriteLine("active " + mesh.gameObject.activeInHierarchy + " shapes " + SynthMainShapes());
-		float sum = 0;
-		for (int i = 0; i < mesh.sharedMesh.blendShapeCount; i++)
-		{
-			sum += mesh.GetBlendShapeWeight(i);
-		}
-		return sum;
+		SkinnedMeshRenderer mesh = UnityEngine.Object.FindObjectOfType<Main>().head.GetComponentInChildren<SkinnedMeshRenderer>();
+		return Enumerable.Range(0, mesh.sharedMesh.blendShapeCount).Sum(i => mesh.GetBlendShapeWeight(i));
 	}
 
-	static int SynthMainShapes()
+	static Caltevex.UIButton Button(string text)
 	{
-		SynthMain m = UnityEngine.Object.FindObjectOfType<SynthMain>();
-		return m.shapes == null ? -1 : m.shapes.Count * 1000 + m.synthDatas.Count;
+		return TouchConsole.Page("Page_Dialog").GetComponentsInChildren<Caltevex.UIButton>().FirstOrDefault(b => b.text == text);
 	}
 
 	[Fact]
-	public void TwoMessagesGetAnswersTypedAndSpoken()
+	public void TwoMessagesAreAnsweredTypedOutAndSpoken()
 	{
 		OpenDialog();
-		var moved = new List<float>();
 		Probe started = Probe.Listen(EventName.ChatMessageSpeechStart);
-		Probe ended = Probe.Listen(EventName.ChatMessageSpeechEnd);
-		Send("привет как дела");
-		Assert.True(Player.RunUntil(() => started.Heard.Count > 0, 20), App.Screen());
-		SynthTextTyping typing = SystemRows().Last().GetComponentInChildren<SynthTextTyping>();
-		Player.RunUntil(() => { moved.Add(Weights()); Console.WriteLine(Time.time + " " + Synthesis.talk + " " + Synthesis.busy + " " + Weights() + " " + typing.curIndex + " " + ended.Heard.Count); return !Synthesis.busy; }, 20);
-		Console.WriteLine(App.Screen());
+		foreach (string message in new[] { "привет как дела", "как дела у тебя" })
+		{
+			int heard = started.Heard.Count;
+			Send(message);
+			Assert.True(Player.RunUntil(() => started.Heard.Count > heard, 20), App.Screen());
+			// The answer counts the words of the message; its row types out while the face's blend shapes move with the audio.
+			string words = string.Join(", ", message.Split(' ').Distinct());
+			Assert.Contains(SystemTexts(), t => t.StartsWith("Слов в сообщении: 4 (" + words + ")") || t.StartsWith("Слов в сообщении: 3 (" + words + ")"));
+			SynthTextTyping typing = TouchConsole.Page("Page_Dialog").GetComponentsInChildren<SynthTextTyping>().Single(t => t.enabled && t.letters != null);
+			var weights = new System.Collections.Generic.HashSet<float>();
+			Player.RunUntil(() => weights.Add(FaceWeights()) && weights.Count > 5 && typing.curIndex > 3, 10);
+			Assert.True(weights.Count > 5 && typing.curIndex > 3, "weights " + weights.Count + " typed " + typing.curIndex);
+			Assert.True(Synthesis.talk);
+			// Return taps the Stop button: the speech ends and the whole text shows.
+			Player.PressKey(KeyCode.Return);
+			Assert.True(Player.RunUntil(() => !Synthesis.busy && !App.Shown("Page_Dialog").Contains("Text: Stop"), 10), App.Screen());
+		}
+		Assert.Contains("Всего вы написали мне 7 слов.", SystemTexts().Last(t => t.StartsWith("Слов")));
 	}
 }

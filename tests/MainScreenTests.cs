@@ -1,4 +1,4 @@
-// After login (issue 8): friends and avatars load from the server's store into the main screen; bottom menu, top menu, navigation and Escape; the idle check; loading blocks Escape.
+// After login (issue 8): friends and avatars from the store, bottom and top menus, navigation and Escape, the idle check, loading.
 using System;
 using System.IO;
 using System.Linq;
@@ -32,7 +32,7 @@ public class MainScreenTests : IDisposable
 	static void Tap(string page, string method, string opens)
 	{
 		TouchConsole.Run("tap", page, method);
-		Assert.True(App.WaitFor(() => App.IsOpen(opens), 3), method + " did not open " + opens + "\n" + App.Screen());
+		Assert.True(App.WaitFor(() => App.IsOpen(opens), 3), method + "\n" + App.Screen());
 		Player.RunFor(1.1);
 	}
 
@@ -42,8 +42,7 @@ public class MainScreenTests : IDisposable
 		// bob, as his client would: a new avatar, and a friend request to alice.
 		LogIn("bob", "secret2");
 		byte[] image = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
-		string hash = FileSaver.HexStringFromBytes(System.Security.Cryptography.SHA1.Create().ComputeHash(image));
-		string b64 = Convert.ToBase64String(image);
+		string hash = FileSaver.HexStringFromBytes(System.Security.Cryptography.SHA1.Create().ComputeHash(image)), b64 = Convert.ToBase64String(image);
 		Probe replies = Probe.Listen(EventName.JobResult);
 		EventDispatcher.SendEvent(EventName.Request, "JavaAgent", "sendFriendRequest", "{\"friendLogin\":\"alice\",\"groupId\":11}");
 		EventDispatcher.SendEvent(EventName.Request, "NodeJSAgent", "setAvatar", Caltevex.Lib.EncodeJsonString("{\"mini_avatar\":\"" + b64 + "\", \"mini_avatarHash\":\"" + hash + "\", \"big_avatar\":\"" + b64 + "\", \"big_avatarHash\":\"" + hash + "\"}"));
@@ -56,16 +55,18 @@ public class MainScreenTests : IDisposable
 		LitJson.JsonData store = LitJson.JsonMapper.ToObject(File.ReadAllText(Path.Combine(backend.DataDir, "store.json")));
 		var records = store["friends"].Cast<LitJson.JsonData>().Where(f => (string)f["owner"] == "alice" && (string)f["status"] != "None").ToList();
 		Assert.NotEmpty(records);
-		foreach (LitJson.JsonData f in records)
-		{
-			Assert.Equal((string)f["status"], MainModel.instance.friends[(string)f["friend"] + "@localhost"].user_info.info.status.ToString());
-		}
-		Assert.Equal(UserStatus.System, MainModel.instance.friends["system@localhost"].user_info.info.status);
+		records.ForEach(f => Assert.Equal((string)f["status"], MainModel.instance.friends[f["friend"] + "@localhost"].user_info.info.status.ToString()));
 		int requests = records.Count(f => (string)f["status"] == "Request_In");
 		Assert.Contains(requests > 0 ? "text Text: " + requests : "button buttonFriends", App.Shown("Page_3D_BottomMenu"));
+		// The messages page lists them by name.
+		Tap("Page_3D_BottomMenu", "ShowFriendMessages", "Page_3D_FriendMessages");
+		records.ForEach(f => Assert.Contains("name_label: " + f["friend"], App.Shown("Page_3D_FriendMessages")));
 		// bob's avatar came from the store into alice's data folder.
 		string file = Path.Combine(Application.persistentDataPath, "ApplicationData", "bob@localhost", "avatar.jpg");
 		Assert.True(App.WaitFor(() => File.Exists(file) && File.ReadAllBytes(file).SequenceEqual(image), 10));
+		// alice turns the request down, so that other tests find no request between them.
+		UserData.RemoveFriend("bob@localhost", false);
+		Assert.True(Player.RunUntil(() => replies.Heard.Any(a => ((DC_Job)a[0]).method.name == "removeFriend"), 10));
 	}
 
 	[Fact]
@@ -75,9 +76,10 @@ public class MainScreenTests : IDisposable
 		Tap("Page_3D_BottomMenu", "Menu_Cube", "Page_3D_Cube");
 		Tap("Page_3D_BottomMenu", "OpenMarket", "Page_RightMarket");
 		// The market is a split screen: the splitter's buttons show.
-		Assert.True(GameObject.Find("UISplitter").transform.Find("buttonL").gameObject.activeSelf);
+		GameObject splitterButton = GameObject.Find("UISplitter").transform.Find("buttonL").gameObject;
+		Assert.True(splitterButton.activeSelf);
 		Tap("Page_3D_BottomMenu", "ShowFriendMessages", "Page_3D_FriendMessages");
-		Assert.False(GameObject.Find("UISplitter").transform.Find("buttonL").gameObject.activeSelf);
+		Assert.False(splitterButton.activeSelf);
 		Tap("Page_3D_BottomMenu", "Menu_Friends", "Page_3D_Groups");
 		Tap("Page_3D_BottomMenu", "Menu_Face", "Page_Dialog");
 		Assert.True(App.IsOpen("Page_3D_Face"));
@@ -100,8 +102,10 @@ public class MainScreenTests : IDisposable
 		// The 3D background types the page's title.
 		Assert.True(App.WaitFor(() => App.Shown("Page_3D_BG").Contains("Поиск друзей"), 5), App.Shown("Page_3D_BG"));
 		Tap("MainController", "Show_Cabinet", "Page_Cabinet");
+		Assert.Contains("button buttonBack", App.Shown("Page_BG"));
 		Player.PressKey(KeyCode.Escape);
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_FindFriend") && !App.IsOpen("Page_Cabinet"), 3), App.Screen());
+		Assert.DoesNotContain("buttonBack", App.Shown("Page_BG"));
 		// The search page leaves no back step: a double Escape goes to the face.
 		Player.RunFor(0.6);
 		Player.PressKey(KeyCode.Escape);

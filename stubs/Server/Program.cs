@@ -14,7 +14,7 @@ namespace ServerStub
 			if (options.AddUser != null)
 				return AddUser(store, options);
 			if (options.AddFriend != null)
-				return AddFriend(store, options);
+				AddFriend(store, options);
 			X509Certificate2 certificate = new X509Certificate2(options.Certificate, options.CertificatePassword);
 
 			BusServer bus = new BusServer(options.BusPort, store, certificate);
@@ -46,8 +46,8 @@ namespace ServerStub
 			return 0;
 		}
 
-		// Two users as friends of each other in a group (accepting a request needs the licence, which the stand-in refuses).
-		static int AddFriend(Store store, Options options)
+		// Two users as friends of each other in a group, before the server starts (accepting a request needs the licence, which the stand-in refuses).
+		static void AddFriend(Store store, Options options)
 		{
 			string a = options.AddFriend[0].ToLowerInvariant(), b = options.AddFriend[1].ToLowerInvariant();
 			int group = int.Parse(options.AddFriend[2]);
@@ -59,7 +59,6 @@ namespace ServerStub
 				d.friends.Add(new FriendRecord { owner = b, friend = a, status = "Friend", groupId = group, updateDate = date });
 			});
 			Console.WriteLine(a + " and " + b + " are friends in group " + group);
-			return 0;
 		}
 	}
 }

@@ -129,12 +129,16 @@ namespace ServerStub
 		}
 
 		// {} (the idle and logout check: any answer will do) or {"lemmas":["word"]} -> {"response":{"groups":[{group, canBeTarget}]}}:
-		// the stand-in ties no word to a group, so each lemma answers group 0, not a target.
+		// a lemma's group is the friend group of its first root letter (Root_<id>), none (0, not a target) for a word without one.
 		public string getLemmasSynGroup(Job job)
 		{
 			JArray groups = new JArray();
 			foreach (JToken lemma in (JArray)job.Data["lemmas"] ?? new JArray())
-				groups.Add(new JObject { ["group"] = 0, ["canBeTarget"] = false });
+			{
+				string root = RootCatalog.RootOfWord((string)lemma ?? "");
+				int group = root.Length > 0 ? RootCatalog.Id(root.Substring(0, 1)) : 0;
+				groups.Add(new JObject { ["group"] = group, ["canBeTarget"] = group > 0 });
+			}
 			return Response(new JObject { ["groups"] = groups });
 		}
 	}

@@ -210,6 +210,10 @@ namespace ServerStub
 			catch (ObjectDisposedException)
 			{
 			}
+			// Under Mono, SslStream.Write reports a closed stream as an AggregateException.
+			catch (AggregateException)
+			{
+			}
 		}
 
 		void SendLine(string line)

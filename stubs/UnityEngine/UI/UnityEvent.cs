@@ -54,13 +54,14 @@ namespace UnityEngine.Events
 	}
 
 	// A stored listener: the public method of that name on the first component of target that has it, given the
-	// event's argument, else the stored argument, when it takes one.
+	// event's argument, else the stored object argument's component of the parameter's type, else the stored argument, when it takes one.
 	[Serializable]
 	public class PersistentCall
 	{
 		public GameObject target;
 		public string method;
 		public string argument;
+		public GameObject objectArgument;
 
 		internal void Invoke(object[] args)
 		{
@@ -84,6 +85,10 @@ namespace UnityEngine.Events
 					else if (args.Length == 1 && parameters[0].ParameterType.IsInstanceOfType(args[0]))
 					{
 						info.Invoke(component, args);
+					}
+					else if (objectArgument != null && typeof(Component).IsAssignableFrom(parameters[0].ParameterType))
+					{
+						info.Invoke(component, new object[] { objectArgument.GetComponent(parameters[0].ParameterType) });
 					}
 					else
 					{
