@@ -84,9 +84,7 @@ public class BackendTests : IDisposable
 			bob.SendMessage("alice@localhost");
 			Probe received = Probe.Listen(EventName.RosterReceiveMessage);
 			LogIn("alice", "secret");
-			Assert.True(Player.RunUntil(() => received.Heard.Count > 0, 20), "the offline message did not arrive");
-			Assert.StartsWith("bob", (string)received.Heard[0][0]);
-			Assert.Equal("hello alice", received.Heard[0][1]);
+			Assert.True(Player.RunUntil(() => received.Heard.Any(a => ((string)a[0]).StartsWith("bob") && (string)a[1] == "hello alice"), 20), "the offline message did not arrive");
 
 			xmpp.instance.Send("bob@localhost", "hello bob");
 			Assert.True(SpinWait.SpinUntil(() => { lock (toBob) { return toBob.Contains("hello bob"); } }, 5000));

@@ -40,6 +40,8 @@ public class FriendsTests : IDisposable
 	{
 		App.Login(login, password);
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_BottomMenu") && App.IsOpen("Page_Dialog"), 25), App.Screen());
+		// The bottom menu takes a tap a second after its last one (the face it opened).
+		Player.RunFor(1.5);
 	}
 
 	static void LogOut()
