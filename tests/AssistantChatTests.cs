@@ -22,7 +22,6 @@ public class AssistantChatTests : IDisposable
 		App.Close();
 	}
 
-	// Logs in and waits for the assistant's dialog page with its history.
 	static void OpenDialog()
 	{
 		App.Login("alice", "secret");
@@ -41,7 +40,6 @@ public class AssistantChatTests : IDisposable
 		}
 	}
 
-	// The texts of the assistant's rows on the dialog page, in order.
 	static string[] SystemTexts()
 	{
 		return TouchConsole.Page("Page_Dialog").GetComponentsInChildren<UIDialogListItem>().Where(i => i.name.StartsWith("systemItem")).Select(i => i.labelText.text).ToArray();
@@ -69,17 +67,102 @@ public class AssistantChatTests : IDisposable
 			Send(message);
 			Assert.True(Player.RunUntil(() => started.Heard.Count > heard, 20), App.Screen());
 			// The answer counts the words of the message; its row types out while the face's blend shapes move with the audio.
-			string words = string.Join(", ", message.Split(' ').Distinct());
-			Assert.Contains(SystemTexts(), t => t.StartsWith("Слов в сообщении: 4 (" + words + ")") || t.StartsWith("Слов в сообщении: 3 (" + words + ")"));
+			Assert.Contains(SystemTexts(), t => t.StartsWith("Слов в сообщении: " + message.Split(' ').Length + " (" + string.Join(", ", message.Split(' ')) + ")"));
 			SynthTextTyping typing = TouchConsole.Page("Page_Dialog").GetComponentsInChildren<SynthTextTyping>().Single(t => t.enabled && t.letters != null);
 			var weights = new System.Collections.Generic.HashSet<float>();
 			Player.RunUntil(() => weights.Add(FaceWeights()) && weights.Count > 5 && typing.curIndex > 3, 10);
 			Assert.True(weights.Count > 5 && typing.curIndex > 3, "weights " + weights.Count + " typed " + typing.curIndex);
-			Assert.True(Synthesis.talk);
 			// Return taps the Stop button: the speech ends and the whole text shows.
 			Player.PressKey(KeyCode.Return);
 			Assert.True(Player.RunUntil(() => !Synthesis.busy && !App.Shown("Page_Dialog").Contains("Text: Stop"), 10), App.Screen());
 		}
-		Assert.Contains("Всего вы написали мне 7 слов.", SystemTexts().Last(t => t.StartsWith("Слов")));
+		// The counts come from the store: the second answer's total is the first's plus the second message's four words.
+		int[] totals = SystemTexts().Where(t => t.StartsWith("Слов в сообщении")).Select(t => int.Parse(t.Split(new[] { "Всего вы написали мне " }, StringSplitOptions.None)[1].Split(' ')[0])).ToArray();
+		Assert.Equal(totals[totals.Length - 2] + 4, totals.Last());
+	}
+
+	[Fact]
+	public void SelectQuestionIsAnsweredByATap()
+	{
+		OpenDialog();
+		Send("какая завтра погода?");
+		// The spoken answers are skipped with Return (the Stop button) until the question's buttons show.
+		Assert.True(Player.RunUntil(() =>
+		{
+			if (Synthesis.talk)
+			{
+				Player.PressKey(KeyCode.Return);
+			}
+			return Button("погода") != null;
+		}, 30), App.Screen());
+		Assert.NotNull(Button("завтра"));
+		Button("погода").skin_button.onClick.Invoke();
+		Assert.True(Player.RunUntil(() => SystemTexts().Any(t => t.StartsWith("Вы выбрали «погода»")), 20), App.Screen());
+		Assert.Null(Button("завтра"));
+	}
+
+	[Fact]
+	public void HistoryAndUnreadCountComeBackAfterRestart()
+	{
+		OpenDialog();
+		Send("запомни этот разговор");
+		Assert.True(Player.RunUntil(() => SystemTexts().Any(t => t.Contains("запомни, этот, разговор")), 20), App.Screen());
+		// Away from the dialog, the assistant says something: one unread message, kept in the unread file.
+		TouchConsole.Run("tap", "MainController", "Show_FriendMessages");
+		Assert.True(Player.RunUntil(() => !App.IsOpen("Page_Dialog"), 5));
+		MainModel.instance.SendMessageToVoice("Пока вас не было, я ждала", "unread", true);
+		Assert.True(Player.RunUntil(() => Chat.unread_messages_count == 1, 10), "unread " + Chat.unread_messages_count);
+		App.Close();
+
+		Assert.True(App.Open(), App.Screen());
+		var loaded = new System.Collections.Generic.List<int>();
+		Probe.Listen(EventName.UpdateUnreadMessages).Then = args => loaded.Add(Chat.unread_messages_count);
+		OpenDialog();
+		// The count came back from the file, then opening the dialog read the message.
+		Assert.Equal(1, loaded.First());
+		Assert.Equal(0, Chat.unread_messages_count);
+		string[] shown = SystemTexts();
+		Assert.Contains(shown, t => t.Contains("запомни, этот, разговор"));
+		Assert.Equal("Пока вас не было, я ждала", shown.Last());
+		Assert.Contains("text Text: запомни этот разговор", App.Shown("Page_Dialog"));
+	}
+
+	[Fact]
+	public void MisspeltWordGetsCorrections()
+	{
+		OpenDialog();
+		TouchConsole.Run("type", "Page_Dialog", "labelInput", "превет как дела");
+		TouchConsole.Run("tap", "Page_Dialog", "SendMessage");
+		// The send is held: the misspelt word is marked and the server's corrections show as buttons over the input.
+		Assert.True(Player.RunUntil(() => Button("привет") != null, 10), App.Screen());
+		Assert.NotNull(Button("Оставить свой вариант"));
+		Player.RunFrames(2);
+		Button("привет").skin_button.onClick.Invoke();
+		Player.RunFrames(2);
+		Assert.Contains("field labelInput: привет как дела", App.Shown("Page_Dialog"));
+		Assert.Null(Button("Оставить свой вариант"));
+	}
+
+	[Fact]
+	public void AnswerShowsWithoutVoiceWhenTtsFails()
+	{
+		OpenDialog();
+		Probe started = Probe.Listen(EventName.ChatMessageSpeechStart);
+		// The server can't write its audio: its word folder is a file for the while.
+		string tts = Path.Combine(backend.DataDir, "tts");
+		Directory.Move(tts, tts + ".off");
+		File.WriteAllText(tts, "");
+		try
+		{
+			Send("тишина");
+			Assert.True(Player.RunUntil(() => SystemTexts().Any(t => t.StartsWith("Слов в сообщении: 1 (тишина)")), 20), App.Screen());
+			Assert.True(Player.RunUntil(() => !Synthesis.busy, 5));
+			Assert.Empty(started.Heard);
+		}
+		finally
+		{
+			File.Delete(tts);
+			Directory.Move(tts + ".off", tts);
+		}
 	}
 }

@@ -115,6 +115,11 @@ public static class App
 	{
 		File.Delete(Path.Combine(dataPath, "PlayerPrefs.json"));
 		Player.Reset();
+		// As a new process: the settings a login loaded stay in the app's statics, so that the next login wouldn't ask again.
+		UserData.settings = null;
+		UserData.clientSettings = UserData.friendSettings = null;
+		UserData.groups = null;
+		UserData.friends = null;
 		PlayerPrefs.SetString("login_server", "localhost");
 		Scene.Build();
 		WaitFor(() => IsOpen("Page_3D_Login") || IsOpen("Modal_Message"), 15);

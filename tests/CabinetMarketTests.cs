@@ -121,6 +121,8 @@ public class CabinetMarketTests : IDisposable
 	[Fact]
 	public void MarketShowsTheCatalogueAndBothPurchasesEndUnpaid()
 	{
+		// The market button does nothing until the catalogue has loaded.
+		Assert.True(Player.RunUntil(() => MainModel.instance.market_model.inited, 10));
 		Do("tap", "Page_3D_BottomMenu", "OpenMarket");
 		string market = Opened("Page_RightMarket");
 		Assert.Contains("Рекомендованное", market);

@@ -55,10 +55,17 @@ public class FriendsTests : IDisposable
 		Assert.True(App.WaitFor(() => App.IsOpen(page) && App.Shown(page).Contains(text), seconds), App.Screen());
 	}
 
-	static void OpenCard(string login)
+	// The search form, once its window has opened.
+	static void FindForm()
 	{
 		Do("tap", "MainController", "Show_FindFriend");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_FindFriend"), 5));
+		Player.RunFor(0.5);
+	}
+
+	static void OpenCard(string login)
+	{
+		FindForm();
 		Do("type", "Page_FindFriend", "labelInputName", login);
 		Do("tap", "Page_FindFriend", "UserFind");
 		Shows("Page_FriendInfo", "labelFullName: " + login);
@@ -136,8 +143,7 @@ public class FriendsTests : IDisposable
 	{
 		Start(false);
 		LogIn("alice", "secret");
-		Do("tap", "MainController", "Show_FindFriend");
-		Assert.True(App.WaitFor(() => App.IsOpen("Page_FindFriend"), 5));
+		FindForm();
 		Do("tap", "Page_FindFriend", "UserFind");
 		Shows("Cube Six Friends", "Text: bob");
 		Do("tap", "Cube Six Friends/bob", "Select");
@@ -145,8 +151,7 @@ public class FriendsTests : IDisposable
 		Do("tap", "Cube Six Friends/bob", "Select");
 		Shows("Page_FriendInfo", "labelFullName: bob");
 
-		Do("tap", "MainController", "Show_FindFriend");
-		Assert.True(App.WaitFor(() => App.IsOpen("Page_FindFriend"), 5));
+		FindForm();
 		Do("tap", "Page_FindFriend", "OpenTownFromText");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_FindTown"), 5));
 		Do("type", "Page_FindTown", "inputField", "Riv");

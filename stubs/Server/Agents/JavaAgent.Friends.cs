@@ -12,7 +12,8 @@ namespace ServerStub
 		public static XmppServer Xmpp;
 
 		// {"friendLogin":"b","groupId":11}: the user asks b to be friends (user: Request_Out, b: Request_In, both in the group).
-		// Accepting a request is LicenseAgent.addFriend, so a request to someone who already asked the user is refused.
+		// Accepting a request is LicenseAgent.addFriend, so a request to someone who already asked the user is refused. b's client gets a
+		// presence subscription request (the app accepts it; the answer changes no friendship).
 		public string sendFriendRequest(Job job)
 		{
 			string friend = ((string)job.Data["friendLogin"] ?? "").ToLowerInvariant();
@@ -32,6 +33,8 @@ namespace ServerStub
 				Set(theirs, "Request_In", group);
 			});
 			PushRosters(job.Login, friend);
+			if (Xmpp != null)
+				Xmpp.SendSubscribe(job.Login, friend);
 			return Response("OK");
 		}
 

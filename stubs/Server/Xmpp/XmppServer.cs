@@ -83,6 +83,12 @@ public class XmppServer
 		}
 	}
 
+	// A presence subscription request from one user to another (kept while the other is offline), as a friend request brings.
+	public void SendSubscribe(string fromLogin, string toLogin)
+	{
+		Route(fromLogin, null, toLogin, null, Element("<presence type='subscribe'/>"), true);
+	}
+
 	// Sends the user's changed roster items to each of their connections that asked for the roster.
 	public void PushRoster(string login)
 	{
