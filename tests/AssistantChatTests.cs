@@ -14,12 +14,21 @@ public class AssistantChatTests : IDisposable
 	public AssistantChatTests(Backend backend)
 	{
 		this.backend = backend;
+		Fresh();
 		Assert.True(App.Open(), App.Screen());
 	}
 
 	public void Dispose()
 	{
 		App.Close();
+		Fresh();
+	}
+
+	// The chat's and the speech's static state as a new process has it (the scenes of the tests share one process).
+	static void Fresh()
+	{
+		Chat.chat_inited = false;
+		Synthesis.busy = Synthesis.wait = Synthesis.talk = Synthesis.skip = false;
 	}
 
 	static void OpenDialog()
@@ -45,6 +54,12 @@ public class AssistantChatTests : IDisposable
 		return TouchConsole.Page("Page_Dialog").GetComponentsInChildren<UIDialogListItem>().Where(i => i.name.StartsWith("systemItem")).Select(i => i.labelText.text).ToArray();
 	}
 
+	static string Speech()
+	{
+		DC_SynthData d = Synthesis.instance.synthData;
+		return "busy " + Synthesis.busy + " wait " + Synthesis.wait + " talk " + Synthesis.talk + " words " + (d == null || d.words == null ? "none" : string.Join(" ", d.words.Values.Select(w => w.word + (w.mp3 == null ? "-" : "+") + (w.dur == null ? "-" : "+")))) + "\n";
+	}
+
 	static float FaceWeights()
 	{
 		SkinnedMeshRenderer mesh = UnityEngine.Object.FindObjectOfType<Main>().head.GetComponentInChildren<SkinnedMeshRenderer>();
@@ -65,7 +80,7 @@ public class AssistantChatTests : IDisposable
 		{
 			int heard = started.Heard.Count;
 			Send(message);
-			Assert.True(Player.RunUntil(() => started.Heard.Count > heard, 20), App.Screen());
+			Assert.True(Player.RunUntil(() => started.Heard.Count > heard, 20), Speech() + App.Screen());
 			// The answer counts the words of the message; its row types out while the face's blend shapes move with the audio.
 			Assert.Contains(SystemTexts(), t => t.StartsWith("Слов в сообщении: " + message.Split(' ').Length + " (" + string.Join(", ", message.Split(' ')) + ")"));
 			SynthTextTyping typing = TouchConsole.Page("Page_Dialog").GetComponentsInChildren<SynthTextTyping>().Single(t => t.enabled && t.letters != null);

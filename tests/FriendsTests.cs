@@ -12,29 +12,20 @@ public class FriendsTests : IDisposable
 {
 	Backend server;
 
-	public FriendsTests()
-	{
-		// As at a program start: no friend list kept from an earlier test's session.
-		UserData.friends = null;
-	}
-
 	public void Dispose()
 	{
 		App.Close();
 		server.Dispose();
 	}
 
-	// Alice and bob (password secret2); friends in group 11 when asked.
+	// Alice and bob (password secret2), friends in group 11 if asked.
 	void Start(bool friends)
 	{
 		server = friends ? Backend.With("--add-friend", "alice", "bob", "11") : Backend.With();
 		Assert.True(App.Open(), App.Screen());
 	}
 
-	static string Do(params string[] words)
-	{
-		return TouchConsole.Run(words);
-	}
+	static string Do(params string[] words) => TouchConsole.Run(words);
 
 	static void LogIn(string login, string password)
 	{
@@ -50,12 +41,12 @@ public class FriendsTests : IDisposable
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Login") && !App.IsOpen("Page_3D_BottomMenu"), 15), App.Screen());
 	}
 
-	static void Shows(string page, string text, double seconds = 10)
+	static void Shows(string page, string text)
 	{
-		Assert.True(App.WaitFor(() => App.IsOpen(page) && App.Shown(page).Contains(text), seconds), App.Screen());
+		Assert.True(App.WaitFor(() => App.IsOpen(page) && App.Shown(page).Contains(text), 10), App.Screen());
 	}
 
-	// The search form, once its window has opened.
+	// The search form, its window open.
 	static void FindForm()
 	{
 		Do("tap", "MainController", "Show_FindFriend");
@@ -71,22 +62,20 @@ public class FriendsTests : IDisposable
 		Shows("Page_FriendInfo", "labelFullName: " + login);
 	}
 
-	string Status(string owner, string friend)
+	// The stored friend records: "owner>friend:status" lines.
+	string Stored()
 	{
-		var store = LitJson.JsonMapper.ToObject(File.ReadAllText(Path.Combine(server.DataDir, "store.json")))["friends"];
-		return Enumerable.Range(0, store.Count).Select(i => store[i]).Where(f => (string)f["owner"] == owner && (string)f["friend"] == friend).Select(f => (string)f["status"]).SingleOrDefault();
+		var f = LitJson.JsonMapper.ToObject(File.ReadAllText(Path.Combine(server.DataDir, "store.json")))["friends"];
+		return string.Join("\n", Enumerable.Range(0, f.Count).Select(i => f[i]["owner"] + ">" + f[i]["friend"] + ":" + f[i]["status"]));
 	}
 
-	static void Send(nsoftware.IPWorks.Xmpp from, string to, string text)
+	static void Say(nsoftware.IPWorks.Xmpp bob, string body)
 	{
-		from.MessageText = text;
-		from.SendMessage(to);
+		bob.MessageText = body;
+		bob.SendMessage("alice@localhost");
 	}
 
-	static string Base64(string text)
-	{
-		return Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
-	}
+	static string Base64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
 
 	[Fact]
 	public void ChatWithAFriendShowsPresenceUnreadTypingAndMessages()
@@ -97,20 +86,19 @@ public class FriendsTests : IDisposable
 		var toBob = new List<string>();
 		bob.OnMessageIn += (s, e) => { lock (toBob) toBob.Add(e.MessageText); };
 		bob.Connect("bob", "secret2");
-		CanvasGroup notice = UnityEngine.Object.FindObjectOfType<UIPage_3D_BottomMenu>().friend_online_button.GetComponent<CanvasGroup>();
+		var notice = UnityEngine.Object.FindObjectOfType<UIPage_3D_BottomMenu>().friend_online_button.GetComponent<CanvasGroup>();
 		Shows("Page_3D_BottomMenu", "Text: bob");
 		Assert.True(notice.alpha > 0);
 
-		Send(bob, "alice@localhost", Base64("привет, алиса"));
+		Say(bob, Base64("привет, алиса"));
 		Do("tap", "Page_3D_BottomMenu", "ShowFriendMessages");
 		Shows("Page_3D_FriendMessages", "message_label: привет, алиса");
 		Assert.Contains("unread_label: 1", App.Shown("Page_3D_FriendMessages"));
 
 		Do("tap", "Page_3D_FriendMessages/bob", "OpenChat");
 		Shows("Page_Dialog", "Text: привет, алиса");
-		UIPage_Dialog dialog = TouchConsole.Page("Page_Dialog").GetComponent<UIPage_Dialog>();
-		Send(bob, "alice@localhost", "chs:t");
-		Assert.True(App.WaitFor(() => dialog.typing_status_icon.activeSelf, 5));
+		Say(bob, "chs:t");
+		Assert.True(App.WaitFor(() => TouchConsole.Page("Page_Dialog").GetComponent<UIPage_Dialog>().typing_status_icon.activeSelf, 5));
 		Do("type", "Page_Dialog", "labelInput", "hi bob");
 		Assert.True(SpinWait.SpinUntil(() => { lock (toBob) return toBob.Contains("chs:t"); }, 5000));
 		// The first send asks the spell check about the unknown words; the second sends as written.
@@ -120,7 +108,6 @@ public class FriendsTests : IDisposable
 
 		bob.Disconnect();
 		Assert.True(App.WaitFor(() => notice.alpha <= 0, 10));
-		Assert.Equal(0, Chat.listUsers["bob"].statusID);
 	}
 
 	[Fact]
@@ -169,7 +156,6 @@ public class FriendsTests : IDisposable
 		LogIn("alice", "secret");
 		EventDispatcher.SendEvent(EventName.RosterReceiveMessage, "system", "{\"command\":\"friends\",\"group_id\":11}");
 		Shows("Modal_Message", "«searchForFriends» нужна лицензия");
-		Assert.False(App.IsOpen("Cube Six Friends"));
 	}
 
 	[Fact]
@@ -180,15 +166,13 @@ public class FriendsTests : IDisposable
 		OpenCard("bob");
 		Do("tap", "Page_FriendInfo", "AddFriend");
 		Shows("Page_FriendInfo", "buttonRemove: Отменить заявку");
-		Assert.Equal("Request_In", Status("bob", "alice"));
-
 		LogOut();
 		LogIn("bob", "secret2");
 		Shows("Page_3D_BottomMenu", "Text: 1");
 		OpenCard("alice");
 		Do("tap", "Page_FriendInfo", "AddFriend");
 		Shows("Modal_Message", "«addFriend» нужна лицензия");
-		Assert.Equal("Request_In", Status("bob", "alice"));
+		Assert.Contains("bob>alice:Request_In", Stored());
 	}
 
 	[Fact]

@@ -15,8 +15,6 @@ namespace ServerStub
 		public string StartMessage = Env("START_MESSAGE", "");
 		// --add-user LOGIN PASSWORD [ROLES]: login, password and roles of a user to add, or null.
 		public string[] AddUser;
-		// --add-friend A B GROUP: two users to make friends in the group, or null.
-		public string[] AddFriend;
 
 		public static Options Parse(string[] args)
 		{
@@ -29,12 +27,6 @@ namespace ServerStub
 					bool roles = i + 3 < args.Length && !args[i + 3].StartsWith("--");
 					o.AddUser = new[] { v, args[i + 2], roles ? args[i + 3] : "USER" };
 					i += roles ? 2 : 1;
-					continue;
-				}
-				if (args[i] == "--add-friend" && i + 3 < args.Length)
-				{
-					o.AddFriend = new[] { v, args[i + 2], args[i + 3] };
-					i += 2;
 					continue;
 				}
 				switch (args[i])

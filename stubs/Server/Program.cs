@@ -13,8 +13,6 @@ namespace ServerStub
 			Store store = new Store(options.DataDir);
 			if (options.AddUser != null)
 				return AddUser(store, options);
-			if (options.AddFriend != null)
-				AddFriend(store, options);
 			X509Certificate2 certificate = new X509Certificate2(options.Certificate, options.CertificatePassword);
 
 			BusServer bus = new BusServer(options.BusPort, store, certificate);
@@ -44,21 +42,6 @@ namespace ServerStub
 			store.Change(d => d.users[login] = new UserRecord { login = login, password = options.AddUser[1], name = login, roles = options.AddUser[2], registered = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
 			Console.WriteLine("user " + login + " (" + options.AddUser[2] + ") added to " + options.DataDir);
 			return 0;
-		}
-
-		// Two users as friends of each other in a group, before the server starts (accepting a request needs the licence, which the stand-in refuses).
-		static void AddFriend(Store store, Options options)
-		{
-			string a = options.AddFriend[0].ToLowerInvariant(), b = options.AddFriend[1].ToLowerInvariant();
-			int group = int.Parse(options.AddFriend[2]);
-			string date = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'");
-			store.Change(d =>
-			{
-				d.friends.RemoveAll(f => (f.owner == a && f.friend == b) || (f.owner == b && f.friend == a));
-				d.friends.Add(new FriendRecord { owner = a, friend = b, status = "Friend", groupId = group, updateDate = date });
-				d.friends.Add(new FriendRecord { owner = b, friend = a, status = "Friend", groupId = group, updateDate = date });
-			});
-			Console.WriteLine(a + " and " + b + " are friends in group " + group);
 		}
 	}
 }
