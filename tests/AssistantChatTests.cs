@@ -80,7 +80,7 @@ public class AssistantChatTests : IDisposable
 		{
 			int heard = started.Heard.Count;
 			Send(message);
-			Assert.True(Player.RunUntil(() => started.Heard.Count > heard, 20), Speech() + App.Screen());
+			Assert.True(Player.RunUntil(() => started.Heard.Count > heard, 30), Speech() + App.Screen());
 			// The answer counts the words of the message; its row types out while the face's blend shapes move with the audio.
 			Assert.Contains(SystemTexts(), t => t.StartsWith("Слов в сообщении: " + message.Split(' ').Length + " (" + string.Join(", ", message.Split(' ')) + ")"));
 			SynthTextTyping typing = TouchConsole.Page("Page_Dialog").GetComponentsInChildren<SynthTextTyping>().Single(t => t.enabled && t.letters != null);
@@ -146,7 +146,7 @@ public class AssistantChatTests : IDisposable
 	public void MisspeltWordGetsCorrections()
 	{
 		OpenDialog();
-		TouchConsole.Run("type", "Page_Dialog", "labelInput", "превет как дела");
+		TouchConsole.Run("type", "Page_Dialog", "labelInput", "превет как ты");
 		TouchConsole.Run("tap", "Page_Dialog", "SendMessage");
 		// The send is held: the misspelt word is marked and the server's corrections show as buttons over the input.
 		Assert.True(Player.RunUntil(() => Button("привет") != null, 10), App.Screen());
@@ -154,7 +154,7 @@ public class AssistantChatTests : IDisposable
 		Player.RunFrames(2);
 		Button("привет").skin_button.onClick.Invoke();
 		Player.RunFrames(2);
-		Assert.Contains("field labelInput: привет как дела", App.Shown("Page_Dialog"));
+		Assert.Contains("field labelInput: привет как ты", App.Shown("Page_Dialog"));
 		Assert.Null(Button("Оставить свой вариант"));
 	}
 

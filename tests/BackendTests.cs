@@ -53,6 +53,8 @@ public class BackendTests : IDisposable
 	public void LicenceJobIsRefusedAndThePaymentFlowStarts()
 	{
 		LogIn("alice", "secret");
+		// The refusal goes back to the face dialog, which needs the friend list of the main screen.
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_BottomMenu") && UserData.friends != null, 20), App.Screen());
 		Probe results = Probe.Listen(EventName.JobResult);
 		Probe requests = Probe.Listen(EventName.Request);
 		EventDispatcher.SendEvent(EventName.Request, "LicenseAgent", "getTargets", "{}");
