@@ -77,6 +77,11 @@ public static class Scene
 		// The splitter moves the three UI roots, so it wakes after them.
 		scene.Add(View("UISplitter"));
 		Add(scene, "GoogleAnalyticEvent", typeof(GoogleAnalyticEvent));
+		// The location kit with its inspector settings (the keys are placeholders: the stand-ins take any).
+		var location = Add(scene, "Location", typeof(Location)).GetComponent<Location>();
+		location.Debugging = true;
+		location.GoogleApiKey = location.OpenWeatherMapApiKey = location.IpinfoToken = "scene-key";
+		location.GetGeoInfo = location.GetNearbyPlaces = location.GetElevation = location.GetWeather = true;
 		foreach (GameObject root in scene)
 		{
 			Player.Loaded(root);

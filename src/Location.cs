@@ -103,6 +103,7 @@ public class Location : MonoBehaviour {
     /// Initialize all the different settings and Modules
     /// </summary>
     private void Start () {
+        EventDispatcher.Add(EventName.StartGeoTrack, Refresh);
         //": If Geo ir Nearby Places or Elevation is true
         //": Check if the GoogleAPIKey is not empty
         if (GetGeoInfo || GetNearbyPlaces || GetElevation) {

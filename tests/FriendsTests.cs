@@ -1,8 +1,8 @@
-// Friends (issue 10) through the app, with no licence: search, the user card, a request, its cancel, the refused accept, chat. Each test has a server of its own.
+// Friends (issue 10) through the app, behind the licence: search, groups, the card, a request, its cancel, the refused accept, chat.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -31,57 +31,156 @@ public class FriendsTests : IDisposable
 		Player.RunFor(1.5);
 	}
 
+	static void BobInstead()
+	{
+		Do("tap", "Page_3D_BottomMenu", "LogOut");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Login") && !App.IsOpen("Page_3D_BottomMenu"), 15), App.Screen());
+		LogIn("bob", "secret2");
+	}
+
 	static void Shows(string page, string text)
 	{
 		Assert.True(App.WaitFor(() => App.IsOpen(page) && App.Shown(page).Contains(text), 10), App.Screen());
 	}
 
-	static void OpenCard(string login)
+	static void FindForm()
 	{
 		Do("tap", "MainController", "Show_FindFriend");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_FindFriend"), 5));
 		Player.RunFor(0.5);
+	}
+
+	// A search by login: the card, or the message that there is none.
+	static void Find(string login, string page, string text)
+	{
+		FindForm();
 		Do("type", "Page_FindFriend", "labelInputName", login);
 		Do("tap", "Page_FindFriend", "UserFind");
-		Shows("Page_FriendInfo", "labelFullName: " + login);
+		Shows(page, text);
+	}
+
+	static void AskBob()
+	{
+		Find("bob", "Page_FriendInfo", "labelWords: Новичок");
+		Do("tap", "Page_FriendInfo", "AddFriend");
+		Shows("Page_FriendInfo", "buttonRemove: Отменить заявку");
+	}
+
+	static void Say(nsoftware.IPWorks.Xmpp bob, string body)
+	{
+		bob.MessageText = body;
+		bob.SendMessage("alice@localhost");
 	}
 
 	static string Base64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
 
 	[Fact]
-	public void Explore()
+	public void SearchShowsCandidatesOnTheCubeAndSaysWhenNoneMatch()
 	{
 		LogIn("alice", "secret");
-		OpenCard("bob");
+		Find("nobody", "Modal_Message", "Нет запрашиваемого юзера");
+		FindForm();
+		Do("tap", "Page_FindFriend", "UserFind");
+		Shows("Cube Six Friends", "Text: bob");
+		Do("tap", "Cube Six Friends/bob", "Select");
+		Shows("Page_3D_BG", "Прямой кандидат");
+		Do("tap", "Cube Six Friends/bob", "Select");
+		Shows("Page_FriendInfo", "labelFullName: bob");
+
+		FindForm();
+		Do("tap", "Page_FindFriend", "OpenTownFromText");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_FindTown"), 5));
+		Do("type", "Page_FindTown", "inputField", "Riv");
+		Shows("Page_FindTown", "label: Riverton, North Province, Westland");
+		Do("tap", "Page_FindTown/Riverton, North Province, Westland", "Select");
+		Shows("Page_FindFriend", "labelTown: Riverton");
+		Do("tap", "Page_FindFriend", "UserFind");
+		Shows("Modal_Message", "Не найдено ни одного кандидата");
+	}
+
+	[Fact]
+	public void SearchFromTheAssistantNeedsTheLicence()
+	{
+		LogIn("alice", "secret");
+		EventDispatcher.SendEvent(EventName.RosterReceiveMessage, "system", "{\"command\":\"friends\",\"group_id\":11}");
+		Shows("Modal_Message", "«searchForFriends» нужна лицензия");
+	}
+
+	[Fact]
+	public void GroupsCubeShowsAnEmptyGroupWhosePlusOpensTheSearch()
+	{
+		LogIn("alice", "secret");
+		Do("tap", "Page_3D_BottomMenu", "Menu_Friends");
+		Shows("Cube Groups", "Name: Группа 11");
+		Do("tap", "Cube Groups/Группа 11", "Select");
+		Shows("Cube Users", "button Button");
+		Assert.DoesNotContain("Text: bob", App.Shown("Cube Users"));
+		Assert.Contains("labelDesc: Участники группы 11", App.Shown("Page_3D_Users"));
+		Do("tap", "Cube Users/Item Free(Clone)", "Select");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_FindFriend"), 5), App.Screen());
+	}
+
+	[Fact]
+	public void RequestReachesTheOtherWhoseAcceptNeedsTheLicence()
+	{
+		LogIn("alice", "secret");
+		AskBob();
+		BobInstead();
+		Shows("Page_3D_BottomMenu", "Text: 1");
+		Find("alice", "Page_FriendInfo", "buttonRemove: Отменить заявку");
 		Do("tap", "Page_FriendInfo", "AddFriend");
-		Shows("Page_FriendInfo", "buttonRemove: Отменить заявку");
+		Shows("Modal_Message", "«addFriend» нужна лицензия");
+		Assert.Contains("\"Request_In\"", File.ReadAllText(Path.Combine(server.DataDir, "store.json")));
+	}
+
+	[Fact]
+	public void CancellingARequestReachesBothLists()
+	{
+		LogIn("alice", "secret");
+		AskBob();
+		Do("tap", "Page_FriendInfo", "FriendRemove");
+		Shows("Modal_Message", "Заявка в друзья отменена");
+		Shows("Page_FriendInfo", "button buttonSelect");
+		BobInstead();
+		Find("alice", "Page_FriendInfo", "button buttonSelect");
+		Assert.DoesNotContain("buttonRemove", App.Shown("Page_FriendInfo"));
+		Assert.DoesNotContain("Text: 1", App.Shown("Page_3D_BottomMenu"));
+	}
+
+	[Fact]
+	public void TheRequestedChatsWithTypingAndUnreadWhileTheRequesterCannotReply()
+	{
 		var bob = new nsoftware.IPWorks.Xmpp { IMServer = "localhost" };
 		var toBob = new List<string>();
 		bob.OnMessageIn += (s, e) => { lock (toBob) toBob.Add(e.MessageText); };
 		bob.Connect("bob", "secret2");
-		bob.MessageText = Base64("привет, алиса");
-		bob.SendMessage("alice@localhost");
-		Player.RunFor(2);
-		Console.WriteLine("UNREAD " + MainModel.instance.friends["bob@localhost"].user_chat.unread_messages_count + " " + Chat.unread_messages_count);
-		Do("tap", "Page_FriendInfo", "FriendChat");
-		Player.RunFor(2);
-		Console.WriteLine("UNREAD " + MainModel.instance.friends["bob@localhost"].user_chat.unread_messages_count + " " + Chat.unread_messages_count);
-		Console.WriteLine("CHAT\n" + App.Screen());
-		bob.MessageText = "chs:t";
-		bob.SendMessage("alice@localhost");
-		Console.WriteLine("TYPING " + App.WaitFor(() => TouchConsole.Page("Page_Dialog").GetComponent<UIPage_Dialog>().typing_status_icon.activeSelf, 5));
-		Do("type", "Page_Dialog", "labelInput", "hi bob");
-		Console.WriteLine("CHST " + SpinWait.SpinUntil(() => { lock (toBob) return toBob.Contains("chs:t"); }, 5000));
-		Do("tap", "Page_Dialog", "SendMessage");
-		Do("tap", "Page_Dialog", "SendMessage");
-		Console.WriteLine("SENT " + App.WaitFor(() => { lock (toBob) return toBob.Contains(Base64("hi bob")); }, 5));
-		lock (toBob) Console.WriteLine("TOBOB " + string.Join("|", toBob));
-		bob.Disconnect();
-		Player.RunFor(2);
-		Do("tap", "Page_3D_BottomMenu", "Menu_Friends");
-		Player.RunFor(2);
-		Do("tap", "Cube Groups/Группа 11", "Select");
-		Player.RunFor(2);
-		Console.WriteLine("USERS\n" + App.Screen());
+		try
+		{
+			LogIn("alice", "secret");
+			AskBob();
+			Assert.True(App.WaitFor(() => { lock (toBob) return toBob.Exists(m => m.Contains("friends_changed")); }, 5));
+			Say(bob, Base64("привет, алиса"));
+			ChatModelV2 chat = MainModel.instance.friends["bob@localhost"].user_chat;
+			Assert.True(App.WaitFor(() => chat.unread_messages_count == 1, 10));
+
+			Do("tap", "Page_FriendInfo", "FriendChat");
+			Shows("Page_Dialog", "Text: привет, алиса");
+			Assert.Equal(0, chat.unread_messages_count);
+			var dialog = TouchConsole.Page("Page_Dialog").GetComponent<UIPage_Dialog>();
+			Say(bob, "chs:t");
+			Assert.True(App.WaitFor(() => dialog.typing_status_icon.activeSelf, 5));
+			// Not friends: the app shows its alert and sends nothing alice writes.
+			Assert.True(dialog.no_friend_alert.activeSelf);
+			Do("type", "Page_Dialog", "labelInput", "hi bob");
+			Do("tap", "Page_Dialog", "SendMessage");
+			Do("tap", "Page_Dialog", "SendMessage");
+			Player.RunFor(1);
+			Assert.DoesNotContain("Text: hi bob", App.Shown("Page_Dialog"));
+			lock (toBob) Assert.DoesNotContain(Base64("hi bob"), toBob);
+		}
+		finally
+		{
+			bob.Disconnect();
+		}
 	}
 }

@@ -127,6 +127,46 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_AdminRules") && App.Shown("Page_AdminRules").Contains("labelName: Правило"), 10), App.Screen());
 	}
 
+	static void MenuReady()
+	{
+		Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIPage_3D_BottomMenu>().timerWait <= 0, 5));
+	}
+
+	// Issue 14: a created target's questions, asked in the target chat, are listed on its history page.
+	[Fact]
+	public void TargetHistoryListsTheQuestionsOfTheTargetChat()
+	{
+		LogIn("alice", "secret");
+		MenuReady();
+		Tap("Page_3D_BottomMenu", "Menu_Targets");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_TargetList"), 5), App.Screen());
+		Tap("Page_TargetList", "CreateNewTarget");
+		TouchConsole.Run("type", "Page_NewEditTarget", "input_word_label", "спорт");
+		Tap("Page_NewEditTarget", "SaveTarget");
+		Assert.True(App.WaitFor(() => App.Shown("Page_NewEditTarget").Contains("target_label: спорт"), 10), App.Screen());
+		MenuReady();
+		Tap("Page_3D_BottomMenu", "GotoTargetChat");
+		Assert.True(App.WaitFor(() => App.Shown("Page_Dialog").Contains("Зачем вам цель «спорт»?"), 10), App.Screen());
+		MenuReady();
+		Tap("Page_3D_BottomMenu", "Menu_Targets");
+		Assert.True(App.WaitFor(() => App.Shown("Page_TargetList").Contains("Text: спорт"), 10), App.Screen());
+		Tap("Page_TargetList/спорт", "OpenDialog");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_History"), 5), App.Screen());
+		Assert.Contains("Text: Что мешает цели «спорт»?", App.Shown("Page_3D_History"));
+	}
+
+	// Issue 14: the Answer page asks the Answer agent and shows its reply.
+	[Fact]
+	public void AnswerPageShowsTheReplyToTheQuestion()
+	{
+		LogIn("root", "pw");
+		Tap("Page_Dialog", "Answer");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_Answer"), 5), App.Screen());
+		TouchConsole.Run("type", "Page_Answer", "labelInput", "как меня зовут");
+		Tap("Page_Answer", "DialogAsk");
+		Assert.True(App.WaitFor(() => App.Shown("Page_Answer").Contains("System:\nВас зовут root."), 10), App.Shown("Page_Answer"));
+	}
+
 	// A plain user sees no admin items on the cube, and the server keeps its rules from him.
 	[Fact]
 	public void PlainUserSeesNoAdminPartsAndCannotSetRules()
