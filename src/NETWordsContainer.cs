@@ -51,7 +51,7 @@ public class NETWordsContainer : MonoBehaviour {
     }
 
     public void Purge() {
-        for (int i = 0; i < container.transform.childCount; i++) {
+        for (int i = container.transform.childCount - 1; i >= 0; i--) {
             GameObject can = container.transform.GetChild(i).gameObject;
             DynamicElementPool.instance.setFreeBufferElement(UIElementID.TARGET_WORDS_NODE.ToString(), can);
         }

@@ -30,8 +30,10 @@ public class FaceCubeTargetsTests : IDisposable
 		LogIn();
 		TouchConsole.Run("tap", "Page_3D_BottomMenu", "Menu_Targets");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_TargetList"), 5), App.Screen());
+		WaitOpenAnimation();
 		TouchConsole.Run("tap", "Page_TargetList", "CreateNewTarget");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_NewEditTarget"), 5), App.Screen());
+		WaitOpenAnimation();
 		TouchConsole.Run("type", "Page_NewEditTarget", "input_word_label", "бизнес");
 		TouchConsole.Run("tap", "Page_NewEditTarget", "SaveTarget");
 		// One row a root letter of the word (б з н е с), each a fifth of it.
@@ -41,6 +43,7 @@ public class FaceCubeTargetsTests : IDisposable
 
 		TouchConsole.Run("tap", "Page_NewEditTarget", "CloseWindow");
 		Assert.True(App.WaitFor(() => !App.IsOpen("Page_NewEditTarget") && App.Shown("Page_TargetList").Contains("text Text: бизнес"), 10), App.Screen());
+		WaitOpenAnimation();
 
 		// The same name again is refused on the page, before any request.
 		TouchConsole.Run("tap", "Page_TargetList", "CreateNewTarget");
@@ -49,6 +52,13 @@ public class FaceCubeTargetsTests : IDisposable
 		TouchConsole.Run("type", "Page_NewEditTarget", "input_word_label", "Бизнес");
 		TouchConsole.Run("tap", "Page_NewEditTarget", "SaveTarget");
 		Assert.Equal("Цель должна быть уникальной!", (string)errors.Heard.Single()[0]);
+	}
+
+	// A window starts its open animation only after its show delay (up to 0.5 s); one closed before that never
+	// leaves the screen, so the test waits it out as a person would.
+	static void WaitOpenAnimation()
+	{
+		App.WaitFor(() => false, 0.6);
 	}
 
 	[Fact]
