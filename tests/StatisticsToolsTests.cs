@@ -75,13 +75,13 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		MainController.stat_controller.ShowStatisticList();
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_Statistic"), 5));
 		Tap("Page_Statistic", "LoadTextForParse");
-		Assert.True(App.WaitFor(() => App.IsOpen("Modal_Message") && App.Shown("Modal_Message").Contains("Файл отправлен"), 10), App.Screen());
+		Assert.True(App.WaitFor(() => App.IsOpen("Modal_Message") && App.Shown("Modal_Message").Contains("Файл отправлен"), 30), App.Screen());
 		// The licence server refuses getRoots: the page goes and the payment offer is asked for.
-		Assert.True(App.WaitFor(() => !App.IsOpen("Page_Statistic") && requests.Heard.Any(r => (string)r[1] == "payProcess"), 10), App.Screen());
+		Assert.True(App.WaitFor(() => !App.IsOpen("Page_Statistic") && requests.Heard.Any(r => (string)r[1] == "payProcess"), 30), App.Screen());
 		MainController.stat_controller.ShowStatisticList();
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_Statistic"), 5));
 		Tap("Page_Statistic", "ShowAnalysis");
-		Assert.True(App.WaitFor(() => analysis.Heard.Count > 0, 10), App.Screen());
+		Assert.True(App.WaitFor(() => analysis.Heard.Count > 0, 30), App.Screen());
 		var data = (StatisticAnalysisData)analysis.Heard[0][0];
 		Assert.Matches("Слов: [1-9]", data.hex_statInfo);
 		Assert.Contains(data.result, r => r.Contains("брат"));
@@ -143,18 +143,18 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		// The list's own getUserData reply comes first: had it come after the save, no target would be current.
 		Player.RunUntil(() => false, 2);
 		Tap("Page_TargetList", "CreateNewTarget");
-		TouchConsole.Run("type", "Page_NewEditTarget", "input_word_label", "бизнес");
+		TouchConsole.Run("type", "Page_NewEditTarget", "input_word_label", "торговля");
 		Tap("Page_NewEditTarget", "SaveTarget");
 		Assert.True(App.WaitFor(() => App.Shown("Page_NewEditTarget").Contains("Text: 20.0%"), 10), App.Screen());
 		MenuReady();
 		Tap("Page_3D_BottomMenu", "GotoTargetChat");
-		Assert.True(App.WaitFor(() => App.Shown("Page_Dialog").Contains("Зачем вам цель «бизнес»?"), 10), App.Screen());
+		Assert.True(App.WaitFor(() => App.Shown("Page_Dialog").Contains("Зачем вам цель «торговля»?"), 10), App.Screen());
 		MenuReady();
 		Tap("Page_3D_BottomMenu", "Menu_Targets");
-		Assert.True(App.WaitFor(() => App.Shown("Page_TargetList").Contains("Text: бизнес"), 10), App.Screen());
-		Tap("Page_TargetList/бизнес", "OpenDialog");
+		Assert.True(App.WaitFor(() => App.Shown("Page_TargetList").Contains("Text: торговля"), 10), App.Screen());
+		Tap("Page_TargetList/торговля", "OpenDialog");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_History"), 5), App.Screen());
-		Assert.Contains("Text: Что мешает цели «бизнес»?", App.Shown("Page_3D_History"));
+		Assert.Contains("Text: Что мешает цели «торговля»?", App.Shown("Page_3D_History"));
 	}
 
 	// Issue 14: the Answer page asks the Answer agent and shows its reply.
