@@ -268,8 +268,8 @@ public class MainModel : MonoBehaviour
 			UserDataInfoParent data = DataClass.ToObject<UserDataInfoParent>(Lib.DecodeJsonString(job.result));
 			user_base_info = data.response;
 
-			// Только что созданная цель становится текущей
-			if (word_from_create_target != string.Empty)
+			// Только что созданная цель становится текущей, когда она уже в списке
+			if (word_from_create_target != string.Empty && FindTarget(word_from_create_target) != null)
 			{
 				current_selected_user_target = FindTarget(word_from_create_target);
 				word_from_create_target = string.Empty;
