@@ -269,9 +269,10 @@ public class MainModel : MonoBehaviour
 			user_base_info = data.response;
 
 			// Только что созданная цель становится текущей, когда она уже в списке
-			if (word_from_create_target != string.Empty && FindTarget(word_from_create_target) != null)
+			DC_UserTarget created = word_from_create_target != string.Empty ? FindTarget(word_from_create_target) : null;
+			if (created != null)
 			{
-				current_selected_user_target = FindTarget(word_from_create_target);
+				current_selected_user_target = created;
 				word_from_create_target = string.Empty;
 				Messenger.Broadcast(GlobalEvents.ON_TARGETS_LOAD);
 				EventDispatcher.SendEvent(EventName.OnTargetsLoad);
