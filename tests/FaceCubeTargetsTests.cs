@@ -101,15 +101,16 @@ public class FaceCubeTargetsTests : IDisposable
 	[Fact]
 	public void RecordedWordIsSentForRecognitionAndTyped()
 	{
-		// The microphone hears the stand-in's own voice saying the word.
 		string wav = Path.Combine(Backend.Temp("mic"), "mic.wav");
 		new WebClient().DownloadFile(Backend.Http + "/localhost:8080/tts?file=w-" + Uri.EscapeDataString("привет") + ".wav", wav);
-		Environment.SetEnvironmentVariable("MIC_WAV", wav);
 		Assert.True(App.Open(), App.Screen());
 		TouchConsole.Run("tap", "UISpeech", "MicOn");
 		App.Login("alice", "secret");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_BottomMenu"), 20), App.Screen());
 		Probe requests = Probe.Listen(EventName.Request);
+		// The microphone hears the stand-in's own voice saying the word, then the user taps the microphone off.
+		Environment.SetEnvironmentVariable("MIC_WAV", wav);
+		App.WaitFor(() => false, 2);
 		TouchConsole.Run("tap", "UISpeech", "MicOff");
 		Assert.True(App.WaitFor(() => App.Shown("UISpeech").Contains("field Skin: привет"), 10), App.Screen());
 		Assert.Equal("getYandexASR", (string)requests.Heard.Single(r => (string)r[0] == "JavaAsrAgent")[1]);

@@ -4,13 +4,15 @@ using System.IO;
 
 namespace UnityEngine
 {
-	// With MIC_WAV naming a WAV file there is one microphone, "stub-mic", that hears that file (then silence); else there is none.
+	// With MIC_WAV naming a WAV file there is one microphone, "stub-mic", that hears that file once, from when the variable names it (then silence); else there is none.
 	public static class Microphone
 	{
 		static AudioClip s_Clip;
 		static float s_StartTime;
-		// The samples the microphone hears from Start on (null: silence), and how many are in the clip so far.
+		// The samples the microphone hears (null: silence), from which sample on, the file they came from, and how many samples are in the clip so far.
 		static float[] s_Source;
+		static long s_SourceStart;
+		static string s_Heard;
 		static long s_Written;
 
 		public static string[] devices
@@ -29,14 +31,7 @@ namespace UnityEngine
 			s_StartTime = Time.time;
 			s_Written = 0;
 			s_Source = null;
-			if (devices.Length > 0)
-			{
-				AudioClip wav = AudioClip.FromWav(File.ReadAllBytes(Environment.GetEnvironmentVariable("MIC_WAV")), "mic");
-				if (wav != null)
-				{
-					s_Source = Resample(wav, frequency);
-				}
-			}
+			s_Heard = null;
 			return s_Clip;
 		}
 
@@ -51,13 +46,21 @@ namespace UnityEngine
 			{
 				return 0;
 			}
+			string file = Environment.GetEnvironmentVariable("MIC_WAV");
+			if (devices.Length > 0 && file != s_Heard)
+			{
+				s_Heard = file;
+				AudioClip wav = AudioClip.FromWav(File.ReadAllBytes(file), "mic");
+				s_Source = wav == null ? null : Resample(wav, s_Clip.frequency);
+				s_SourceStart = s_Written;
+			}
 			long now = (long)((Time.time - s_StartTime) * s_Clip.frequency);
 			if (now > s_Written)
 			{
 				float[] heard = new float[now - s_Written];
 				for (long i = 0; i < heard.Length && s_Source != null; i++)
 				{
-					long at = s_Written + i;
+					long at = s_Written + i - s_SourceStart;
 					heard[i] = at < s_Source.Length ? s_Source[at] : 0f;
 				}
 				s_Clip.SetData(heard, (int)(s_Written % s_Clip.samples));
