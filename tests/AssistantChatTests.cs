@@ -117,6 +117,39 @@ public class AssistantChatTests : IDisposable
 	}
 
 	[Fact]
+	public void FeedbackQuestionSendsThePickedImage()
+	{
+		OpenDialog();
+		Send("хочу оставить отзыв");
+		Assert.True(App.WaitFor(() =>
+		{
+			if (Synthesis.talk)
+			{
+				Player.PressKey(KeyCode.Return);
+			}
+			return Button("Да") != null;
+		}, 30), App.Screen());
+		string image = Path.Combine(backend.DataDir, "feedback.png");
+		File.WriteAllBytes(image, new Texture2D(8, 4).EncodeToPNG());
+		Environment.SetEnvironmentVariable("PICK_IMAGE", image);
+		try
+		{
+			// "Да" opens the picker; its image goes to the Dialog agent as the feedback (8 x 4 pixels of 4 bytes).
+			TouchConsole.Run("tap", "Page_Dialog", "DialogButtonClickHandler", "Да");
+			Func<int[]> sent = () =>
+			{
+				LitJson.JsonData store = LitJson.JsonMapper.ToObject(File.ReadAllText(Path.Combine(backend.DataDir, "store.json")));
+				return store.Keys.Contains("feedback") ? Enumerable.Range(0, store["feedback"].Count).Select(i => Convert.FromBase64String((string)store["feedback"][i]["image"]).Length).ToArray() : new int[0];
+			};
+			Assert.True(Player.RunUntil(() => sent().Contains(8 * 4 * 4), 10), string.Join(" ", sent()));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("PICK_IMAGE", null);
+		}
+	}
+
+	[Fact]
 	public void HistoryAndUnreadCountComeBackAfterRestart()
 	{
 		OpenDialog();
