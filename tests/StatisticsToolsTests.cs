@@ -144,7 +144,23 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		Assert.True(App.WaitFor(() => App.Shown("Page_Answer").Contains("System:\nВас зовут root."), 10), App.Shown("Page_Answer"));
 	}
 
-	// A plain user sees no admin items on the cube, and the server keeps its rules from him.
+	// Issue 15: a ROOT user's chat with the system goes into the developer log file, both ways.
+	[Fact]
+	public void DeveloperLogFileKeepsTheChatWithTheSystem()
+	{
+		File.Delete("log.txt");
+		Chat.chat_inited = false;
+		LogIn("root", "pw");
+		Assert.True(App.WaitFor(() => Chat.chat_inited, 10));
+		TouchConsole.Run("type", "Page_Dialog", "labelInput", "как дела");
+		Tap("Page_Dialog", "SendMessage");
+		Player.RunFor(1);
+		Tap("Page_Dialog", "SendMessage");
+		Assert.True(Player.RunUntil(() => File.Exists("log.txt") && File.ReadAllText("log.txt").Contains("< From system: {\"command\":\"text\""), 10), App.Screen());
+		Assert.StartsWith("> To system: как дела\r\n", File.ReadAllText("log.txt"));
+	}
+
+	// A plain user sees no admin items on the cube nor writes the developer log, and the server keeps its rules from him.
 	[Fact]
 	public void PlainUserSeesNoAdminPartsAndCannotSetRules()
 	{
@@ -153,6 +169,8 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		Assert.True(App.WaitFor(() => App.IsOpen("Cube MainMenu"), 5));
 		Assert.False(TouchConsole.Page("Cube MainMenu").transform.Find("Item Admin").gameObject.activeSelf);
 		Assert.False(TouchConsole.Page("Cube MainMenu").transform.Find("Item Log").gameObject.activeSelf);
+		EventDispatcher.SendEvent(EventName.LogFileAdd, "> To system: alice");
+		Assert.False(File.Exists("log.txt") && File.ReadAllText("log.txt").Contains("alice"));
 		Probe results = Probe.Listen(EventName.JobResult);
 		EventDispatcher.SendEvent(EventName.Request, "NodeJSAgent", "setRules", "{\"rules\":[{\"id\":0,\"name\":\"x\"}]}");
 		Player.RunUntil(() => results.Heard.Any(r => ((DC_Job)r[0]).method.name == "setRules"), 3);
