@@ -71,6 +71,19 @@ public class AssistantChatTests : IDisposable
 		return TouchConsole.Page("Page_Dialog").GetComponentsInChildren<Caltevex.UIButton>().FirstOrDefault(b => b.text == text);
 	}
 
+	// The spoken answers are skipped with Return (the Stop button) until the question's button shows with its label.
+	static void AwaitButton(string text)
+	{
+		Assert.True(App.WaitFor(() =>
+		{
+			if (Synthesis.talk)
+			{
+				Player.PressKey(KeyCode.Return);
+			}
+			return Button(text) != null;
+		}, 30), App.Screen());
+	}
+
 	[Fact]
 	public void TwoMessagesAreAnsweredTypedOutAndSpoken()
 	{
@@ -101,15 +114,7 @@ public class AssistantChatTests : IDisposable
 	{
 		OpenDialog();
 		Send("какая завтра погода?");
-		// The spoken answers are skipped with Return (the Stop button) until the question's buttons show.
-		Assert.True(Player.RunUntil(() =>
-		{
-			if (Synthesis.talk)
-			{
-				Player.PressKey(KeyCode.Return);
-			}
-			return Button("погода") != null;
-		}, 30), App.Screen());
+		AwaitButton("погода");
 		Assert.NotNull(Button("завтра"));
 		Button("погода").skin_button.onClick.Invoke();
 		Assert.True(Player.RunUntil(() => SystemTexts().Any(t => t.StartsWith("Вы выбрали «погода»")), 20), App.Screen());
@@ -121,14 +126,7 @@ public class AssistantChatTests : IDisposable
 	{
 		OpenDialog();
 		Send("хочу оставить отзыв");
-		Assert.True(App.WaitFor(() =>
-		{
-			if (Synthesis.talk)
-			{
-				Player.PressKey(KeyCode.Return);
-			}
-			return Button("Да") != null;
-		}, 30), App.Screen());
+		AwaitButton("Да");
 		string image = Path.Combine(backend.DataDir, "feedback.png");
 		File.WriteAllBytes(image, new Texture2D(8, 4).EncodeToPNG());
 		Environment.SetEnvironmentVariable("PICK_IMAGE", image);
