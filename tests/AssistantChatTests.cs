@@ -38,7 +38,7 @@ public class AssistantChatTests : IDisposable
 	}
 
 	// Types into the dialog's input and taps send; a word the spell-check has not confirmed yet holds the first tap, so it taps again.
-	static void Send(string text)
+	internal static void Send(string text)
 	{
 		TouchConsole.Run("type", "Page_Dialog", "labelInput", text);
 		TouchConsole.Run("tap", "Page_Dialog", "SendMessage");

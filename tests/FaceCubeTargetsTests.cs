@@ -110,7 +110,7 @@ public class FaceCubeTargetsTests : IDisposable
 		Probe requests = Probe.Listen(EventName.Request);
 		// The microphone hears the stand-in's own voice saying the word, then the user taps the microphone off.
 		Environment.SetEnvironmentVariable("MIC_WAV", wav);
-		App.WaitFor(() => false, 2);
+		Player.RunFor(2);
 		TouchConsole.Run("tap", "UISpeech", "MicOff");
 		Assert.True(App.WaitFor(() => App.Shown("UISpeech").Contains("field Skin: привет"), 10), App.Screen());
 		Assert.Equal("getYandexASR", (string)requests.Heard.Single(r => (string)r[0] == "JavaAsrAgent")[1]);

@@ -152,10 +152,7 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		Chat.chat_inited = false;
 		LogIn("root", "pw");
 		Assert.True(App.WaitFor(() => Chat.chat_inited, 10));
-		TouchConsole.Run("type", "Page_Dialog", "labelInput", "как дела");
-		Tap("Page_Dialog", "SendMessage");
-		Player.RunFor(1);
-		Tap("Page_Dialog", "SendMessage");
+		AssistantChatTests.Send("как дела");
 		Assert.True(Player.RunUntil(() => File.Exists("log.txt") && File.ReadAllText("log.txt").Contains("< From system: {\"command\":\"text\""), 10), App.Screen());
 		Assert.StartsWith("> To system: как дела\r\n", File.ReadAllText("log.txt"));
 	}

@@ -47,10 +47,10 @@ namespace UnityEngine
 				return 0;
 			}
 			string file = Environment.GetEnvironmentVariable("MIC_WAV");
-			if (devices.Length > 0 && file != s_Heard)
+			if (file != s_Heard)
 			{
 				s_Heard = file;
-				AudioClip wav = AudioClip.FromWav(File.ReadAllBytes(file), "mic");
+				AudioClip wav = devices.Length > 0 ? AudioClip.FromWav(File.ReadAllBytes(file), "mic") : null;
 				s_Source = wav == null ? null : Resample(wav, s_Clip.frequency);
 				s_SourceStart = s_Written;
 			}
