@@ -102,6 +102,12 @@ public static class TouchConsole
 				pages.Add(child.gameObject);
 			}
 		}
+		// Jarvis's root items while they show.
+		Jarvis jarvis = UnityEngine.Object.FindObjectOfType<Jarvis>();
+		if (jarvis != null && jarvis.rootInterface.gameObject.activeSelf)
+		{
+			pages.Add(jarvis.gameObject);
+		}
 		return pages;
 	}
 

@@ -115,11 +115,12 @@ public static class App
 	{
 		File.Delete(Path.Combine(dataPath, "PlayerPrefs.json"));
 		Player.Reset();
-		// As a new process: the settings a login loaded stay in the app's statics, so that the next login wouldn't ask again.
+		// As a new process: the settings a login loaded stay in the app's statics, so that the next login wouldn't ask again; the Messenger's listeners of the last scene's pages stay too.
 		UserData.settings = null;
 		UserData.clientSettings = UserData.friendSettings = null;
 		UserData.groups = null;
 		UserData.friends = null;
+		MessengerInternal.eventTable.Clear();
 		PlayerPrefs.SetString("login_server", "localhost");
 		Scene.Build();
 		WaitFor(() => IsOpen("Page_3D_Login") || IsOpen("Modal_Message"), 15);

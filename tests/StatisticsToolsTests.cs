@@ -98,7 +98,10 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		Tap("Page_3D_BottomMenu", "Menu_Jarvis");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_JarvisSetup") && App.Shown("Page_3D_Jarvis").Contains("Всего юзеров: 2"), 10), App.Screen());
 		TouchConsole.Run("type", "Page_3D_Jarvis", "inputRoot", "брат");
-		Assert.True(App.WaitFor(() => UnityEngine.Object.FindObjectsOfType<JarvisItem>().Any(i => i.label.text == "бр"), 10));
+		Assert.True(App.WaitFor(() => App.Shown("Jarvis").Contains("text label: бр\n"), 10), App.Screen());
+		// The id mode asks for the roots' descriptions and labels each root item with its number.
+		TouchConsole.Run("tap", "Page_JarvisSetup/selDrop", "set_value", "9");
+		Assert.True(App.WaitFor(() => App.Shown("Jarvis").Contains("text label: " + Caltevex.Lib.GetIDByRoot("а") + "\n"), 10), App.Shown("Jarvis"));
 
 		Player.RunUntil(() => false, 1.5);
 		Tap("Page_3D_BottomMenu", "Menu_Face");
@@ -130,6 +133,35 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 	static void MenuReady()
 	{
 		Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIPage_3D_BottomMenu>().timerWait <= 0, 5));
+	}
+
+	// Issue 14: a created target's questions, asked in the target chat, are listed on its history page.
+	[Fact]
+	public void TargetHistoryListsTheQuestionsOfTheTargetChat()
+	{
+		LogIn("alice", "secret");
+		MenuReady();
+		Tap("Page_3D_BottomMenu", "Menu_Targets");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_TargetList"), 5), App.Screen());
+		// The list's own getUserData reply comes first: had it come after the save, no target would be current.
+		Player.RunUntil(() => false, 2);
+		Tap("Page_TargetList", "CreateNewTarget");
+		// The page's open animation starts after its delay: a person taps after it.
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_NewEditTarget"), 5), App.Screen());
+		Player.RunUntil(() => false, 0.6);
+		TouchConsole.Run("type", "Page_NewEditTarget", "input_word_label", "бизнес");
+		Tap("Page_NewEditTarget", "SaveTarget");
+		Assert.True(App.WaitFor(() => App.Shown("Page_NewEditTarget").Contains("Text: 20.0%"), 10), App.Screen());
+		MenuReady();
+		Tap("Page_3D_BottomMenu", "GotoTargetChat");
+		// The question shows on the face first, then in the chat.
+		Assert.True(App.WaitFor(() => App.Screen().Contains("Зачем вам цель «бизнес»?"), 10), App.Screen());
+		MenuReady();
+		Tap("Page_3D_BottomMenu", "Menu_Targets");
+		Assert.True(App.WaitFor(() => App.Shown("Page_TargetList").Contains("Text: бизнес"), 10), App.Screen());
+		Tap("Page_TargetList/бизнес", "OpenDialog");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_History"), 5), App.Screen());
+		Assert.Contains("Text: Что мешает цели «бизнес»?", App.Shown("Page_3D_History"));
 	}
 
 	// Issue 14: the Answer page asks the Answer agent and shows its reply.
