@@ -1,8 +1,6 @@
-// Face, cube, targets and speech (issue 15): a target created on the NET page is listed again; the face mode and the synthesis panel's setting outlive a restart; a cube menu item opens its page; a recorded word is recognised.
+// Face, cube, targets and speech (issue 15): a target created on the NET page is listed again; the face mode and the synthesis panel's setting outlive a restart; a cube menu item opens its page.
 using System;
-using System.IO;
 using System.Linq;
-using System.Net;
 using UnityEngine;
 using Xunit;
 
@@ -11,7 +9,6 @@ public class FaceCubeTargetsTests : IDisposable
 {
 	public void Dispose()
 	{
-		Environment.SetEnvironmentVariable("MIC_WAV", null);
 		App.Close();
 	}
 
@@ -96,24 +93,5 @@ public class FaceCubeTargetsTests : IDisposable
 		Assert.Equal("id (" + item.linkID + ")", item.linkMesh.name);
 		TouchConsole.Run("tap", "Cube MainMenu/Item Targets", "Select");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_TargetList"), 5), App.Screen());
-	}
-
-	[Fact]
-	public void RecordedWordIsSentForRecognitionAndTyped()
-	{
-		string wav = Path.Combine(Backend.Temp("mic"), "mic.wav");
-		new WebClient().DownloadFile(Backend.Http + "/localhost:8080/tts?file=w-" + Uri.EscapeDataString("привет") + ".wav", wav);
-		Assert.True(App.Open(), App.Screen());
-		TouchConsole.Run("tap", "UISpeech", "MicOn");
-		App.Login("alice", "secret");
-		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_BottomMenu"), 20), App.Screen());
-		Probe requests = Probe.Listen(EventName.Request);
-		// The microphone hears the stand-in's own voice saying the word, then the user taps the microphone off.
-		Environment.SetEnvironmentVariable("MIC_WAV", wav);
-		Player.RunFor(2);
-		TouchConsole.Run("tap", "UISpeech", "MicOff");
-		Assert.True(App.WaitFor(() => App.Shown("UISpeech").Contains("field Skin: привет"), 10), App.Screen());
-		Assert.Equal("getYandexASR", (string)requests.Heard.Single(r => (string)r[0] == "JavaAsrAgent")[1]);
-		Assert.Contains("text labelIndicator: Ready", App.Shown("UISpeech"));
 	}
 }

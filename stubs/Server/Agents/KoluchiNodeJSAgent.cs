@@ -1,4 +1,4 @@
-// Stand-in of the Koluchi NodeJS agent: a root's description (by name, by id, or the root of a word), computed from the user's stored words.
+// Stand-in of the Koluchi NodeJS agent: a root's description (by name, or the root of a word), computed from the user's stored words.
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -11,14 +11,6 @@ namespace ServerStub
 		public string getRootByName(Job job)
 		{
 			return RootInfo(job, (string)job.Data["name"] ?? "");
-		}
-
-		// {"id":"<id>"} -> as getRootByName.
-		public string getRootById(Job job)
-		{
-			int id;
-			int.TryParse((string)job.Data["id"], out id);
-			return RootInfo(job, RootCatalog.RootById(id));
 		}
 
 		// {"word":"брат"} -> as getRootByName, for the word's root.

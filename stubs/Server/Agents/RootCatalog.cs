@@ -45,20 +45,6 @@ namespace ServerStub
 			return id;
 		}
 
-		public static string RootById(int id)
-		{
-			string root = "";
-			while (id > 0)
-			{
-				int digit = id % 23;
-				if (digit == 0)
-					return "";
-				root = Letters[digit - 1] + root;
-				id /= 23;
-			}
-			return root;
-		}
-
 		// A letter's place on a sphere of radius 1000 (evenly spread in id order); a longer root sits at the sum of its letters' places.
 		public static double[] Place(string root)
 		{

@@ -23,8 +23,6 @@ namespace ServerStub
 
 		readonly Store store;
 		readonly string dir;
-		// The folder of the word files (JavaAsrAgent compares recordings with them).
-		public string Folder { get { return dir; } }
 		// One lock per word name, so that different words are made at the same time.
 		readonly ConcurrentDictionary<string, object> locks = new ConcurrentDictionary<string, object>();
 
