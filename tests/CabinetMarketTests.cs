@@ -52,7 +52,12 @@ public class CabinetMarketTests : IDisposable
 		Do("type", "Page_Cabinet", "labelInputMoth", "13");
 		Do("type", "Page_Cabinet", "labelInputYear", "1850");
 		Do("type", "Page_Cabinet", "labelInputCity", "Москва");
-		Do("tap", "Page_Cabinet", "CheckDate");
+		Do("check", "Page_Cabinet", "checkFemale");
+		// Tab leaves the year (the window takes input once open): its end of edit corrects the date.
+		Player.RunFor(0.2);
+		Do("tap", "Page_Cabinet/labelInputYear", "ActivateInputField");
+		Do("key", "Tab");
+		Player.RunFor(0.5);
 		Do("tap", "Page_Cabinet", "Save");
 		Assert.Contains("Профиль сохранён", Opened("Modal_Message"));
 		Assert.Contains("1900-12-31", Store());
@@ -60,6 +65,9 @@ public class CabinetMarketTests : IDisposable
 		Do("tap", "MainController", "Show_Cabinet");
 		Player.RunFor(2);
 		Assert.Contains("31.12.1900", App.Shown("Page_Cabinet"));
+		Do("tap", "Page_Cabinet", "EditProfile");
+		Player.RunFor(0.2);
+		Assert.Contains("box checkFemale: on", App.Shown("Page_Cabinet"));
 		Do("tap", "Page_Cabinet", "UserRemoveDialog");
 		Assert.Contains("Удалить аккаунт alice", Opened("Modal_Dialog"));
 		Do("tap", "Modal_Dialog", "Ok");
@@ -75,6 +83,8 @@ public class CabinetMarketTests : IDisposable
 		Opened("Page_Setup");
 		Do("check", "Page_Setup", "checkSetup1");
 		Do("check", "Page_Setup", "checkSound");
+		// The finger picks the third quality in the drop-down.
+		UnityEngine.Object.FindObjectOfType<UIPage_Setup>().selQuality.value = 2;
 		Assert.Equal(0, PlayerPrefs.GetInt(UserData.ownerUser.id + "OFFLINE_NOTIFICATION", 1));
 		Player.Reset();
 		Scene.Build();
@@ -86,6 +96,7 @@ public class CabinetMarketTests : IDisposable
 		Assert.Contains("box checkSetup1: off", shown);
 		Assert.Contains("box checkSound: off", shown);
 		Assert.Contains("box checkSetup2: on", shown);
+		Assert.Equal(8, QualitySettings.GetQualityLevel());
 	}
 
 	[Fact]
