@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class FriendsTests : IDisposable
@@ -77,23 +78,34 @@ public class FriendsTests : IDisposable
 	[Fact]
 	public void SearchShowsCandidatesOnTheCubeAndSaysWhenNoneMatch()
 	{
+		// bob lives 36 km from alice.
+		LogIn("bob", "secret2");
+		LocationTests.SetCity("Rivermouth");
+		Do("tap", "Page_3D_BottomMenu", "LogOut");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Login") && !App.IsOpen("Page_3D_BottomMenu"), 15), App.Screen());
 		LogIn("alice", "secret");
+		LocationTests.SetCity("Riverton");
 		Find("nobody", "Modal_Message", "Нет запрашиваемого юзера");
 		FindForm();
+		// Ticking the distance asks for her position again.
+		Do("check", "Page_FindFriend", "checkboxDist");
+		Player.RunFor(1);
 		Do("tap", "Page_FindFriend", "UserFind");
-		Shows("Cube Six Friends", "Text: bob");
+		Shows("Cube Six Friends", "км");
 		Do("tap", "Cube Six Friends/bob", "Select");
 		Shows("Page_3D_BG", "Прямой кандидат");
 		Do("tap", "Cube Six Friends/bob", "Select");
 		Shows("Page_FriendInfo", "labelFullName: bob");
 
 		FindForm();
-		Do("tap", "Page_FindFriend", "OpenTownFromText");
+		// A finger on the town box.
+		GameObject town = UnityEngine.Object.FindObjectOfType<UIPage_FindFriends>().checkboxTown.skin.gameObject;
+		ExecuteEvents.Execute(town, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_FindTown"), 5));
-		Do("type", "Page_FindTown", "inputField", "Riv");
-		Shows("Page_FindTown", "label: Riverton, North Province, Westland");
-		Do("tap", "Page_FindTown/Riverton, North Province, Westland", "Select");
-		Shows("Page_FindFriend", "labelTown: Riverton");
+		Do("type", "Page_FindTown", "inputField", "Hil");
+		Shows("Page_FindTown", "label: Hillview, South Province, Westland");
+		Do("tap", "Page_FindTown/Hillview, South Province, Westland", "Select");
+		Shows("Page_FindFriend", "labelTown: Hillview");
 		Do("tap", "Page_FindFriend", "UserFind");
 		Shows("Modal_Message", "Не найдено ни одного кандидата");
 	}

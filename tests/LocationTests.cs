@@ -17,7 +17,7 @@ public class LocationTests : IDisposable
 		App.Close();
 	}
 
-	static void SetCity(string city)
+	internal static void SetCity(string city)
 	{
 		Probe replies = Probe.Listen(EventName.JobResult);
 		EventDispatcher.SendEvent(EventName.Request, "NodeJSAgent", "setSimpleUserInfo", "{\"username\":\"alice\",\"birthday\":\"1990-01-01 12:00:01\",\"country\":\"\",\"city\":\"" + city + "\",\"sex\":0,\"fullName\":\"alice\"}");
