@@ -40,6 +40,8 @@ public class StartTests : IDisposable
 	[Fact]
 	public void LoginPageExitQuitsTheApp()
 	{
+		// Once the page has opened, its close outlasts the quit's wait.
+		Player.RunFor(1);
 		TouchConsole.Run("tap", "Page_3D_Login", "Exit");
 		Assert.True(Player.RunUntil(() => Player.IsQuitting, 3));
 	}

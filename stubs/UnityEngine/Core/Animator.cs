@@ -1,5 +1,6 @@
 // Stand-in of Unity's Animator: holds its parameters; no clips. A view may give it "events" and "length": when code changes
-// a parameter's value, the first event is sent to the object at once and the rest after `length` seconds, as clip events would.
+// a parameter's value, the first event is sent to the object at once and the rest after `length` seconds, as clip events would;
+// when a bool goes back to false, the clip plays reversed: the last event at once, the others after `length`, last to first.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -21,13 +22,13 @@ namespace UnityEngine
 			{
 				return;
 			}
-			Changed();
+			Changed(!value);
 		}
 
 		public void SetTrigger(string name)
 		{
 			parameters[name] = true;
-			Changed();
+			Changed(false);
 		}
 
 		public void Play(string stateName, int layer, float normalizedTime)
@@ -45,7 +46,7 @@ namespace UnityEngine
 			Player.CancelTimers(a => a.Target is Pending && ((Pending)a.Target).animator == this);
 		}
 
-		void Changed()
+		void Changed(bool back)
 		{
 			if (!isActiveAndEnabled)
 			{
@@ -56,11 +57,16 @@ namespace UnityEngine
 			{
 				return;
 			}
-			if (events.Count > 1)
+			List<string> clip = new List<string>(events);
+			if (back)
 			{
-				Player.After(length, new Pending(this, events.GetRange(1, events.Count - 1)).Fire);
+				clip.Reverse();
 			}
-			gameObject.SendMessage(events[0], SendMessageOptions.DontRequireReceiver);
+			if (clip.Count > 1)
+			{
+				Player.After(length, new Pending(this, clip.GetRange(1, clip.Count - 1)).Fire);
+			}
+			gameObject.SendMessage(clip[0], SendMessageOptions.DontRequireReceiver);
 		}
 
 		sealed class Pending
