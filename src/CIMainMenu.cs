@@ -25,16 +25,16 @@ public class CIMainMenu : MonoBehaviour {
 				MainController.stat_controller.ShowStatisticList();
 				break;
 			case "Targets":
-				MainController.ShowTargetsList();
+				StartCoroutine(ShowAfterHide(MainController.ShowTargetsList));
 				break;
 			case "Setup":
-				MainController.Show_Setup();
+				StartCoroutine(ShowAfterHide(MainController.Show_Setup));
 				break;
 			case "Cabinet":
-				MainController.Show_Cabinet();
+				StartCoroutine(ShowAfterHide(MainController.Show_Cabinet));
 				break;
 			case "Admin":
-				StartCoroutine(AdminRulesShow());
+				StartCoroutine(ShowAfterHide(() => EventDispatcher.SendEvent(EventName.WindowShow, "Page_AdminRules", 0.5f)));
 				break;
 			case "Log":
 				EventDispatcher.SendEvent(EventName.LogWindowShow);
@@ -45,9 +45,9 @@ public class CIMainMenu : MonoBehaviour {
 		}
 	}
 
-	// The item's Select hides the 2D windows after this handler returns, so the rules page opens a frame later.
-	IEnumerator AdminRulesShow() {
+	// The item's Select hides the 2D windows after this handler returns, so its page opens a frame later.
+	IEnumerator ShowAfterHide(System.Action show) {
 		yield return null;
-		EventDispatcher.SendEvent(EventName.WindowShow, "Page_AdminRules", 0.5f);
+		show();
 	}
 }

@@ -1,4 +1,4 @@
-// Face, cube, targets and speech (issue 15): a target created on the NET page is listed again; the face mode and the synthesis panel's setting outlive a restart; a cube menu item opens its page; a recorded word is recognised.
+// Face, cube, targets and speech (issue 15): a target created on the NET page is listed again; the face mode and the synthesis panel's setting outlive a restart; a cube menu item opens the list; a recorded word is recognised.
 using System;
 using System.IO;
 using System.Linq;
@@ -52,6 +52,17 @@ public class FaceCubeTargetsTests : IDisposable
 		TouchConsole.Run("type", "Page_NewEditTarget", "input_word_label", "Бизнес");
 		TouchConsole.Run("tap", "Page_NewEditTarget", "SaveTarget");
 		Assert.Equal("Цель должна быть уникальной!", (string)errors.Heard.Single()[0]);
+
+		// The cube's menu item, on its mesh, opens the list too; the list closes when the next screen opens.
+		TouchConsole.Run("tap", "MainController", "Show_MainCube");
+		Assert.True(App.WaitFor(() => App.IsOpen("Cube MainMenu"), 5), App.Screen());
+		CubeItem item = TouchConsole.Page("Cube MainMenu").transform.Find("Item Targets").GetComponent<CubeItem>();
+		Assert.Equal("id (" + item.linkID + ")", item.linkMesh.name);
+		TouchConsole.Run("tap", "Cube MainMenu/Item Targets", "Select");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_TargetList") && App.Shown("Page_TargetList").Contains("text Text: бизнес"), 5), App.Screen());
+		WaitOpenAnimation();
+		TouchConsole.Run("tap", "MainController", "Show_Setup");
+		Assert.True(App.WaitFor(() => !App.IsOpen("Page_TargetList"), 5), App.Screen());
 	}
 
 	// A window starts its open animation only after its show delay (up to 0.5 s); one closed before that never
@@ -84,18 +95,6 @@ public class FaceCubeTargetsTests : IDisposable
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Login"), 15), App.Screen());
 		Assert.Equal(0.35f, Main.setting.valuePhonemes);
 		Assert.Equal("1", Chat.synthesMode);
-	}
-
-	[Fact]
-	public void CubeMenuItemSitsOnItsMeshAndOpensTheTargetList()
-	{
-		LogIn();
-		TouchConsole.Run("tap", "MainController", "Show_MainCube");
-		Assert.True(App.WaitFor(() => App.IsOpen("Cube MainMenu"), 5), App.Screen());
-		CubeItem item = TouchConsole.Page("Cube MainMenu").transform.Find("Item Targets").GetComponent<CubeItem>();
-		Assert.Equal("id (" + item.linkID + ")", item.linkMesh.name);
-		TouchConsole.Run("tap", "Cube MainMenu/Item Targets", "Select");
-		Assert.True(App.WaitFor(() => App.IsOpen("Page_TargetList"), 5), App.Screen());
 	}
 
 	[Fact]
