@@ -6,11 +6,12 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class TouchConsole
 {
-	public const string Help = "pages | show PAGE | type PAGE FIELD TEXT | check PAGE BOX | tap PAGE|MainController METHOD [ARG...] | key KEY | wait SECONDS | quit";
+	public const string Help = "pages | show PAGE | type PAGE FIELD TEXT | check PAGE BOX | tap PAGE|MainController METHOD [ARG...] | press PAGE[/ROW] BUTTON | key KEY | wait SECONDS | quit";
 
 	// Reads lines on a thread of its own; each command runs on the main thread between frames.
 	public static void Start()
@@ -69,6 +70,8 @@ public static class TouchConsole
 				return toggle.isOn ? "checked" : "unchecked";
 			case "tap":
 				return Tap(words[1], words[2], words.Skip(3).ToArray());
+			case "press":
+				return Press(words[1], words[2]);
 			case "key":
 				Player.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
 				return "pressed " + words[1];
@@ -93,6 +96,9 @@ public static class TouchConsole
 				}
 			}
 		}
+		// The scene's splitter and loading screen.
+		pages.Add(UnityEngine.Object.FindObjectOfType<UISplitter>().gameObject);
+		pages.Add(UnityEngine.Object.FindObjectOfType<UILoading>().gameObject);
 		// The face of the cube that shows, with its items.
 		Cube cube = UnityEngine.Object.FindObjectOfType<Cube>();
 		if (cube != null && Cube.active)
@@ -202,6 +208,37 @@ public static class TouchConsole
 			}
 		}
 		throw new ArgumentException("no handler " + method + " on " + target);
+	}
+
+	// Presses a button as a finger would (a click: its onClick, if it is active and enabled): the page's button named as `show` lists it
+	// or showing the text BUTTON; PAGE/ROW presses the one nearest to the row named ROW or showing the text ROW.
+	static string Press(string target, string name)
+	{
+		string[] parts = target.Split(new[] { '/' }, 2);
+		Transform page = Page(parts[0]).transform;
+		Button button = page.GetComponentsInChildren<Button>()
+			.Where(b => Name(b) == name || b.name == name || b.GetComponentsInChildren<Text>().Any(t => t.text == name))
+			.OrderBy(b => parts.Length == 2 ? RowDistance(b.transform, page, parts[1]) : 0).FirstOrDefault();
+		if (button == null || (parts.Length == 2 && RowDistance(button.transform, page, parts[1]) == int.MaxValue))
+		{
+			throw new ArgumentException("no button " + name + " on " + target);
+		}
+		ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		return button.interactable ? "pressed " + name : name + " is disabled";
+	}
+
+	// How many levels up from a control its row is (an object named ROW or showing the text ROW), below the page.
+	static int RowDistance(Transform control, Transform page, string row)
+	{
+		int up = 0;
+		for (Transform t = control; t != page; t = t.parent, up++)
+		{
+			if (t.name == row || t.GetComponentsInChildren<Text>().Any(x => x.text == row))
+			{
+				return up;
+			}
+		}
+		return int.MaxValue;
 	}
 
 	static string Invoke(object target, Type type, string method, string[] args)

@@ -127,6 +127,11 @@ public class CabinetMarketTests : IDisposable
 		string market = Opened("Page_RightMarket");
 		Assert.Contains("Рекомендованное", market);
 		Assert.Contains("Лекции", market);
+		// A second category's button shows its items, with their choice of subscriptions.
+		Do("press", "Page_RightMarket", "Статистика");
+		Assert.True(App.WaitFor(() => App.Shown("Page_RightMarket").Contains("main_label: Выберите подписку:"), 3), App.Screen());
+		Do("press", "Page_RightMarket", "Лекции");
+		Player.RunFrames(2);
 		OpenBuy();
 		Do("tap", "Modal_MarketBuy", "ShowTerms");
 		Assert.Contains("Стоимость услуги: 105 (базовая цена 100)", Opened("Modal_Terms"));

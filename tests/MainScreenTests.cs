@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 [Collection("backend")]
@@ -76,10 +75,9 @@ public class MainScreenTests : IDisposable
 		Tap("Page_3D_BottomMenu", "Menu_Cube", "Page_3D_Cube");
 		Tap("Page_3D_BottomMenu", "OpenMarket", "Page_RightMarket");
 		// The market is a split screen: the splitter's buttons show.
-		GameObject splitterButton = GameObject.Find("UISplitter").transform.Find("buttonL").gameObject;
-		Assert.True(splitterButton.activeSelf);
+		Assert.Contains("button buttonL", App.Shown("UISplitter"));
 		Tap("Page_3D_BottomMenu", "ShowFriendMessages", "Page_3D_FriendMessages");
-		Assert.False(splitterButton.activeSelf);
+		Assert.DoesNotContain("buttonL", App.Shown("UISplitter"));
 		Tap("Page_3D_BottomMenu", "Menu_Friends", "Page_3D_Groups");
 		Tap("Page_3D_BottomMenu", "Menu_Face", "Page_Dialog");
 		Assert.True(App.IsOpen("Page_3D_Face"));
@@ -96,7 +94,7 @@ public class MainScreenTests : IDisposable
 		TouchConsole.Run("tap", "Page_3D_BG", "ShowTopMenu");
 		Player.RunFrames(2);
 		Assert.Contains("button find_friend_btn", App.Shown("Page_3D_BG"));
-		TouchConsole.Page("Page_3D_BG").transform.Find("Window/TopMenu/find_friend_btn").GetComponent<Button>().onClick.Invoke();
+		TouchConsole.Run("press", "Page_3D_BG", "find_friend_btn");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_FindFriend"), 3), App.Screen());
 		Assert.DoesNotContain("find_friend_btn", App.Shown("Page_3D_BG"));
 		// The 3D background types the page's title.
