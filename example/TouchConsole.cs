@@ -65,8 +65,9 @@ public static class TouchConsole
 				Field(Page(words[1]), words[2]).text = words.Length > 3 ? words[3] : string.Empty;
 				return "typed";
 			case "check":
+				// A finger on the box: its click flips it and reaches the box's other click handlers.
 				Toggle toggle = Box(Page(words[1]), words[2]);
-				toggle.isOn = !toggle.isOn;
+				ExecuteEvents.Execute(toggle.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 				return toggle.isOn ? "checked" : "unchecked";
 			case "tap":
 				return Tap(words[1], words[2], words.Skip(3).ToArray());

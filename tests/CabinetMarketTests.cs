@@ -52,9 +52,9 @@ public class CabinetMarketTests : IDisposable
 		Do("type", "Page_Cabinet", "labelInputMoth", "13");
 		Do("type", "Page_Cabinet", "labelInputYear", "1850");
 		Do("type", "Page_Cabinet", "labelInputCity", "Москва");
-		Do("check", "Page_Cabinet", "checkFemale");
-		// Tab leaves the year (the window takes input once open): its end of edit corrects the date.
+		// The window takes a finger once open; Tab leaves the year: its end of edit corrects the date.
 		Player.RunFor(0.2);
+		Do("check", "Page_Cabinet", "checkFemale");
 		Do("tap", "Page_Cabinet/labelInputYear", "ActivateInputField");
 		Do("key", "Tab");
 		Player.RunFor(0.5);
@@ -81,6 +81,7 @@ public class CabinetMarketTests : IDisposable
 	{
 		Do("tap", "MainController", "Show_Setup");
 		Opened("Page_Setup");
+		Player.RunFor(0.2);
 		Do("check", "Page_Setup", "checkSetup1");
 		Do("check", "Page_Setup", "checkSound");
 		// The finger picks the third quality in the drop-down.

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 public class FriendsTests : IDisposable
@@ -98,9 +97,7 @@ public class FriendsTests : IDisposable
 		Shows("Page_FriendInfo", "labelFullName: bob");
 
 		FindForm();
-		// A finger on the town box.
-		GameObject town = UnityEngine.Object.FindObjectOfType<UIPage_FindFriends>().checkboxTown.skin.gameObject;
-		ExecuteEvents.Execute(town, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		Do("check", "Page_FindFriend", "checkboxTown");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_FindTown"), 5));
 		Do("type", "Page_FindTown", "inputField", "Hil");
 		Shows("Page_FindTown", "label: Hillview, South Province, Westland");
