@@ -86,13 +86,13 @@ public class ChatModelV2
 		{
 			last_system_dialog_in_history = message.system_dialog_data;
 		}
-		if (is_history_loaded)
-		{
-			history.Add(message);
-		}
-		else
+		if (!is_history_loaded)
 		{
 			current_messages.Add(message);
+		}
+		else if (message.additional_info == null || !HistoryContains(message))
+		{
+			history.Add(message);
 		}
 		if (!Chat.is_chat_open || Chat.currentUser.id.Split('@')[0] != user_name)
 		{

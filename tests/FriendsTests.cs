@@ -1,4 +1,4 @@
-// Friends (issue 10) through the app, behind the licence: search, groups, the card, a request, its cancel, the refused accept, chat.
+// Friends (issue 10) through the app, behind the licence: search, groups, the card, a request, its cancel, the refused accept, chat with a message kept offline.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -159,12 +159,18 @@ public class FriendsTests : IDisposable
 			LogIn("alice", "secret");
 			AskBob();
 			Assert.True(App.WaitFor(() => { lock (toBob) return toBob.Exists(m => m.Contains("friends_changed")); }, 5));
+			// Alice away (the app closed): the message waits on the server; after her login it shows once, though the archive holds it too.
+			App.Close();
+			Assert.True(App.Open(), App.Screen());
 			Say(bob, Base64("привет, алиса"));
+			LogIn("alice", "secret");
 			ChatModelV2 chat = MainModel.instance.friends["bob@localhost"].user_chat;
 			Assert.True(App.WaitFor(() => chat.unread_messages_count == 1, 10));
 
+			Find("bob", "Page_FriendInfo", "buttonRemove: Отменить заявку");
 			Do("tap", "Page_FriendInfo", "FriendChat");
 			Shows("Page_Dialog", "Text: привет, алиса");
+			Assert.Single(App.Shown("Page_Dialog").Split('\n'), l => l.Contains("Text: привет, алиса"));
 			Assert.Equal(0, chat.unread_messages_count);
 			var dialog = TouchConsole.Page("Page_Dialog").GetComponent<UIPage_Dialog>();
 			Say(bob, "chs:t");
