@@ -814,9 +814,9 @@ public class UIPage_Statistic : MonoBehaviour
 
         }
 
-        MainModel.instance.stat_model.current_date_from = f;
+        MainModel.instance.stat_model.current_date_from = start_analysis_date = f;
 
-        MainModel.instance.stat_model.current_date_to = t;
+        MainModel.instance.stat_model.current_date_to = end_analysis_date = t;
 
         if( this.analysis_statistic_container.gameObject.activeSelf )
         {

@@ -62,7 +62,7 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		return TouchConsole.Run("tap", page, method);
 	}
 
-	// Issue 12: an uploaded text becomes my words and their analysis comes back; the root figures take the licence path (which also removes the page).
+	// Issue 12: an uploaded text becomes my words and their analysis comes back, for the chosen period; the root figures take the licence path (which also removes the page).
 	[Fact]
 	public void UploadedWordsAreAnalysedAndReadAloudWhileTheLicenceRefusesTheRoots()
 	{
@@ -74,6 +74,8 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		Probe analysis = Probe.Listen(EventName.ShowStatisticAnalysisData);
 		MainController.stat_controller.ShowStatisticList();
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_Statistic"), 5));
+		// The words are of a day long past: all time holds them, the last week doesn't.
+		TouchConsole.Run("type", "Page_Statistic", "test_date_txt", "2020-01-01");
 		Tap("Page_Statistic", "LoadTextForParse");
 		Assert.True(App.WaitFor(() => App.IsOpen("Modal_Message") && App.Shown("Modal_Message").Contains("Файл отправлен"), 30), App.Screen());
 		// The licence server refuses getRoots: the page goes and the payment offer is asked for.
@@ -85,6 +87,10 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		var data = (StatisticAnalysisData)analysis.Heard[0][0];
 		Assert.Matches("Слов: [1-9]", data.hex_statInfo);
 		Assert.Contains(data.result, r => r.Contains("брат"));
+		TouchConsole.Run("tap", "Page_Statistic/analysis_drop_date_button", "set_value", "1");
+		TouchConsole.Run("tap", "Page_Statistic", "ChangeTime", "analysis_drop_date_button");
+		Assert.True(App.WaitFor(() => analysis.Heard.Count > 1, 30), App.Screen());
+		Assert.DoesNotContain(((StatisticAnalysisData)analysis.Heard[1][0]).result, r => r.Contains("брат"));
 		Environment.SetEnvironmentVariable("PICK_TEXT", null);
 	}
 
