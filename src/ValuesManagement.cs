@@ -48,7 +48,7 @@ public class SpellChecking : MonoBehaviour {
 
     public static void InitUserDictionary(string dict)
     {
-        user_dict = dict;
+        user_dict = dict + " ";
     }
 
     public static void AddWordToUserDictionary(string word)

@@ -1,5 +1,5 @@
 // Chat with the assistant (issue 9): answers computed from the message, typed out and spoken by the face; a select answered by a tap;
-// history and unread counts after a restart; spell-check corrections; a TTS failure shows the answer without voice.
+// history and unread counts after a restart; spell-check corrections and the user's own words; a TTS failure shows the answer without voice.
 using System;
 using System.IO;
 using System.Linq;
@@ -187,6 +187,19 @@ public class AssistantChatTests : IDisposable
 		Player.RunFrames(2);
 		Assert.Contains("field labelInput: привет как ты", App.Shown("Page_Dialog"));
 		Assert.Null(Button("Оставить свой вариант"));
+
+		// A word kept as typed goes into the user dictionary: after a restart it is sent at the first tap.
+		TouchConsole.Run("type", "Page_Dialog", "labelInput", "крабля");
+		TouchConsole.Run("tap", "Page_Dialog", "SendMessage");
+		Assert.True(Player.RunUntil(() => Button("корабля") != null, 10), App.Screen());
+		Player.RunFrames(2);
+		Button("Оставить свой вариант").skin_button.onClick.Invoke();
+		App.Close();
+		Assert.True(App.Open(), App.Screen());
+		OpenDialog();
+		TouchConsole.Run("type", "Page_Dialog", "labelInput", "крабля");
+		TouchConsole.Run("tap", "Page_Dialog", "SendMessage");
+		Assert.True(App.WaitFor(() => App.Shown("Page_Dialog").Contains("text Text: крабля"), 5), App.Screen());
 	}
 
 	[Fact]
