@@ -10,7 +10,7 @@ using UnityEngine;
 
 public class SpeechSave : MonoBehaviour
 {
-    public static SpeechSaveStatus status;
+    public static SpeechSaveStatus status = SpeechSaveStatus.Wait;
     public static bool playOnSave = false;
 
     public int frequency = 16000;

@@ -1,4 +1,4 @@
-// The backend through the app (issue 6): login with SET_UID, SET_ROLE and XMPP; a wrong password; the licence server's refusal; XMPP messages, offline too.
+// The backend through the app (issue 6): login with SET_UID, SET_ROLE and XMPP, the microphone waiting; a wrong password; the licence server's refusal; XMPP messages, offline too.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,10 +34,15 @@ public class BackendTests : IDisposable
 	public void LoginGetsUidRoleAndXmpp()
 	{
 		Server.sourceAgentUid = string.Empty;
+		// The recorder's status as a new process starts it: it waits for MicOn, so nothing goes out for recognition.
+		typeof(SpeechSave).TypeInitializer?.Invoke(null, null);
+		Probe requests = Probe.Listen(EventName.Request);
 		LogIn("alice", "secret");
 		Assert.NotEqual(string.Empty, Server.sourceAgentUid);
 		Assert.Contains("USER", UserData.accessLevel);
 		Assert.Equal(1, PlayerPrefs.GetInt("login_autoConnect", 0));
+		Assert.Equal(SpeechSaveStatus.Wait, SpeechSave.status);
+		Assert.DoesNotContain(requests.Heard, r => (string)r[0] == Agent.JAVA_ARS_AGENT);
 	}
 
 	[Fact]
