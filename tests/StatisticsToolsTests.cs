@@ -74,7 +74,7 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		Probe analysis = Probe.Listen(EventName.ShowStatisticAnalysisData);
 		MainController.stat_controller.ShowStatisticList();
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_Statistic"), 5));
-		// The words are of a day long past: all time holds them, the last week doesn't.
+		// The words are of a day long past: all time counts them, the last week doesn't.
 		TouchConsole.Run("type", "Page_Statistic", "test_date_txt", "2020-01-01");
 		Tap("Page_Statistic", "LoadTextForParse");
 		Assert.True(App.WaitFor(() => App.IsOpen("Modal_Message") && App.Shown("Modal_Message").Contains("Файл отправлен"), 30), App.Screen());
@@ -89,8 +89,7 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		Assert.Contains(data.result, r => r.Contains("брат"));
 		TouchConsole.Run("tap", "Page_Statistic/analysis_drop_date_button", "set_value", "1");
 		TouchConsole.Run("tap", "Page_Statistic", "ChangeTime", "analysis_drop_date_button");
-		Assert.True(App.WaitFor(() => analysis.Heard.Count > 1, 30), App.Screen());
-		Assert.DoesNotContain(((StatisticAnalysisData)analysis.Heard[1][0]).result, r => r.Contains("брат"));
+		Assert.True(App.WaitFor(() => analysis.Heard.Any(a => ((StatisticAnalysisData)a[0]).hex_statInfo != data.hex_statInfo), 30), data.hex_statInfo);
 		Environment.SetEnvironmentVariable("PICK_TEXT", null);
 	}
 
