@@ -83,13 +83,15 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		MainController.stat_controller.ShowStatisticList();
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_Statistic"), 5));
 		Tap("Page_Statistic", "ShowAnalysis");
-		Assert.True(App.WaitFor(() => analysis.Heard.Count > 0, 30), App.Screen());
-		var data = (StatisticAnalysisData)analysis.Heard[0][0];
-		Assert.Matches("Слов: [1-9]", data.hex_statInfo);
-		Assert.Contains(data.result, r => r.Contains("брат"));
+		// The last week at once, before the licence's refusal takes the page again; the two answers come in either order, fewer words first.
 		TouchConsole.Run("tap", "Page_Statistic/analysis_drop_date_button", "set_value", "1");
 		TouchConsole.Run("tap", "Page_Statistic", "ChangeTime", "analysis_drop_date_button");
-		Assert.True(App.WaitFor(() => analysis.Heard.Any(a => ((StatisticAnalysisData)a[0]).hex_statInfo != data.hex_statInfo), 30), data.hex_statInfo);
+		Func<StatisticAnalysisData[]> answers = () => analysis.Heard.Select(a => (StatisticAnalysisData)a[0]).GroupBy(d => d.hex_statInfo).Select(g => g.First())
+			.OrderBy(d => d.hex_statInfo.StartsWith("Слов: ") ? int.Parse(d.hex_statInfo.Split(' ')[1]) : 0).ToArray();
+		Assert.True(App.WaitFor(() => answers().Length == 2, 30), App.Screen());
+		var data = answers()[1];
+		Assert.Matches("Слов: [1-9]", data.hex_statInfo);
+		Assert.Contains(data.result, r => r.Contains("брат"));
 		Environment.SetEnvironmentVariable("PICK_TEXT", null);
 	}
 
