@@ -62,7 +62,7 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		return TouchConsole.Run("tap", page, method);
 	}
 
-	// Issue 12: an uploaded text becomes my words and their analysis comes back; the root figures take the licence path (which also removes the page).
+	// Issue 12: an uploaded text becomes my words and their analysis comes back, for the chosen period; the root figures take the licence path (which also removes the page).
 	[Fact]
 	public void UploadedWordsAreAnalysedAndReadAloudWhileTheLicenceRefusesTheRoots()
 	{
@@ -74,6 +74,8 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		Probe analysis = Probe.Listen(EventName.ShowStatisticAnalysisData);
 		MainController.stat_controller.ShowStatisticList();
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_Statistic"), 5));
+		// The words are of a day long past: all time counts them, the last week doesn't.
+		TouchConsole.Run("type", "Page_Statistic", "test_date_txt", "2020-01-01");
 		Tap("Page_Statistic", "LoadTextForParse");
 		Assert.True(App.WaitFor(() => App.IsOpen("Modal_Message") && App.Shown("Modal_Message").Contains("Файл отправлен"), 30), App.Screen());
 		// The licence server refuses getRoots: the page goes and the payment offer is asked for.
@@ -81,8 +83,13 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		MainController.stat_controller.ShowStatisticList();
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_Statistic"), 5));
 		Tap("Page_Statistic", "ShowAnalysis");
-		Assert.True(App.WaitFor(() => analysis.Heard.Count > 0, 30), App.Screen());
-		var data = (StatisticAnalysisData)analysis.Heard[0][0];
+		// The last week at once, before the licence's refusal takes the page again; the two answers come in either order, fewer words first.
+		TouchConsole.Run("tap", "Page_Statistic/analysis_drop_date_button", "set_value", "1");
+		TouchConsole.Run("tap", "Page_Statistic", "ChangeTime", "analysis_drop_date_button");
+		Func<StatisticAnalysisData[]> answers = () => analysis.Heard.Select(a => (StatisticAnalysisData)a[0]).GroupBy(d => d.hex_statInfo).Select(g => g.First())
+			.OrderBy(d => d.hex_statInfo.StartsWith("Слов: ") ? int.Parse(d.hex_statInfo.Split(' ')[1]) : 0).ToArray();
+		Assert.True(App.WaitFor(() => answers().Length == 2, 30), App.Screen());
+		var data = answers()[1];
 		Assert.Matches("Слов: [1-9]", data.hex_statInfo);
 		Assert.Contains(data.result, r => r.Contains("брат"));
 		Environment.SetEnvironmentVariable("PICK_TEXT", null);
