@@ -85,7 +85,6 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		Tap("Page_Statistic", "ShowAnalysis");
 		// The last week at once, before the licence's refusal takes the page again; the two answers come in either order, fewer words first.
 		TouchConsole.Run("tap", "Page_Statistic/analysis_drop_date_button", "set_value", "1");
-		TouchConsole.Run("tap", "Page_Statistic", "ChangeTime", "analysis_drop_date_button");
 		Func<StatisticAnalysisData[]> answers = () => analysis.Heard.Select(a => (StatisticAnalysisData)a[0]).GroupBy(d => d.hex_statInfo).Select(g => g.First())
 			.OrderBy(d => d.hex_statInfo.StartsWith("Слов: ") ? int.Parse(d.hex_statInfo.Split(' ')[1]) : 0).ToArray();
 		Assert.True(App.WaitFor(() => answers().Length == 2, 30), App.Screen());
