@@ -120,6 +120,13 @@ namespace UnityEngine
 	// HTTP GET with the WWW_REDIRECT setting, shared by WWW and UnityWebRequest.
 	internal static class WebRedirect
 	{
+		// Every request goes out at once, as Unity's do: no limit of connections to a host, and pool threads at hand for Mono's blocking web calls (else they queue, one more each half second).
+		static WebRedirect()
+		{
+			ServicePointManager.DefaultConnectionLimit = int.MaxValue;
+			ThreadPool.SetMinThreads(100, 100);
+		}
+
 		public static string Apply(string url)
 		{
 			string target = Environment.GetEnvironmentVariable("WWW_REDIRECT");
