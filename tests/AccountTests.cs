@@ -75,6 +75,8 @@ public class AccountTests : IDisposable
 		LogOut();
 		Assert.Equal(0, PlayerPrefs.GetInt("login_autoConnect", 1));
 		LogIn("alice", "secret");
+		// The push service's id of this device reaches the server after the login.
+		Assert.True(Player.RunUntil(() => File.ReadAllText(Path.Combine(server.DataDir, "store.json")).Contains(SystemInfo.deviceUniqueIdentifier), 5));
 	}
 
 	[Fact]

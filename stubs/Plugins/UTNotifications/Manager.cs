@@ -1,4 +1,4 @@
-// Stand-in of UTNotifications' Manager (push and local notifications): keeps what it is given; no push provider, so no registration id comes; Receive hands notifications to the listeners.
+// Stand-in of UTNotifications' Manager (push and local notifications): keeps what it is given; once initialised it hands the app this device's id as its registration id; Receive hands notifications to the listeners.
 using System.Collections.Generic;
 
 namespace UTNotifications
@@ -42,6 +42,10 @@ namespace UTNotifications
 		public bool Initialize(bool willHandleReceivedNotifications, int startId, bool incrementalId)
 		{
 			Initialized = true;
+			if (OnSendRegistrationId != null)
+			{
+				OnSendRegistrationId("FCM", UnityEngine.SystemInfo.deviceUniqueIdentifier);
+			}
 			return true;
 		}
 
