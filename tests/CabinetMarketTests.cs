@@ -46,6 +46,8 @@ public class CabinetMarketTests : IDisposable
 		Do("tap", "MainController", "Show_Cabinet");
 		Opened("Page_Cabinet");
 		Assert.True(App.WaitFor(() => App.Shown("Page_Cabinet").Contains("Text: alice"), 5), App.Screen());
+		// alice gave no birthday: the cabinet still shows the whole profile, from the date the app's dates begin.
+		Assert.Contains("01.01.1900", App.Shown("Page_Cabinet"));
 		Do("tap", "Page_Cabinet", "EditProfile");
 		Do("type", "Page_Cabinet", "labelInputFullName", "Алиса");
 		Do("type", "Page_Cabinet", "labelInputDate", "35");

@@ -13,7 +13,7 @@ namespace ServerStub
 		public string CertificatePassword = "stub";
 		public string ClientVersion = Env("CLIENT_VERSION", "1.0");
 		public string StartMessage = Env("START_MESSAGE", "");
-		// --add-user LOGIN PASSWORD [ROLES]: login, password and roles of a user to add, or null.
+		// --add-user LOGIN PASSWORD [ROLES [BIRTHDAY]]: login, password, roles and birthday (yyyy-MM-dd, or null) of a user to add, or null.
 		public string[] AddUser;
 
 		public static Options Parse(string[] args)
@@ -25,8 +25,9 @@ namespace ServerStub
 				if (args[i] == "--add-user")
 				{
 					bool roles = i + 3 < args.Length && !args[i + 3].StartsWith("--");
-					o.AddUser = new[] { v, args[i + 2], roles ? args[i + 3] : "USER" };
-					i += roles ? 2 : 1;
+					bool birthday = roles && i + 4 < args.Length && !args[i + 4].StartsWith("--");
+					o.AddUser = new[] { v, args[i + 2], roles ? args[i + 3] : "USER", birthday ? args[i + 4] : null };
+					i += birthday ? 3 : roles ? 2 : 1;
 					continue;
 				}
 				switch (args[i])

@@ -39,7 +39,7 @@ namespace ServerStub
 		static int AddUser(Store store, Options options)
 		{
 			string login = options.AddUser[0].ToLowerInvariant();
-			store.Change(d => d.users[login] = new UserRecord { login = login, password = options.AddUser[1], name = login, roles = options.AddUser[2], registered = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
+			store.Change(d => d.users[login] = new UserRecord { login = login, password = options.AddUser[1], name = login, roles = options.AddUser[2], birthday = options.AddUser[3], registered = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
 			Console.WriteLine("user " + login + " (" + options.AddUser[2] + ") added to " + options.DataDir);
 			return 0;
 		}

@@ -74,11 +74,12 @@ namespace ServerStub
 		// How far a search by distance reaches, in kilometres.
 		public const double SearchRadiusKm = 100;
 
-		// The user's card as the app's DC_UserData reads it; birthday as "yyyy-MM-dd HH:mm:ss" ("" when unknown).
+		// The user's card as the app's DC_UserData reads it; birthday as "yyyy-MM-dd HH:mm:ss" (1900-01-01, where the app's dates begin, when unknown).
 		public static JObject UserInfo(StoreData d, UserRecord user, BusServer bus)
 		{
 			DateTime birthday;
-			bool known = TryDate(user.birthday, out birthday);
+			if (!TryDate(user.birthday, out birthday))
+				birthday = new DateTime(1900, 1, 1);
 			JToken stats;
 			d.wordStats.TryGetValue(user.login, out stats);
 			return new JObject
@@ -86,7 +87,7 @@ namespace ServerStub
 				["username"] = user.login,
 				["fullName"] = user.name ?? "",
 				["creationDate"] = user.registered ?? "",
-				["birthday"] = known ? birthday.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) : "",
+				["birthday"] = birthday.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
 				["cntRoots"] = stats is JContainer ? ((JContainer)stats).Count : 0,
 				["country"] = user.country ?? "",
 				["city"] = UserCity(user),
