@@ -30,6 +30,7 @@ public class RectSelectionTool : MonoBehaviour, IBeginDragHandler, IDragHandler
 		on_changed = onChanged;
 		this.area = area;
 		rt = GetComponent<RectTransform>();
+		rt.sizeDelta = new Vector2(Mathf.Min(rt.sizeDelta.x, area.width / transform.lossyScale.x), Mathf.Min(rt.sizeDelta.y, area.height / transform.lossyScale.y));
 	}
 
 	public void OnBeginDrag(PointerEventData eventData)

@@ -106,6 +106,13 @@ public class CabinetMarketTests : IDisposable
 		Do("tap", "Modal_EditAvatar", "CropImage");
 		Assert.True(Player.RunUntil(() => UserData.avatar_data != null && Store().Contains(UserData.avatar_data.image_hash), 5), Store());
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIPage_Cabinet>().avatar_image.sprite);
+		// A picture smaller than the crop frame: the frame fits into it.
+		string hash = UserData.avatar_data.image_hash;
+		File.WriteAllBytes(image, new Texture2D(100, 80).EncodeToPNG());
+		Do("tap", "Page_Cabinet", "ShowAvatarEditor");
+		Opened("Modal_EditAvatar");
+		Do("tap", "Modal_EditAvatar", "CropImage");
+		Assert.True(Player.RunUntil(() => UserData.avatar_data.image_hash != hash && Store().Contains(UserData.avatar_data.image_hash), 5), Store());
 	}
 
 	[Fact]

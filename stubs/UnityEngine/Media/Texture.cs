@@ -192,8 +192,13 @@ namespace UnityEngine
 			}
 		}
 
+		// As Unity's, a size under 1 is refused and the texture stays as it was.
 		public bool Resize(int width, int height)
 		{
+			if (width < 1 || height < 1)
+			{
+				return false;
+			}
 			Allocate(width, height);
 			return true;
 		}
