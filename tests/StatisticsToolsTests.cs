@@ -99,7 +99,9 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_JarvisSetup") && App.Shown("Page_3D_Jarvis").Contains("Всего юзеров: 2"), 10), App.Screen());
 		TouchConsole.Run("type", "Page_3D_Jarvis", "inputRoot", "брат");
 		Assert.True(App.WaitFor(() => App.Shown("Jarvis").Contains("text label: бр\n"), 10), App.Screen());
-		// The id mode asks for the roots' descriptions and labels each root item with its number.
+		// The emotion and id modes ask for the roots' descriptions and label each root item with its emotion (of the server's catalogue), then its number.
+		TouchConsole.Run("tap", "Page_JarvisSetup/selDrop", "set_value", "3");
+		Assert.True(App.WaitFor(() => App.Shown("Jarvis").Contains("text label: удивление\n"), 10), App.Shown("Jarvis"));
 		TouchConsole.Run("tap", "Page_JarvisSetup/selDrop", "set_value", "9");
 		Assert.True(App.WaitFor(() => App.Shown("Jarvis").Contains("text label: " + Caltevex.Lib.GetIDByRoot("а") + "\n"), 10), App.Shown("Jarvis"));
 

@@ -33,7 +33,7 @@ namespace ServerStub
 		}
 
 		// {"name":["а","б"]} or {"name":"а"} -> {"response":[{root, id, info, attr:{sound, main_stat, main_stat_info, ... }, info_compute}]}:
-		// the stand-in knows a letter's sound; main_stat is the root's use and main_stat_info the user's words with it; other attributes are empty.
+		// sound is each letter's sound, the other attributes the root's values in the catalogue; main_stat is the root's use and main_stat_info the user's words with it.
 		public string getRootByName(Job job)
 		{
 			JToken name = job.Data["name"];
@@ -46,7 +46,7 @@ namespace ServerStub
 				int freq = RootCatalog.Frequency(root, uses);
 				JObject attr = new JObject();
 				foreach (string a in new[] { "kinetics", "direction", "dimention", "mechanics", "phycology", "emotion", "whole_part", "mechanics2", "body", "instinct" })
-					attr[a] = new JArray();
+					attr[a] = new JArray(RootCatalog.Attribute(root, a));
 				attr["sound"] = new JArray(root.Select(c => RootCatalog.Sound(c)));
 				attr["main_stat"] = new JArray(freq.ToString());
 				attr["main_stat_info"] = new JArray(words.Take(10));

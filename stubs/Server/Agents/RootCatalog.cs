@@ -2,7 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace ServerStub
@@ -88,7 +90,7 @@ namespace ServerStub
 			};
 		}
 
-		// How a letter sounds, the one attribute of a root the stand-in knows.
+		// How a letter sounds.
 		public static string Sound(char c)
 		{
 			if (char.IsUpper(c))
@@ -98,6 +100,15 @@ namespace ServerStub
 			if (c == 'й')
 				return "полугласный";
 			return Voiced.IndexOf(c) >= 0 ? "звонкий согласный" : "глухой согласный";
+		}
+
+		// Each root letter's value of each attribute (kinetics, emotion, body ...), from Data/root-attributes.json.
+		public static readonly Dictionary<string, Dictionary<string, string>> Attributes = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "root-attributes.json")));
+
+		// A root's value of the attribute: its letters' values, joined by " + ".
+		public static string Attribute(string root, string name)
+		{
+			return string.Join(" + ", root.Select(c => Attributes[c.ToString()][name]));
 		}
 
 		// The parts of a request's root list: up to MaxLength letters are one root, a longer list is one root a letter.
