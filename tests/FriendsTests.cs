@@ -99,6 +99,33 @@ public class FriendsTests : IDisposable
 	}
 
 	[Fact]
+	public void SearchByWordOrSexNarrowsWithMirrorsAndCompatibility()
+	{
+		LogIn("alice", "secret");
+		AssistantChatTests.Send("брат сестра");
+		// bob's words don't hold the root of «сестра», alice's do: bob is a mirror candidate.
+		FindForm();
+		Do("type", "Page_FindFriend", "labelInputWord", "сестра");
+		Do("tap", "Page_FindFriend", "UserFind");
+		Shows("Cube Six Friends", "Text: bob");
+		Do("tap", "Cube Six Friends/bob", "Select");
+		Shows("Page_3D_BG", "Зеркальный кандидат");
+		// bob's words hold one of alice's two roots: a plain search shows her with that share.
+		BobInstead();
+		AssistantChatTests.Send("брат");
+		FindForm();
+		Do("type", "Page_FindFriend", "labelInputWord", "");
+		Do("tap", "Page_FindFriend", "UserFind");
+		Shows("Cube Six Friends", "Text: alice");
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<CubeItemFriend>(), i => i.textSex == "50.0%");
+		// Both are men: a search by sexual compatibility finds no one.
+		FindForm();
+		Do("check", "Page_FindFriend", "checkboxSex");
+		Do("tap", "Page_FindFriend", "UserFind");
+		Shows("Modal_Message", "Не найдено ни одного кандидата");
+	}
+
+	[Fact]
 	public void SearchFromTheAssistantNeedsTheLicence()
 	{
 		LogIn("alice", "secret");

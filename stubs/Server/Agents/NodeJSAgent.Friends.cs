@@ -23,8 +23,11 @@ namespace ServerStub
 		}
 
 		// {["group":N, "onlyFree":0,] "online", ["sex",] "sexualPreferences", "searchByDistance"[, "latitude", "longitude"][, "minAge"][, "maxAge"]}
-		// -> {"response":{"directFriends":[user info with distance in km], "mirrorFriends":[]}}: the other active users who are not yet
-		// friends and match sex, age, being online and (searching by distance) living within SearchRadiusKm, nearest first.
+		// -> {"response":{"directFriends":[user info with distance in km and percent], "mirrorFriends":[the same]}}, nearest first, of the other active users
+		// who are not yet friends. A user matches a search when: online (if asked), of the sex asked, within the ages asked, within SearchRadiusKm (searching
+		// by distance), his stored words hold group N's root letter (a search by word: getLemmasSynGroup's group of a word is its first root letter's id),
+		// and of the other sex than the searcher's (sexualPreferences). Direct: the user matches the search; mirror: he doesn't, but the searcher would match
+		// the same search made by him. percent: the roots of their stored words the two have in common, as a share of all roots either has.
 		public string searchForFriends(Job job)
 		{
 			JObject q = job.Data;
@@ -32,12 +35,29 @@ namespace ServerStub
 			int? sex = (int?)q["sex"];
 			int? minAge = (int?)q["minAge"];
 			int? maxAge = (int?)q["maxAge"];
+			int? group = (int?)q["group"];
+			bool sexual = (bool?)q["sexualPreferences"] ?? false;
 			bool byDistance = (bool?)q["searchByDistance"] ?? false;
 			double lat = (double?)q["latitude"] ?? 0;
 			double lng = (double?)q["longitude"] ?? 0;
-			JArray direct = Store.Read(d =>
+			JObject answer = Store.Read(d =>
 			{
-				List<JObject> found = new List<JObject>();
+				UserRecord me = Store.FindUser(d, job.Login);
+				HashSet<string> myRoots = Roots(d, me.login);
+				Func<UserRecord, double> km = user =>
+				{
+					Town town = Places.Find(UserCity(user));
+					return town == null ? double.PositiveInfinity : Math.Round(Places.DistanceKm(lat, lng, town.lat, town.lng), 1);
+				};
+				Func<UserRecord, UserRecord, bool> matches = (user, searcher) =>
+				{
+					int? age = Age(user.birthday);
+					return !(online && Bus.Sessions(user.login).Count == 0) && (sex == null || user.sex == sex) && !(sexual && user.sex == searcher.sex)
+						&& ((minAge == null && maxAge == null) || (age != null && !(age < minAge) && !(age > maxAge)))
+						&& (!byDistance || km(user) <= SearchRadiusKm)
+						&& (group == null || RootCatalog.Frequency(RootCatalog.RootById((int)group), UserWords.Uses(d, user.login)) > 0);
+				};
+				List<JObject> direct = new List<JObject>(), mirror = new List<JObject>();
 				foreach (UserRecord user in d.users.Values)
 				{
 					if (user.login == job.Login || user.login == Store.SystemLogin || !user.active)
@@ -45,30 +65,24 @@ namespace ServerStub
 					if (d.friends.Any(f => f.owner == job.Login && f.friend == user.login && (f.status == "Friend" || f.status == "Confirm")))
 						continue;
 					JObject info = UserInfo(d, user, Bus);
-					if (online && (int)info["openSessions"] == 0)
-						continue;
-					if (sex != null && user.sex != sex)
-						continue;
-					int? age = Age(user.birthday);
-					if ((minAge != null || maxAge != null) && age == null)
-						continue;
-					if ((minAge != null && age < minAge) || (maxAge != null && age > maxAge))
-						continue;
-					if (byDistance)
-					{
-						Town town = Places.Find(UserCity(user));
-						if (town == null)
-							continue;
-						double km = Math.Round(Places.DistanceKm(lat, lng, town.lat, town.lng), 1);
-						if (km > SearchRadiusKm)
-							continue;
-						info["distance"] = km;
-					}
-					found.Add(info);
+					HashSet<string> roots = Roots(d, user.login);
+					info["percent"] = roots.Count + myRoots.Count == 0 ? 0.0 : (double)roots.Count(myRoots.Contains) / roots.Union(myRoots).Count();
+					if (byDistance && !double.IsInfinity(km(user)))
+						info["distance"] = km(user);
+					if (matches(user, me))
+						direct.Add(info);
+					else if (matches(me, user))
+						mirror.Add(info);
 				}
-				return new JArray(found.OrderBy(i => (double)i["distance"]));
+				return new JObject { ["directFriends"] = new JArray(direct.OrderBy(i => (double)i["distance"])), ["mirrorFriends"] = new JArray(mirror.OrderBy(i => (double)i["distance"])) };
 			});
-			return Response(new JObject { ["directFriends"] = direct, ["mirrorFriends"] = new JArray() });
+			return Response(answer);
+		}
+
+		// The roots of the user's stored words.
+		static HashSet<string> Roots(StoreData d, string login)
+		{
+			return new HashSet<string>(UserWords.Uses(d, login).Select(u => RootCatalog.RootOfWord(u.Word)).Where(r => r.Length > 0));
 		}
 
 		// How far a search by distance reaches, in kilometres.
