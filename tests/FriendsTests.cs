@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -72,6 +73,14 @@ public class FriendsTests : IDisposable
 		bob.SendMessage("alice@localhost");
 	}
 
+	// Writes the words to the assistant, which stores them, and waits until the server has made its answer's speech files, which hold its next jobs up on a loaded machine.
+	static void Chat(string text)
+	{
+		Probe replies = Probe.Listen(EventName.JobResult);
+		AssistantChatTests.Send(text);
+		Player.RunUntil(() => replies.Heard.Any(a => ((DC_Job)a[0]).method.name == Method.GET_OPEN_MARY_AUDIO_AND_DURATION_FROM_ID), 30);
+	}
+
 	static string Base64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
 
 	[Fact]
@@ -102,7 +111,7 @@ public class FriendsTests : IDisposable
 	public void SearchByWordOrSexNarrowsWithMirrorsAndCompatibility()
 	{
 		LogIn("alice", "secret");
-		AssistantChatTests.Send("брат сестра");
+		Chat("брат сестра");
 		// bob's words don't hold the root of «сестра», alice's do: bob is a mirror candidate.
 		FindForm();
 		Do("type", "Page_FindFriend", "labelInputWord", "сестра");
@@ -112,7 +121,7 @@ public class FriendsTests : IDisposable
 		Shows("Page_3D_BG", "Зеркальный кандидат");
 		// bob's words hold one of alice's two roots: a plain search shows her with that share.
 		BobInstead();
-		AssistantChatTests.Send("брат");
+		Chat("брат");
 		FindForm();
 		Do("type", "Page_FindFriend", "labelInputWord", "");
 		Do("tap", "Page_FindFriend", "UserFind");
