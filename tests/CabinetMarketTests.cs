@@ -46,6 +46,8 @@ public class CabinetMarketTests : IDisposable
 		Do("tap", "MainController", "Show_Cabinet");
 		Opened("Page_Cabinet");
 		Assert.True(App.WaitFor(() => App.Shown("Page_Cabinet").Contains("Text: alice"), 5), App.Screen());
+		// alice gave no birthday: the cabinet still shows the whole profile, from the date the app's dates begin.
+		Assert.Contains("01.01.1900", App.Shown("Page_Cabinet"));
 		Do("tap", "Page_Cabinet", "EditProfile");
 		Do("type", "Page_Cabinet", "labelInputFullName", "Алиса");
 		Do("type", "Page_Cabinet", "labelInputDate", "35");
@@ -116,6 +118,13 @@ public class CabinetMarketTests : IDisposable
 		Do("tap", "Modal_EditAvatar", "CropImage");
 		Assert.True(Player.RunUntil(() => UserData.avatar_data != null && Store().Contains(UserData.avatar_data.image_hash), 5), Store());
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIPage_Cabinet>().avatar_image.sprite);
+		// A picture smaller than the crop frame: the frame fits into it.
+		string hash = UserData.avatar_data.image_hash;
+		File.WriteAllBytes(image, new Texture2D(100, 80).EncodeToPNG());
+		Do("tap", "Page_Cabinet", "ShowAvatarEditor");
+		Opened("Modal_EditAvatar");
+		Do("tap", "Modal_EditAvatar", "CropImage");
+		Assert.True(Player.RunUntil(() => UserData.avatar_data.image_hash != hash && Store().Contains(UserData.avatar_data.image_hash), 5), Store());
 	}
 
 	[Fact]
