@@ -55,7 +55,7 @@ namespace ServerStub
 					return !(online && Bus.Sessions(user.login).Count == 0) && (sex == null || user.sex == sex) && !(sexual && user.sex == searcher.sex)
 						&& ((minAge == null && maxAge == null) || (age != null && !(age < minAge) && !(age > maxAge)))
 						&& (!byDistance || km(user) <= SearchRadiusKm)
-						&& (group == null || RootCatalog.Frequency(RootCatalog.RootById((int)group), UserWords.Uses(d, user.login)) > 0);
+						&& (group == null || RootCatalog.Frequency(RootCatalog.Letters.Substring((int)group - 1, 1), UserWords.Uses(d, user.login)) > 0);
 				};
 				List<JObject> direct = new List<JObject>(), mirror = new List<JObject>();
 				foreach (UserRecord user in d.users.Values)
