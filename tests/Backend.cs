@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -115,7 +116,16 @@ public static class App
 	{
 		File.Delete(Path.Combine(dataPath, "PlayerPrefs.json"));
 		Player.Reset();
-		// As a new process: the settings a login loaded stay in the app's statics, so that the next login wouldn't ask again; the Messenger's listeners of the last scene's pages stay too.
+		// As a new process: the settings a login loaded stay in the app's statics, so that the next login wouldn't ask again; the Messenger's listeners of the last scene's pages,
+		// the push service's listeners of its push models and the search form's last choices stay too.
+		foreach (FieldInfo field in typeof(UTNotifications.Manager).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+		{
+			field.SetValue(UTNotifications.Manager.Instance, null);
+		}
+		foreach (FieldInfo field in typeof(UIPage_FindFriends).GetFields(BindingFlags.Public | BindingFlags.Static))
+		{
+			field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+		}
 		UserData.settings = null;
 		UserData.clientSettings = UserData.friendSettings = null;
 		UserData.groups = null;

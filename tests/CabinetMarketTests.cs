@@ -120,6 +120,7 @@ public class CabinetMarketTests : IDisposable
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<UIPage_Cabinet>().avatar_image.sprite);
 		// A picture smaller than the crop frame: the frame fits into it.
 		string hash = UserData.avatar_data.image_hash;
+		Assert.True(App.WaitFor(() => !App.IsOpen("Modal_EditAvatar"), 5), App.Screen());
 		File.WriteAllBytes(image, new Texture2D(100, 80).EncodeToPNG());
 		Do("tap", "Page_Cabinet", "ShowAvatarEditor");
 		Opened("Modal_EditAvatar");
