@@ -199,7 +199,7 @@ public static class TouchConsole
 		string[] parts = target.Split(new[] { '/' }, 2);
 		foreach (MonoBehaviour component in Page(parts[0]).GetComponentsInChildren<MonoBehaviour>())
 		{
-			if (parts.Length == 2 && component.name != parts[1] && !component.GetComponentsInChildren<Text>().Any(t => t.text == parts[1]))
+			if (parts.Length == 2 && !IsRow(component.transform, parts[1]))
 			{
 				continue;
 			}
@@ -234,12 +234,18 @@ public static class TouchConsole
 		int up = 0;
 		for (Transform t = control; t != page; t = t.parent, up++)
 		{
-			if (t.name == row || t.GetComponentsInChildren<Text>().Any(x => x.text == row))
+			if (IsRow(t, row))
 			{
 				return up;
 			}
 		}
 		return int.MaxValue;
+	}
+
+	// Whether the object is the row named ROW or showing the text ROW.
+	static bool IsRow(Transform t, string row)
+	{
+		return t.name == row || t.GetComponentsInChildren<Text>().Any(x => x.text == row);
 	}
 
 	static string Invoke(object target, Type type, string method, string[] args)

@@ -34,8 +34,7 @@ public class BackendTests : IDisposable
 	public void LoginGetsUidRoleAndXmpp()
 	{
 		Server.sourceAgentUid = string.Empty;
-		// The recorder's status as a new process starts it: it waits for MicOn, so nothing goes out for recognition.
-		typeof(SpeechSave).TypeInitializer?.Invoke(null, null);
+		// The recorder waits for MicOn, so nothing goes out for recognition.
 		Probe requests = Probe.Listen(EventName.Request);
 		LogIn("alice", "secret");
 		Assert.NotEqual(string.Empty, Server.sourceAgentUid);

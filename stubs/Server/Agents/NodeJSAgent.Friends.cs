@@ -67,8 +67,9 @@ namespace ServerStub
 					JObject info = UserInfo(d, user, Bus);
 					HashSet<string> roots = Roots(d, user.login);
 					info["percent"] = roots.Count + myRoots.Count == 0 ? 0.0 : (double)roots.Count(myRoots.Contains) / roots.Union(myRoots).Count();
-					if (byDistance && !double.IsInfinity(km(user)))
-						info["distance"] = km(user);
+					double distance = km(user);
+					if (byDistance && !double.IsInfinity(distance))
+						info["distance"] = distance;
 					if (matches(user, me))
 						direct.Add(info);
 					else if (matches(me, user))
