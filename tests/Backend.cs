@@ -1,4 +1,4 @@
-// Test fixture: the backend stand-in as a process of its own on the app's fixed ports, seeded with two users; and the app's scene as the start builds it.
+// Test fixture: the backend stand-in as a process of its own on the app's fixed ports, seeded with two users (or more); and the app's scene as the start builds it.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -20,14 +20,15 @@ public class Backend : IDisposable
 	readonly Process server;
 	readonly StringBuilder output = new StringBuilder();
 
-	public Backend() : this(new string[0])
+	public Backend() : this(new string[0], new string[0])
 	{
 	}
 
-	Backend(string[] options)
+	Backend(string[] options, string[] users)
 	{
-		Run("--add-user", "alice", "secret", "--data", DataDir).WaitForExit();
-		Run("--add-user", "bob", "secret2", "--data", DataDir).WaitForExit();
+		users = new[] { "alice", "secret", "bob", "secret2" }.Concat(users).ToArray();
+		for (int i = 0; i < users.Length; i += 2)
+			Run("--add-user", users[i], users[i + 1], "--data", DataDir).WaitForExit();
 		var ready = new ManualResetEvent(false);
 		server = Run(new[] { "--data", DataDir }.Concat(options).ToArray());
 		server.OutputDataReceived += (s, e) =>
@@ -60,7 +61,13 @@ public class Backend : IDisposable
 	// A server with start-up options (--message M, --client-version V).
 	public static Backend With(params string[] options)
 	{
-		return new Backend(options);
+		return new Backend(options, new string[0]);
+	}
+
+	// A server whose store also holds these users (login, password, ...).
+	public static Backend WithUsers(params string[] users)
+	{
+		return new Backend(new string[0], users);
 	}
 
 	public void Dispose()

@@ -9,7 +9,7 @@ using Xunit;
 
 public class FriendsTests : IDisposable
 {
-	readonly Backend server = Backend.With();
+	readonly Backend server = Backend.WithUsers("carol", "secret3", "dave", "secret4");
 
 	public FriendsTests()
 	{
@@ -32,11 +32,13 @@ public class FriendsTests : IDisposable
 		Player.RunFor(1.5);
 	}
 
-	static void BobInstead()
+	static void BobInstead() => Instead("bob", "secret2");
+
+	static void Instead(string login, string password)
 	{
 		Do("tap", "Page_3D_BottomMenu", "LogOut");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Login") && !App.IsOpen("Page_3D_BottomMenu"), 15), App.Screen());
-		LogIn("bob", "secret2");
+		LogIn(login, password);
 	}
 
 	static void Shows(string page, string text)
@@ -86,12 +88,14 @@ public class FriendsTests : IDisposable
 	[Fact]
 	public void SearchShowsCandidatesOnTheCubeAndSaysWhenNoneMatch()
 	{
-		// bob lives 36 km from alice.
+		// bob lives 36 km from alice, dave in her town, carol beyond the search's 100 km.
 		LogIn("bob", "secret2");
 		LocationTests.SetCity("Rivermouth");
-		Do("tap", "Page_3D_BottomMenu", "LogOut");
-		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Login") && !App.IsOpen("Page_3D_BottomMenu"), 15), App.Screen());
-		LogIn("alice", "secret");
+		Instead("carol", "secret3");
+		LocationTests.SetCity("Oakdale");
+		Instead("dave", "secret4");
+		LocationTests.SetCity("Riverton");
+		Instead("alice", "secret");
 		LocationTests.SetCity("Riverton");
 		Find("nobody", "Modal_Message", "Нет запрашиваемого юзера");
 		FindForm();
@@ -100,6 +104,8 @@ public class FriendsTests : IDisposable
 		Player.RunFor(1);
 		Do("tap", "Page_FindFriend", "UserFind");
 		Shows("Cube Six Friends", "км");
+		Assert.Contains("Text: dave", App.Shown("Cube Six Friends"));
+		Assert.DoesNotContain("Text: carol", App.Shown("Cube Six Friends"));
 		Do("tap", "Cube Six Friends/bob", "Select");
 		Shows("Page_3D_BG", "Прямой кандидат");
 		Do("tap", "Cube Six Friends/bob", "Select");

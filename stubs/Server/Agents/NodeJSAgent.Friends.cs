@@ -27,7 +27,8 @@ namespace ServerStub
 		// who are not yet friends. A user matches a search when: online (if asked), of the sex asked, within the ages asked, within SearchRadiusKm (searching
 		// by distance), his stored words hold group N's root letter (a search by word: getLemmasSynGroup's group of a word is its first root letter's id),
 		// and of the other sex than the searcher's (sexualPreferences). Direct: the user matches the search; mirror: he doesn't, but the searcher would match
-		// the same search made by him. percent: the roots of their stored words the two have in common, as a share of all roots either has.
+		// the same search made by him (the pair's distance, the candidate's from the search's point, is the same both ways). percent: the roots of their
+		// stored words the two have in common, as a share of all roots either has.
 		public string searchForFriends(Job job)
 		{
 			JObject q = job.Data;
@@ -49,12 +50,12 @@ namespace ServerStub
 					Town town = Places.Find(UserCity(user));
 					return town == null ? double.PositiveInfinity : Math.Round(Places.DistanceKm(lat, lng, town.lat, town.lng), 1);
 				};
-				Func<UserRecord, UserRecord, bool> matches = (user, searcher) =>
+				Func<UserRecord, UserRecord, double, bool> matches = (user, searcher, distance) =>
 				{
 					int? age = Age(user.birthday);
 					return !(online && Bus.Sessions(user.login).Count == 0) && (sex == null || user.sex == sex) && !(sexual && user.sex == searcher.sex)
 						&& ((minAge == null && maxAge == null) || (age != null && !(age < minAge) && !(age > maxAge)))
-						&& (!byDistance || km(user) <= SearchRadiusKm)
+						&& (!byDistance || distance <= SearchRadiusKm)
 						&& (group == null || RootCatalog.Frequency(RootCatalog.Letters.Substring((int)group - 1, 1), UserWords.Uses(d, user.login)) > 0);
 				};
 				List<JObject> direct = new List<JObject>(), mirror = new List<JObject>();
@@ -70,9 +71,9 @@ namespace ServerStub
 					double distance = km(user);
 					if (byDistance && !double.IsInfinity(distance))
 						info["distance"] = distance;
-					if (matches(user, me))
+					if (matches(user, me, distance))
 						direct.Add(info);
-					else if (matches(me, user))
+					else if (matches(me, user, distance))
 						mirror.Add(info);
 				}
 				return new JObject { ["directFriends"] = new JArray(direct.OrderBy(i => (double)i["distance"])), ["mirrorFriends"] = new JArray(mirror.OrderBy(i => (double)i["distance"])) };
