@@ -105,7 +105,7 @@ public class CustomEventTrigger : MonoBehaviour, IPointerClickHandler, IPointerE
 		{
             if (_toggled)
             {
-                canvas.alpha = toggle_off_alpha;
+                canvas.alpha = toggle_on_alpha;
 
                check_mark.SetActive(true);
 
@@ -116,7 +116,7 @@ public class CustomEventTrigger : MonoBehaviour, IPointerClickHandler, IPointerE
             }
             else
             {
-                canvas.alpha = toggle_on_alpha;
+                canvas.alpha = toggle_off_alpha;
 
                check_mark.SetActive(false);
 

@@ -308,14 +308,16 @@ public class FileSaver {
   {
     FileSaver.ReadLog ();
     SelriRio.InfoLog ("Save Log " + MainModel.application_folder + FileSaver.MAIN_LOG_FILE );
-    writer = File.AppendText (MainModel.application_folder + FileSaver.MAIN_LOG_FILE);
+    writer = File.CreateText (MainModel.application_folder + FileSaver.MAIN_LOG_FILE);
     writer.WriteLine (log_history + "\n" + buffer);
     writer.Close ();
+    buffer = string.Empty;
   }
 
 
   public static void ReadLog()
   {
+    log_history = string.Empty;
     if (File.Exists  (MainModel.application_folder + FileSaver.MAIN_LOG_FILE)) {
       System.IO.FileInfo myFile = new System.IO.FileInfo (MainModel.application_folder + FileSaver.MAIN_LOG_FILE);
       if (myFile.Length > 100000) {
@@ -325,7 +327,7 @@ public class FileSaver {
       string line = reader.ReadLine ();
       while (line != null) {
         if (line.Length > 1) {
-          log_history += line;
+          log_history += line + "\n";
         }
         line = reader.ReadLine ();
       }

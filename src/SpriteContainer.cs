@@ -144,7 +144,7 @@ public class SpriteContainer : MonoBehaviour
 
     public int numChildren
     {
-        get { return childs.Count; }
+        get { return childs == null ? 0 : childs.Count; }
     }
 
     public static SpriteContainer GetContainer(GameObject _object)

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,6 +19,12 @@ public class TestScreenShotCore : MonoBehaviour {
 
     public void CreateScreenShot()
     {
+        StartCoroutine(ReadScreenShot());
+    }
+
+    IEnumerator ReadScreenShot()
+    {
+        yield return new WaitForEndOfFrame();
         Texture2D screenShot = new Texture2D(500, 500);
         screenShot.ReadPixels(new Rect(0, 0, 500, 500 ), 0, 0);
         screenShot.Apply();

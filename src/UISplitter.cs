@@ -76,7 +76,7 @@ public class UISplitter : MonoBehaviour {
 
 		if(resize)
 		{
-			if(Vector2.Distance(rootRect.sizeDelta, new Vector2(widthRoot, _height)) < 0.01f)
+			if(Vector2.Distance(rootRect.sizeDelta, new Vector2(widthRoot, _height - val)) < 0.01f)
 			{
 				resize = false;
 				EventDispatcher.SendEvent(EventName.ScreenResized);

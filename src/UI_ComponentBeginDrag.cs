@@ -34,6 +34,7 @@ public class UI_ComponentBeginDrag : MonoBehaviour {
         {
             drag = false;
             panel.SetActive(false);
+            trigger.enabled = true;
         }
     }
 

@@ -1,5 +1,6 @@
-// Core (issue 3): the app's event bus calls listeners at once in the order they were added; MainModel's queue sends a request only after its timeout.
+// Core (issue 3): the app's event bus calls listeners at once in the order they were added; MainModel's queue sends a request only after its timeout; the user's log file keeps each entry once.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -41,5 +42,17 @@ public class CoreTests : System.IDisposable
 		Assert.True(Player.RunUntil(() => requests.Heard.Count > 0, 3));
 		Assert.Equal(new object[] { "NodeJSAgent", "getSettings", "{}" }, requests.Heard.Single());
 		Assert.True(sent - queued >= 1f);
+	}
+
+	[Fact]
+	public void LogKeepsEachEntryOnceOnItsLine()
+	{
+		App.Login("alice", "secret");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_BottomMenu"), 20), App.Screen());
+		string tag = System.Guid.NewGuid().ToString("N");
+		FileSaver.WriteLog("first " + tag);
+		FileSaver.WriteLog("second " + tag);
+		string[] lines = File.ReadAllLines(MainModel.application_folder + "ApplicationData/" + Login.user_id + "/main.log");
+		Assert.Equal(new[] { "first " + tag, "second " + tag }, lines.Where(l => l.Contains(tag)).Select(l => l.Substring(l.IndexOf(" : ") + 3)));
 	}
 }

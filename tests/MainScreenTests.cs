@@ -76,6 +76,11 @@ public class MainScreenTests : IDisposable
 		Tap("Page_3D_BottomMenu", "OpenMarket", "Page_RightMarket");
 		// The market is a split screen: the splitter's buttons show.
 		Assert.Contains("button buttonL", App.Shown("UISplitter"));
+		// A move of the splitter that keeps a strip (val) under the 2D root ends with the screen resized.
+		UnityEngine.Object.FindObjectOfType<UISplitter>().val = 40;
+		Probe resized = Probe.Listen(EventName.ScreenResized);
+		TouchConsole.Run("press", "UISplitter", "buttonL");
+		Assert.True(Player.RunUntil(() => resized.Heard.Count > 0, 5));
 		Tap("Page_3D_BottomMenu", "ShowFriendMessages", "Page_3D_FriendMessages");
 		Assert.DoesNotContain("buttonL", App.Shown("UISplitter"));
 		Tap("Page_3D_BottomMenu", "Menu_Friends", "Page_3D_Groups");

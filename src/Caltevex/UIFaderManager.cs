@@ -22,7 +22,7 @@ namespace Caltevex
 			UIFader item = Lib.AddObject<UIFader>(prefFader, window.transform.parent.parent, true);
 			Lib.RectTransformZero(item.gameObject);
 			item.window = window;
-			window.callHideBegin = item.Hide;
+			window.callHideBegin = () => { if (item != null) item.Hide(); };
 			item.transform.SetSiblingIndex(window.transform.parent.GetSiblingIndex());
 		}
 
