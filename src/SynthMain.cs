@@ -7,6 +7,7 @@
  * and emotion IDs to SetPhoneme and SetEmo.
  */
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class SynthMain : MonoBehaviour
@@ -121,7 +122,7 @@ public class SynthMain : MonoBehaviour
                     DC_SynthPhoneme phoneme = new DC_SynthPhoneme();
 
                     phoneme.text = a[1];
-                    phoneme.time = System.Convert.ToSingle(a[0]);
+                    phoneme.time = System.Convert.ToSingle(a[0], CultureInfo.InvariantCulture);
 
                     // Needs synthDatas from Init, and any failure here, including a malformed
                     // line, goes to the catch below.
@@ -236,13 +237,12 @@ public class SynthMain : MonoBehaviour
                     DC_SynthPhoneme phoneme = currentWord.phonemes[this.curPhonemeIndex];
 
                     // At most one phoneme is passed per frame, moving on when the audio time is
-                    // past the current phoneme's time.
+                    // past the current phoneme's time; the last one stays until the word ends.
                     if(phoneme.time < currentWord.audioSource.time)
                     {
-                        this.curPhonemeIndex ++;
-
-                        if(currentWord.phonemes.ContainsKey(curPhonemeIndex))
+                        if(currentWord.phonemes.ContainsKey(curPhonemeIndex + 1))
                         {
+                            this.curPhonemeIndex ++;
                             this.curPhonemeID = this.currentWord.phonemes[curPhonemeIndex].animID;
                         }
                     }
@@ -561,7 +561,7 @@ public class SynthMain : MonoBehaviour
 
 
             setting = UserData.GetSetting("head_speed");
-            headTime = System.Convert.ToSingle(setting.value);
+            headTime = System.Convert.ToSingle(setting.value, CultureInfo.InvariantCulture);
 
             setting = UserData.GetSetting("head_value");
 
@@ -573,18 +573,18 @@ public class SynthMain : MonoBehaviour
             if(strings.Length == 3)
             {
                 string[] _strings = strings[0].Split('-');
-                headTimeMin = System.Convert.ToSingle(_strings[0]);
-                headTimeMax = System.Convert.ToSingle(_strings[1]);
+                headTimeMin = System.Convert.ToSingle(_strings[0], CultureInfo.InvariantCulture);
+                headTimeMax = System.Convert.ToSingle(_strings[1], CultureInfo.InvariantCulture);
 
                 _strings = strings[1].Split('-');
-                headValueMin = System.Convert.ToSingle(_strings[0]) / 100f;
-                headValueMax = System.Convert.ToSingle(_strings[1]) / 100f;
+                headValueMin = System.Convert.ToSingle(_strings[0], CultureInfo.InvariantCulture) / 100f;
+                headValueMax = System.Convert.ToSingle(_strings[1], CultureInfo.InvariantCulture) / 100f;
 
-                headValue = System.Convert.ToSingle(strings[2]) / 100f;
+                headValue = System.Convert.ToSingle(strings[2], CultureInfo.InvariantCulture) / 100f;
             }
 
             setting = UserData.GetSetting("eyes_speed");
-            eyesTime = System.Convert.ToSingle(setting.value);
+            eyesTime = System.Convert.ToSingle(setting.value, CultureInfo.InvariantCulture);
 
             setting = UserData.GetSetting("eyes_value");
 
@@ -594,14 +594,14 @@ public class SynthMain : MonoBehaviour
             if(strings.Length == 3)
             {
                 string[] _strings = strings[0].Split('-');
-                eyesTimeMin = System.Convert.ToSingle(_strings[0]);
-                eyesTimeMax = System.Convert.ToSingle(_strings[1]);
+                eyesTimeMin = System.Convert.ToSingle(_strings[0], CultureInfo.InvariantCulture);
+                eyesTimeMax = System.Convert.ToSingle(_strings[1], CultureInfo.InvariantCulture);
 
                 _strings = strings[1].Split('-');
-                eyesValueMin = System.Convert.ToSingle(_strings[0]) / 100f;
-                eyesValueMax = System.Convert.ToSingle(_strings[1]) / 100f;
+                eyesValueMin = System.Convert.ToSingle(_strings[0], CultureInfo.InvariantCulture) / 100f;
+                eyesValueMax = System.Convert.ToSingle(_strings[1], CultureInfo.InvariantCulture) / 100f;
 
-                eyesValue = System.Convert.ToSingle(strings[2]) / 100f;
+                eyesValue = System.Convert.ToSingle(strings[2], CultureInfo.InvariantCulture) / 100f;
             }
         }
         catch(System.Exception e)

@@ -89,6 +89,7 @@ public class SynthTextTyping : BaseMeshEffect {
 				vertexes[cnt] = vert;
 			}
 		}
+		vh.Clear();
 		vh.AddUIVertexTriangleStream( vertexes );
 	}
 }

@@ -264,6 +264,8 @@ public class Synthesis : MonoBehaviour {
 			word.soundLength = word.mp3.length;
 		} else {
 			DebugLog.Write( DebugLogType.Synthesis, "Error path: " + path );
+			// Ожидание этого сообщения кончается: текст показывается без озвучки
+			if( wait && synthData.words.ContainsValue( word ) ) SynthesisError();
 		}
 		path = pathSynthWords;
         if( word.wordID <= 0 ) {
@@ -277,6 +279,7 @@ public class Synthesis : MonoBehaviour {
 			word.dur = www2.text;
 		} else {
 			DebugLog.Write( DebugLogType.Synthesis, "Error path: " + path );
+			if( wait && synthData.words.ContainsValue( word ) ) SynthesisError();
 		}
 	}
 

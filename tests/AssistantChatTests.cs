@@ -1,8 +1,10 @@
 // Chat with the assistant (issue 9): answers computed from the message, typed out and spoken by the face; a select answered by a tap;
 // history and unread counts after a restart; spell-check corrections and the user's own words; a TTS failure shows the answer without voice.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -10,6 +12,7 @@ using Xunit;
 public class AssistantChatTests : IDisposable
 {
 	readonly Backend backend;
+	readonly CultureInfo culture = Thread.CurrentThread.CurrentCulture;
 
 	public AssistantChatTests(Backend backend)
 	{
@@ -20,6 +23,7 @@ public class AssistantChatTests : IDisposable
 
 	public void Dispose()
 	{
+		Thread.CurrentThread.CurrentCulture = culture;
 		App.Close();
 		Fresh();
 	}
@@ -103,6 +107,8 @@ public class AssistantChatTests : IDisposable
 			// Return taps the Stop button: the speech ends and the whole text shows.
 			Player.PressKey(KeyCode.Return);
 			Assert.True(Player.RunUntil(() => !Synthesis.busy && !App.Shown("Page_Dialog").Contains("Text: Stop"), 10), App.Screen());
+			// The second is heard on a device set to Russian.
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
 		}
 		// The counts come from the store: the second answer's total is the first's plus the second message's four words.
 		int[] totals = SystemTexts().Where(t => t.StartsWith("Слов в сообщении")).Select(t => int.Parse(t.Split(new[] { "Всего вы написали мне " }, StringSplitOptions.None)[1].Split(' ')[0])).ToArray();

@@ -20,6 +20,11 @@ namespace UnityEngine.UI
 			stream.AddRange(m_Stream);
 		}
 
+		public void Clear()
+		{
+			m_Stream.Clear();
+		}
+
 		public void AddUIVertexTriangleStream(List<UIVertex> verts)
 		{
 			m_Stream.AddRange(verts);
