@@ -15,7 +15,7 @@ public class SoundManager : MonoBehaviour
         EventDispatcher.Add(EventName.SoundPlay, SoundPlay);
         EventDispatcher.Add(EventName.SoundStop, SoundStop);
 
-        soundVolume = 1;
+        soundVolume = PlayerPrefs.GetFloat("soundVolume", 1);
         music.volume *= soundVolume;
         EventDispatcher.SendEvent(EventName.SoundVolume, soundVolume);
     }
@@ -34,7 +34,7 @@ public class SoundManager : MonoBehaviour
         foreach (AudioSource s in sounds)
             s.volume *= soundVolume;
         music.volume *= soundVolume;
-        music.Play();
+        if (!music.isPlaying) music.Play();
 
         PlayerPrefs.SetFloat("soundVolume", soundVolume);
         PlayerPrefs.Save();

@@ -84,14 +84,23 @@ public class CabinetMarketTests : IDisposable
 		Do("tap", "MainController", "Show_Setup");
 		Opened("Page_Setup");
 		Player.RunFor(0.2);
+		// The background music, a looping track, plays on through the change of volume.
+		AudioSource music = UnityEngine.Object.FindObjectOfType<SoundManager>().music;
+		music.clip = AudioClip.Create("music", 44100 * 60, 1, 44100, false, false);
+		music.loop = true;
+		music.Play();
+		Player.RunFor(1);
 		Do("check", "Page_Setup", "checkSetup1");
 		Do("check", "Page_Setup", "checkSound");
+		Assert.True(music.time >= 1, "music at " + music.time);
 		// The finger picks the third quality in the drop-down.
 		UnityEngine.Object.FindObjectOfType<UIPage_Setup>().selQuality.value = 2;
 		Assert.Equal(0, PlayerPrefs.GetInt(UserData.ownerUser.id + "OFFLINE_NOTIFICATION", 1));
 		Player.Reset();
 		Scene.Build();
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Login"), 15), App.Screen());
+		// The sound is off from the start, before the login reads the user's setting.
+		Assert.True(UnityEngine.Object.FindObjectOfType<SoundManager>().music.volume < 0.01f);
 		App.Login("alice", "secret");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_BottomMenu"), 20), App.Screen());
 		Do("tap", "MainController", "Show_Setup");
