@@ -9,9 +9,7 @@ public class UISelectFaceMode : MonoBehaviour {
 	void Start()
 	{
         button.text = PlayerPrefs.GetString("face_mode_name", "Эмоции, звук, печать");
-        var id = PlayerPrefs.GetString("face_mode_id", "0");
-
-        id = "2";
+        var id = PlayerPrefs.GetString("face_mode_id", "2");
 
         Chat.synthesMode = id;
 

@@ -92,5 +92,9 @@ public class FaceCubeTargetsTests : IDisposable
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Login"), 15), App.Screen());
 		Assert.Equal(0.35f, Main.setting.valuePhonemes);
 		Assert.Equal("1", Chat.synthesMode);
+		// The face page's mode selector keeps it too.
+		App.Login("alice", "secret");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Face"), 20), App.Screen());
+		Assert.Equal("1", Chat.synthesMode);
 	}
 }
