@@ -138,8 +138,8 @@ public class PlayerLecture : MonoBehaviour
 		{
 			buttons.SetActive (true);
 			inputField.SetActive (false);
-			EventDispatcher.SendEvent (EventName.Request, Agent.DIALOG, Method.SAY_MESSAGE_METHOD, "{\"text\":\"Лекция: " + lecture.response.l_name + "\",\"toXmpp\":true}");
-			EventDispatcher.SendEvent (EventName.Request, Agent.DIALOG, Method.SAY_MESSAGE_METHOD, "{\"text\":\"Раздел: " + currentSection.ls_name + "\",\"toXmpp\":true}");
+			EventDispatcher.SendEvent (EventName.Request, Agent.DIALOG, Method.SAY_MESSAGE_METHOD, "{\"text\":\"Лекция: " + EscapeJson (lecture.response.l_name) + "\",\"toXmpp\":true}");
+			EventDispatcher.SendEvent (EventName.Request, Agent.DIALOG, Method.SAY_MESSAGE_METHOD, "{\"text\":\"Раздел: " + EscapeJson (currentSection.ls_name) + "\",\"toXmpp\":true}");
 			// The controls are dimmed and ignore clicks for five seconds; _Unblock restores them.
 			buttons.GetComponent<CanvasGroup> ().alpha = 0.4f;
 			buttons.GetComponent<CanvasGroup> ().blocksRaycasts = false;
@@ -219,7 +219,7 @@ public class PlayerLecture : MonoBehaviour
 		currentSection = lecture.response.sections [currentSectionIndex];
 		buttonPrev.disabled = currentSectionIndex <= 0;
 		buttonNext.disabled = currentSectionIndex >= lecture.response.sections.Count - 1;
-		EventDispatcher.SendEvent (EventName.Request, Agent.DIALOG, Method.SAY_MESSAGE_METHOD, "{\"text\":\"Раздел: " + currentSection.ls_name + "\",\"toXmpp\":true}");
+		EventDispatcher.SendEvent (EventName.Request, Agent.DIALOG, Method.SAY_MESSAGE_METHOD, "{\"text\":\"Раздел: " + EscapeJson (currentSection.ls_name) + "\",\"toXmpp\":true}");
 		Play ();
 	}
 
@@ -244,7 +244,7 @@ public class PlayerLecture : MonoBehaviour
 		}
 		currentTextIndex = -1;
 		currentSection = lecture.response.sections [currentSectionIndex];
-		EventDispatcher.SendEvent (EventName.Request, Agent.DIALOG, Method.SAY_MESSAGE_METHOD, "{\"text\":\"Раздел: " + currentSection.ls_name + "\",\"toXmpp\":true}");
+		EventDispatcher.SendEvent (EventName.Request, Agent.DIALOG, Method.SAY_MESSAGE_METHOD, "{\"text\":\"Раздел: " + EscapeJson (currentSection.ls_name) + "\",\"toXmpp\":true}");
 		Play ();
 	}
 
@@ -298,7 +298,7 @@ public class PlayerLecture : MonoBehaviour
 		}
 		// Items are read by list position, not by their ind field.
 		string text = currentSection.lt_parsedata [currentTextIndex].txt;
-		EventDispatcher.SendEvent (EventName.Request, Agent.DIALOG, Method.SAY_MESSAGE_METHOD, "{\"text\":\"" + text + "\",\"toXmpp\":true}");
+		EventDispatcher.SendEvent (EventName.Request, Agent.DIALOG, Method.SAY_MESSAGE_METHOD, "{\"text\":\"" + EscapeJson (text) + "\",\"toXmpp\":true}");
 		sendText = true;
 	}
 
@@ -345,6 +345,16 @@ public class PlayerLecture : MonoBehaviour
 		result = currentSection.GetText (currentTextIndex);
 		currentTextIndex++;
 		return result;
+	}
+
+	/// <summary>
+	/// The text as a JSON string value: backslashes first, then quotes and line breaks.
+	/// </summary>
+	static string EscapeJson (string value)
+	{
+		if (value == null)
+			return value;
+		return value.Replace ("\\", "\\\\").Replace ("\"", "\\\"").Replace ("\n", "\\n").Replace ("\r", "\\r");
 	}
 }
 

@@ -63,10 +63,11 @@ public class SpeechSave : MonoBehaviour
             return;
         }
 
-        // Counts the samples written since the last step. When the looping buffer wraps, diff is
-        // negative and that step reads nothing.
+        // Counts the samples written since the last step. When the looping buffer wraps, diff
+        // counts on past its end and GetData reads on from its start.
         int pos = Microphone.GetPosition(null);
         int diff = pos - lastSample;
+        if (diff < 0) diff += sendingClip.samples;
 
         if (diff > 0)
         {
