@@ -303,7 +303,10 @@ public class ChatHistoryCore
         string gmt_time_start = node.Attributes["start"].Value;
 
         gmt_time_start = gmt_time_start.Replace('T', ' ');
-        gmt_time_start = gmt_time_start.Substring(0, gmt_time_start.LastIndexOf('.')) + "Z";
+        if (gmt_time_start.LastIndexOf('.') > -1)
+        {
+            gmt_time_start = gmt_time_start.Substring(0, gmt_time_start.LastIndexOf('.')) + "Z";
+        }
 
         DateTime local_date_start = DateTime.ParseExact(gmt_time_start, new string[]{ "s", "u" },
                                            System.Globalization.CultureInfo.InvariantCulture,

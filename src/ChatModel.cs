@@ -312,6 +312,7 @@ public class ChatModel {
 	}
 
 	private void CreateRawHistorySequence() {
+		DC_ChatHistory shown_history = raw_history;
 		histories.Reverse();
 		raw_history = new DC_ChatHistory();
 		raw_history.items = new List<DC_ChatItem>();
@@ -321,6 +322,12 @@ public class ChatModel {
 			}
 		}
 		histories.Reverse();
+		// живые сообщения, пришедшие после загрузки истории, остаются в конце
+		foreach (DC_ChatItem message in shown_history.items) {
+			if (!raw_history.items.Contains(message)) {
+				raw_history.items.Add(message);
+			}
+		}
 		_pages = Mathf.CeilToInt(raw_history.items.Count / MAX_CHAT_MESSAGE_ON_PAGE);
 		current_history = new DC_ChatHistory();
 		current_history.items = new List<DC_ChatItem>();

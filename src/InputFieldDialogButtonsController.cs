@@ -402,6 +402,7 @@ public class InputFieldDialogButtonsController : MonoBehaviour
 
 
             Chat.current_omonims_data = null;
+            omonims_data = null;
 
             dialog_core.ResetSize();
         }

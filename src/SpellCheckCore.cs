@@ -184,7 +184,7 @@ public class SpellCheckCore : MonoBehaviour
         if (word != "Оставить свой вариант")
         {
             changes_from_correction_button = true;
-            input_field.text = input_field.text.Replace(current_error_word.text, word);
+            input_field.text = System.Text.RegularExpressions.Regex.Replace(input_field.text, "\\b" + System.Text.RegularExpressions.Regex.Escape(current_error_word.text) + "\\b", word);
         }
         
         current_error_word.WordCorrection(word);

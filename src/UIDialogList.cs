@@ -280,7 +280,7 @@ public class UIDialogList : MonoBehaviour {
 		{
 			GameObject go = null;
 			
-			if(data.text == "" && data.system_dialog_data == null)
+			if(data.text == "" && data.system_dialog_data == null && !data.is_date_separator)
 			{
 				data.text = "empty";
 			}
@@ -302,7 +302,7 @@ public class UIDialogList : MonoBehaviour {
 
 					lastItem = item;
 
-					if (tick == (current_process_history.items.Count - 1))
+					if (data == current_process_history.items[current_process_history.items.Count - 1])
 					{
 						if (InputFieldDialogButtonsController.system_dialog == null && data.system_dialog_data != null 
 						    && data.system_dialog_data.command == "select" && data.system_dialog_data.answer == "Нет ответа")
@@ -323,6 +323,8 @@ public class UIDialogList : MonoBehaviour {
 			}
 			else if (!data.is_date_separator)
 			{
+				if (data.text == "empty")
+					continue;
 				go = Lib.AddObject(userItem.gameObject, rootItems);
 				go.SetActive(true);
 				go.transform.SetParent(rootItems);

@@ -10,6 +10,17 @@ public class Word
 
     static Dictionary<string, Word> saved_words = new Dictionary<string, Word>();
     static Dictionary<string, SpellCheckNode> saved_spell_words = new Dictionary<string, SpellCheckNode>();
+    // Слова, ждущие ответа сервера: только их держит слушатель JobResult
+    static List<Word> server_waiting_words = new List<Word>();
+
+    static Word()
+    {
+        EventDispatcher.Add(EventName.JobResult, delegate (object[] args)
+        {
+            foreach (Word word in server_waiting_words.ToArray())
+                word.SpellCheckFromServer(args);
+        });
+    }
 
     public SpellCheckNode words_for_spell
     {
@@ -69,7 +80,6 @@ public class Word
         draw_result_method = result_method;
         update_draw_result_method = update_result_method;
         position = pos;
-        EventDispatcher.Add(EventName.JobResult, SpellCheckFromServer);
     }
 
     private void CheckWord()
@@ -138,6 +148,7 @@ public class Word
 
         dc.timeout = 0.02f;
         MainModel.instance.AddQueueRequest(dc);
+        server_waiting_words.Add(this);
     }
 
     void SpellCheckFromServer(object[] args)
@@ -150,6 +161,7 @@ public class Word
             {
                 if (node.word.ToLower() == local_lower_text)
                 {
+                    server_waiting_words.Remove(this);
                     if (!saved_spell_words.ContainsKey(text))
                         saved_spell_words.Add(text, node);
                     foreach (SpellCheckServerWordNode correction_node in node.values)

@@ -1,5 +1,6 @@
 // Chat with the assistant (issue 9): answers computed from the message, typed out and spoken by the face; a select answered by a tap;
 // history and unread counts after a restart; spell-check corrections and the user's own words; a TTS failure shows the answer without voice.
+// Issue 32: a correction changes the misspelt word alone, and the words of an edited message are let go.
 using System;
 using System.IO;
 using System.Linq;
@@ -64,6 +65,14 @@ public class AssistantChatTests : IDisposable
 	{
 		SkinnedMeshRenderer mesh = UnityEngine.Object.FindObjectOfType<Main>().head.GetComponentInChildren<SkinnedMeshRenderer>();
 		return Enumerable.Range(0, mesh.sharedMesh.blendShapeCount).Sum(i => mesh.GetBlendShapeWeight(i));
+	}
+
+	// Weak references to the spell-check's words of the message in the input.
+	static WeakReference[] Words()
+	{
+		SpellCheckCore core = TouchConsole.Page("Page_Dialog").GetComponentInChildren<SpellCheckCore>(true);
+		var words = (System.Collections.IList)typeof(SpellCheckCore).GetField("message_words", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(core);
+		return words.Cast<object>().Select(w => new WeakReference(w)).ToArray();
 	}
 
 	static Caltevex.UIButton Button(string text)
@@ -187,6 +196,22 @@ public class AssistantChatTests : IDisposable
 		Player.RunFrames(2);
 		Assert.Contains("field labelInput: привет как ты", App.Shown("Page_Dialog"));
 		Assert.Null(Button("Оставить свой вариант"));
+		WeakReference[] first = Words();
+		Assert.NotEmpty(first);
+
+		// The correction replaces the misspelt word alone, not the same letters inside a longer word.
+		TouchConsole.Run("type", "Page_Dialog", "labelInput", "ватный ватн");
+		TouchConsole.Run("tap", "Page_Dialog", "SendMessage");
+		Assert.True(Player.RunUntil(() => Button("вата") != null, 10), App.Screen());
+		Player.RunFrames(2);
+		Button("вата").skin_button.onClick.Invoke();
+		Player.RunFrames(2);
+		Assert.Contains("field labelInput: ватный вата", App.Shown("Page_Dialog"));
+		// The words of the first message, answered and replaced, are held by nothing (not by the bus's listeners).
+		GC.Collect();
+		GC.WaitForPendingFinalizers();
+		GC.Collect();
+		Assert.DoesNotContain(first, w => w.IsAlive);
 
 		// A word kept as typed goes into the user dictionary: after a restart it is sent at the first tap.
 		TouchConsole.Run("type", "Page_Dialog", "labelInput", "крабля");
