@@ -12,7 +12,7 @@ public class Parsing : MonoBehaviour
 
     void ParsingAsk(object[] args)
     {
-        string result = "{\"txt\":\"" + (string)args[0] + "\",\"fixOmonims\":1}";
+        string result = "{\"txt\":\"" + ((string)args[0]).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",\"fixOmonims\":1}";
         EventDispatcher.SendEvent(EventName.Request, new object[] { Agent.PARSING, Method.ASK_PERFECT_QUESTION, result });
     }
 

@@ -116,7 +116,8 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_Dialog"), 5));
 		Tap("Page_Dialog", "Parsing");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_Parsing"), 5));
-		TouchConsole.Run("type", "Page_Parsing", "labelInput", "мой брат читает книгу");
+		// A quoted word travels in the request's JSON as text.
+		TouchConsole.Run("type", "Page_Parsing", "labelInput", "мой \"брат\" читает книгу");
 		Tap("Page_Parsing", "ParsingAsk");
 		Assert.True(App.WaitFor(() => App.Shown("Page_Parsing").Contains("labelTheme: мой брат"), 10), App.Shown("Page_Parsing"));
 		Tap("Page_Parsing", "TreeWindow");
