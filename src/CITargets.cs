@@ -82,11 +82,13 @@ public class CITargets : MonoBehaviour {
 					continue;
 				}
 
+				checker.Add (roots [i].root, true);
+
 				if (roots [i] == null || roots [i].rootInfo == null || roots [i].rootInfo.Count == 0) {
 					continue;
 				}
 				
-				CubeItemFriendStatistic itemStat = items [i];
+				CubeItemFriendStatistic itemStat = items [checker.Count - 1];
 
 				itemStat.SetInfo (roots [i], is_words);
 				items.Add (itemStat);
@@ -98,8 +100,10 @@ public class CITargets : MonoBehaviour {
 				if (checker.ContainsKey (roots [i].root)) {
 					continue;
 				}
+
+				checker.Add (roots [i].root, true);
 				
-				CubeItemFriendStatistic itemStat = items [i];
+				CubeItemFriendStatistic itemStat = items [checker.Count - 1];
 				
 				itemStat.SetInfo (roots [i], is_words);
 				items.Add (itemStat);

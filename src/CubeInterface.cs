@@ -76,7 +76,7 @@ public class CubeInterface : MonoBehaviour {
 			}
 			
 			item.Show ();
-			items.Add (item);
+			if (!items.Contains (item)) items.Add (item);
 		}
 	}
 	
@@ -98,7 +98,7 @@ public class CubeInterface : MonoBehaviour {
 			}
 			
 			item.Show();
-			items.Add(item);
+			if(!items.Contains(item)) items.Add(item);
 		}
 	}
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using DG.Tweening;
 using Caltevex;
 using UI = UnityEngine.UI;
@@ -66,7 +67,7 @@ public class CubeItemFriendStatistic : MonoBehaviour {
 					button.text = "              -                ";
 				}
 				
-				labelCount.text = info.rootInfo [0].lemma + " "+ float.Parse (info.weight).ToString ("0.0") + "%";
+				labelCount.text = info.rootInfo [0].lemma + " "+ float.Parse (info.weight, CultureInfo.InvariantCulture).ToString ("0.0") + "%";
 			} else {
 				button.text = "Нет данных";
 				labelCount.text = "Нет данных";
@@ -85,7 +86,7 @@ public class CubeItemFriendStatistic : MonoBehaviour {
 	}
 	
 	public void SetCount(float count) {
-		labels[1].text = count.ToString();
+		button.SetText(count.ToString(), false, 1);
 	}
 
 	/// <summary>

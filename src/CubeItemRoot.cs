@@ -41,7 +41,7 @@ public class CubeItemRoot : MonoBehaviour {
 	}
 
 	public void SetCount(int count) {
-		labels[1].text = count.ToString();
+		button.SetText(count.ToString(), false, 1);
 	}
 
 	/// <summary>

@@ -64,6 +64,10 @@ public class CubeModel : MonoBehaviour {
 
     private void CubeItemUnselected(object[] args) {
         CubeItem item = (CubeItem)args[0];
-        item.linkMesh.GetComponent<MeshRenderer>().material = new Material(matDefault);
+        MeshRenderer mr = item.linkMesh.GetComponent<MeshRenderer>();
+        if (mr == null) {
+            return;
+        }
+        mr.material = new Material(matDefault);
     }
 }

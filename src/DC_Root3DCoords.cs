@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -12,9 +13,9 @@ using UnityEngine;
 		public Vector3 GetVector(float value)
 		{
 			try {
-				float x = Convert.ToSingle(this.x)/value;
-				float y = Convert.ToSingle(this.y) / value;
-				float z = Convert.ToSingle(this.z) / value;
+				float x = Convert.ToSingle(this.x, CultureInfo.InvariantCulture)/value;
+				float y = Convert.ToSingle(this.y, CultureInfo.InvariantCulture) / value;
+				float z = Convert.ToSingle(this.z, CultureInfo.InvariantCulture) / value;
 				return new Vector3(x, y, z);
 			} catch (Exception)
 			{

@@ -31,6 +31,9 @@ public class PS_Manager : MonoBehaviour
 
     public Transform pivot, target;
 
+    // The AddLine of the last draw event, stopped when a newer event replaces its request.
+    Coroutine adding;
+
     void Awake()
     {
        EventDispatcher.Add(EventName.JarvisShowLinesClear, JarvisShowLinesClear);
@@ -39,7 +42,9 @@ public class PS_Manager : MonoBehaviour
 
     private void JarvisShowLinesClear()
     {
-        // A fresh list makes the next draw event treat every request as new.
+        // A fresh list makes the next draw event treat every request as new; streams still pending
+        // from the last draw event are not built.
+        if (adding != null) StopCoroutine(adding);
         lines = new List<DC_PS_Item>();
 
         Caltevex.Lib.RemoveObjects(transform);
@@ -51,9 +56,11 @@ public class PS_Manager : MonoBehaviour
         var items = (List<DC_PS_Item>)args[0];
 
         // Both coroutines start in the same frame, so AddLine decides what is new against lines as
-        // it stands now, before RemoveLine has pruned anything.
+        // it stands now, before RemoveLine has pruned anything. The last event's AddLine stops
+        // first, so its streams not built yet are built only if this request holds them too.
         StartCoroutine(RemoveLine(items));
-        StartCoroutine(AddLine(items));
+        if (adding != null) StopCoroutine(adding);
+        adding = StartCoroutine(AddLine(items));
     }
 
     IEnumerator RemoveLine(List<DC_PS_Item> items)
@@ -186,9 +193,9 @@ public class PS_Manager : MonoBehaviour
                 float angle = Vector3.Angle(item.point1, item.point2);
                 // Arc length is radius times the angle in radians: radius 5 and 90 degrees give
                 // about 7.85, which with segLength 2 makes 3 segments of 30 degrees and about 2.62
-                // units each.
+                // units each; an arc shorter than segLength is one segment.
                 float l = Mathf.PI * item.point1.magnitude * angle / 180;
-                int segCount = (int)(l / segLength);
+                int segCount = Mathf.Max(1, (int)(l / segLength));
                 float da = angle / segCount;
                 float dl = l / segCount;
                 // pivot faces point1 with point2 as its up direction, so each Rotate by -da turns

@@ -55,13 +55,14 @@ public class UIPage_3D_TargetHelper : MonoBehaviour
 		{
 			if(i > 0) //  пропускаем первый корень он равен текущей цели
 			{
+				if(i > 1) coeffs += "\n";
 				if(r.coeff > 0)
 				{
-					coeffs = r.infoLemma + " " + r.coeff + "%";
+					coeffs += r.infoLemma + " " + r.coeff + "%";
 				}
 				else
 				{
-					coeffs = "       -       ";
+					coeffs += "       -       ";
 				}				
 				coeffs = coeffs + "\n" +  r.lemma + " " + cubeStat.inner_root_info.weight + "%";			
 			}

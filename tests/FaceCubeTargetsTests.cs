@@ -1,6 +1,9 @@
 // Face, cube, targets and speech (issue 15): a target created on the NET page is listed again; the face mode and the synthesis panel's setting outlive a restart; a cube menu item opens the list.
+// The target cube on a Russian device and Jarvis's lines (issue 31).
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -25,14 +28,7 @@ public class FaceCubeTargetsTests : IDisposable
 	public void TargetCreatedOnTheNetPageIsListedAgainAfterReopening()
 	{
 		LogIn();
-		TouchConsole.Run("tap", "Page_3D_BottomMenu", "Menu_Targets");
-		Assert.True(App.WaitFor(() => App.IsOpen("Page_TargetList"), 5), App.Screen());
-		WaitOpenAnimation();
-		TouchConsole.Run("tap", "Page_TargetList", "CreateNewTarget");
-		Assert.True(App.WaitFor(() => App.IsOpen("Page_NewEditTarget"), 5), App.Screen());
-		WaitOpenAnimation();
-		TouchConsole.Run("type", "Page_NewEditTarget", "input_word_label", "бизнес");
-		TouchConsole.Run("tap", "Page_NewEditTarget", "SaveTarget");
+		CreateTarget("бизнес");
 		// One row a root letter of the word (б з н е с), each a fifth of it.
 		Assert.True(App.WaitFor(() => App.Shown("Page_NewEditTarget").Contains("text Text: 5"), 10), App.Screen());
 		Assert.Contains("text target_label: бизнес", App.Shown("Page_NewEditTarget"));
@@ -60,6 +56,19 @@ public class FaceCubeTargetsTests : IDisposable
 		WaitOpenAnimation();
 		TouchConsole.Run("tap", "MainController", "Show_Setup");
 		Assert.True(App.WaitFor(() => !App.IsOpen("Page_TargetList"), 5), App.Screen());
+	}
+
+	// From the bottom menu's targets list, a new target of the word, saved.
+	static void CreateTarget(string word)
+	{
+		TouchConsole.Run("tap", "Page_3D_BottomMenu", "Menu_Targets");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_TargetList"), 5), App.Screen());
+		WaitOpenAnimation();
+		TouchConsole.Run("tap", "Page_TargetList", "CreateNewTarget");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_NewEditTarget"), 5), App.Screen());
+		WaitOpenAnimation();
+		TouchConsole.Run("type", "Page_NewEditTarget", "input_word_label", word);
+		TouchConsole.Run("tap", "Page_NewEditTarget", "SaveTarget");
 	}
 
 	// A window starts its open animation only after its show delay (up to 0.5 s); one closed before that never
@@ -92,5 +101,57 @@ public class FaceCubeTargetsTests : IDisposable
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_Login"), 15), App.Screen());
 		Assert.Equal(0.35f, Main.setting.valuePhonemes);
 		Assert.Equal("1", Chat.synthesMode);
+	}
+
+	// The target's cube on a Russian device: its one root's item takes taps, shows the target's share, and the helper lists each of the user's other words with that root.
+	[Fact]
+	public void TargetCubeShowsTheRootAndEveryWordWithIt()
+	{
+		LogIn();
+		Assert.True(App.WaitFor(() => Chat.chat_inited, 10), App.Screen());
+		AssistantChatTests.Send("она нам нужна ночью она");
+		Assert.True(App.WaitFor(() => App.Shown("Page_Dialog").Contains("Слов в сообщении"), 10), App.Screen());
+		CreateTarget("оно");
+		Assert.True(App.WaitFor(() => App.Shown("Page_NewEditTarget").Contains("text Text: 100.0%"), 10), App.Screen());
+
+		CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+		try
+		{
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
+			TouchConsole.Run("tap", "MainController", "SetWindow3DMode");
+			Assert.True(App.WaitFor(() => App.IsOpen("Cube Targets") && App.Shown("Cube Targets").Contains("text Count: оно 100,0%"), 5), App.Screen());
+			CubeItem item = TouchConsole.Page("Cube Targets").GetComponentInChildren<CubeItem>();
+			Assert.Equal(1f, item.cg.alpha);
+			Assert.True(item.cg.blocksRaycasts);
+
+			TouchConsole.Run("tap", "Cube Targets/Item Target(Clone)", "SelectItem");
+			Assert.True(App.WaitFor(() => App.Shown("Page_3D_TargetHelpers").Contains("text labelGroupDesc"), 5), App.Screen());
+			Assert.Equal("она 40%\nона 100.0%\nнам 20%\nнам 100.0%\nночью 20%\nночью 100.0%", TouchConsole.Page("Page_3D_TargetHelpers").GetComponent<UIPage_3D_TargetHelper>().labelGroupDesc.text);
+		}
+		finally
+		{
+			Thread.CurrentThread.CurrentCulture = culture;
+		}
+	}
+
+	// Two taps on Jarvis's show-lines button draw each stream of the roots once.
+	[Fact]
+	public void JarvisLinesAreDrawnOnceOnADoubleTap()
+	{
+		LogIn();
+		TouchConsole.Run("tap", "Page_3D_BottomMenu", "Menu_Jarvis");
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_JarvisSetup"), 10), App.Screen());
+		WaitOpenAnimation();
+		TouchConsole.Run("tap", "Page_JarvisSetup/selDrop", "set_value", "1");
+		Assert.True(App.WaitFor(() => Jarvis.showRoots != null, 10), App.Screen());
+		TouchConsole.Run("type", "Page_JarvisSetup", "inputRoots", "мнб50");
+		TouchConsole.Run("tap", "Page_JarvisSetup", "JarvisShowSend");
+		TouchConsole.Run("tap", "Page_JarvisSetup", "JarvisShowSend");
+		App.WaitFor(() => false, 1);
+
+		PS_Manager streams = UnityEngine.Object.FindObjectOfType<PS_Manager>();
+		Assert.NotEmpty(streams.lines);
+		Assert.Equal(streams.lines.Count, streams.lines.Select(l => l.type + " " + l.point1 + " " + l.point2).Distinct().Count());
+		Assert.Equal(streams.lines.Sum(l => l.objs.Count), streams.GetComponentsInChildren<PS_Item>().Count(p => p.name.EndsWith("(Clone)")));
 	}
 }
