@@ -34,7 +34,7 @@ public class NETRootsContainer : MonoBehaviour {
 
         for (int step = 0; step < container.transform.childCount; step++) {
             Transform node               = container.transform.GetChild(step);
-            node.position                = new Vector3(0, -step * 30f, 0f);
+            node.localPosition           = new Vector3(0, -step * 30f, 0f);
         }
     }
     void Update(){

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using Caltevex;
 using System.Collections.Generic;
@@ -29,14 +30,14 @@ public class NETWordsNode : MonoBehaviour {
             }
 
             word_label.text = info.rootInfo[0].lemma;
-            if (float.Parse(info.weight) > 1f) {
-                word_perc_label.text = float.Parse(info.weight).ToString("0.0") + "%";
+            if (float.Parse(info.weight, CultureInfo.InvariantCulture) > 1f) {
+                word_perc_label.text = float.Parse(info.weight, CultureInfo.InvariantCulture).ToString("0.0") + "%";
             }
-            else if (float.Parse(info.weight) > 0f) {
-                word_perc_label.text = float.Parse(info.weight).ToString("0.0000") + "%";
+            else if (float.Parse(info.weight, CultureInfo.InvariantCulture) > 0f) {
+                word_perc_label.text = float.Parse(info.weight, CultureInfo.InvariantCulture).ToString("0.0000") + "%";
             }
             else {
-                word_perc_label.text = float.Parse(info.weight).ToString("0") + "%";
+                word_perc_label.text = float.Parse(info.weight, CultureInfo.InvariantCulture).ToString("0") + "%";
             }
         }
         else {
@@ -59,14 +60,14 @@ public class NETWordsNode : MonoBehaviour {
 
         word_label.text = root_info.lemma;
         word_perc_label.text = weight + "%";
-        if (float.Parse(weight) > 1f) {
-            word_perc_label.text = float.Parse(weight).ToString("0.0") + "%";
+        if (float.Parse(weight, CultureInfo.InvariantCulture) > 1f) {
+            word_perc_label.text = float.Parse(weight, CultureInfo.InvariantCulture).ToString("0.0") + "%";
         }
-        else if (float.Parse(weight) > 0f) {
-            word_perc_label.text = float.Parse(weight).ToString("0.000") + "%";
+        else if (float.Parse(weight, CultureInfo.InvariantCulture) > 0f) {
+            word_perc_label.text = float.Parse(weight, CultureInfo.InvariantCulture).ToString("0.000") + "%";
         }
         else {
-            word_perc_label.text = float.Parse(weight).ToString("0") + "%";
+            word_perc_label.text = float.Parse(weight, CultureInfo.InvariantCulture).ToString("0") + "%";
         }
     }
 

@@ -372,8 +372,6 @@ public class StatisticModel
 
 	public void GetFriendStatsInfo()
 	{
-		current_date_from = string.Empty;
-		current_date_to = string.Empty;
 		is_line_statistic_call = false;
 		is_line_statistic_show = false;
 		is_friend_data_loading = true;
@@ -393,7 +391,7 @@ public class StatisticModel
 			}
 			else
 			{
-				payload = "{\"rule_list\":["+current_category+"], "+"\"rootCnt\": "+current_root_count+", "+"\"begin\":\""+current_date_from+"\", "+"\"end\":\""+current_date_to+"}";
+				payload = "{\"rule_list\":["+current_category+"], "+"\"rootCnt\": "+current_root_count+", "+"\"begin\":\""+current_date_from+"\", "+"\"end\":\""+current_date_to+"\"}";
 				payload = "{\"friend\":\"" + friend_name + "\", \"data\":"+payload+"}";
 				data.queueKey = Caltevex.Lib.EncodeJsonString(payload);
 			}
@@ -653,7 +651,7 @@ public class StatisticModel
 					
 					float divider = kvp.Value.perc > friend_activities[kvp.Key].perc ? kvp.Value.perc : friend_activities[kvp.Key].perc;
 					
-					float compare_result = 100f - (Mathf.Abs(kvp.Value.perc - friend_activities[kvp.Key].perc)) / divider * 100f;
+					float compare_result = divider > 0 ? 100f - (Mathf.Abs(kvp.Value.perc - friend_activities[kvp.Key].perc)) / divider * 100f : 100f;
 					
 					RomanStaticInfo.Log("Activity "+kvp.Value.root);
 					short_info.root = kvp.Value.root;
@@ -740,7 +738,7 @@ public class StatisticModel
 					
 					float divider = kvp.Value.perc > friend_strength[kvp.Key].perc ? kvp.Value.perc : friend_strength[kvp.Key].perc;
 					
-					float compare_result = 100f - (Mathf.Abs(kvp.Value.perc - friend_strength[kvp.Key].perc)) / divider * 100f;
+					float compare_result = divider > 0 ? 100f - (Mathf.Abs(kvp.Value.perc - friend_strength[kvp.Key].perc)) / divider * 100f : 100f;
 					
 					short_info.root = kvp.Value.root;
 					short_info.percent = compare_result;
@@ -813,7 +811,7 @@ public class StatisticModel
 					
 					float divider = kvp.Value.perc > friend_insularities[kvp.Key].perc ? kvp.Value.perc : friend_insularities[kvp.Key].perc;
 					
-					float compare_result = 100f - (Mathf.Abs(kvp.Value.perc - friend_insularities[kvp.Key].perc)) / divider * 100f;
+					float compare_result = divider > 0 ? 100f - (Mathf.Abs(kvp.Value.perc - friend_insularities[kvp.Key].perc)) / divider * 100f : 100f;
 					
 					short_info.root = kvp.Value.root;
 					short_info.percent = compare_result;
@@ -889,7 +887,7 @@ public class StatisticModel
 					
 					float divider = emotions[(DC_EmotionInfo.EmotionType)val].perc > friend_emotions[(DC_EmotionInfo.EmotionType)val].perc ? emotions[(DC_EmotionInfo.EmotionType)val].perc : friend_emotions[(DC_EmotionInfo.EmotionType)val].perc;
 					
-					float compare_result = 100f - (Mathf.Abs(emotions[(DC_EmotionInfo.EmotionType)val].perc - friend_emotions[(DC_EmotionInfo.EmotionType)val].perc)) / divider * 100f;
+					float compare_result = divider > 0 ? 100f - (Mathf.Abs(emotions[(DC_EmotionInfo.EmotionType)val].perc - friend_emotions[(DC_EmotionInfo.EmotionType)val].perc)) / divider * 100f : 100f;
 					
 					short_info.root = emotions[(DC_EmotionInfo.EmotionType)val].root;
 					short_info.percent = compare_result;

@@ -42,7 +42,7 @@ public class UICalendar : MonoBehaviour {
 		}
 		labelDayNumber.gameObject.SetActive(false);
 
-		if(args.Length > 2) dateSelect = (DC_Date)args[2];
+		if(args.Length > 2) dateSelect = new DC_Date((DC_Date)args[2]);
 		else dateSelect = new DC_Date(System.DateTime.Now);
 		date = new DC_Date(dateSelect);
 

@@ -56,8 +56,8 @@ public class UIGraphController : MonoBehaviour {
     }
     IEnumerator ShowPieInfo(List<DC_RootTableShortInfo> data) {
         yield return new WaitForSeconds(0.5f);
-        pie_graph.gameObject.SetActive(true);
         if (!MainModel.instance.stat_model.is_line_statistic_show) {
+            pie_graph.gameObject.SetActive(true);
             pie_graph.caltevex_stat_info = data;
             pie_graph.DrawPie(line);
 

@@ -89,8 +89,8 @@ public class UIPage_Statistic : MonoBehaviour
 
 
 
-    static int dayFrom = 0, monthFrom = 0, yearFrom = 0,
-	dayTo = 0, monthTo = 0, yearTo = 0;
+    static int dayFrom = DateTime.Now.Day, monthFrom = DateTime.Now.Month, yearFrom = DateTime.Now.Year,
+	dayTo = DateTime.Now.Day, monthTo = DateTime.Now.Month, yearTo = DateTime.Now.Year;
 
 	UIWindow window;
 	private Dictionary<int, DC_GetRootsItem> roots;
@@ -888,13 +888,9 @@ public class UIPage_Statistic : MonoBehaviour
 			monthFrom = date.month;
 			yearFrom = date.year;
 
-			if (dayTo < dayFrom) {
+			if (yearTo * 10000 + monthTo * 100 + dayTo < yearFrom * 10000 + monthFrom * 100 + dayFrom) {
 				dayTo = dayFrom;
-			}
-			if (monthTo < monthFrom) {
 				monthTo = monthFrom;
-			}
-			if (yearTo < yearFrom) {
 				yearTo = yearFrom;
 			}
 
@@ -903,13 +899,9 @@ public class UIPage_Statistic : MonoBehaviour
 			monthTo = date.month;
 			yearTo = date.year;
 
-			if (dayFrom > dayTo) {
+			if (yearFrom * 10000 + monthFrom * 100 + dayFrom > yearTo * 10000 + monthTo * 100 + dayTo) {
 				dayFrom = dayTo;
-			}
-			if (monthFrom > monthTo) {
 				monthFrom = monthTo;
-			}
-			if (yearFrom > yearTo) {
 				yearFrom = yearTo;
 			}
 

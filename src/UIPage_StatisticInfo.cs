@@ -100,9 +100,9 @@ public class UIPage_StatisticInfo : MonoBehaviour
   private IEnumerator ShowPieInfo(List<DC_RootTableShortInfo> data)
   {
     yield return new WaitForSeconds(0.5f);
-    this.pie_graph.gameObject.SetActive(true);
     if (!MainModel.instance.stat_model.is_line_statistic_show)
     {
+      this.pie_graph.gameObject.SetActive(true);
       this.pie_graph.caltevex_stat_info = data;
       this.pie_graph.DrawPie(this.line);
       EventDispatcher.SendEvent(EventName.LoadingHide);

@@ -255,7 +255,7 @@ public class UIPage_StatisticItem : MonoBehaviour
     public void OnSelect()
     {
 
-        EventDispatcher.SendEvent(EventName.PageDescShow,this.short_info.root_link_label, this.short_info.description );
+        EventDispatcher.SendEvent(EventName.PageDescShow,this.labelNodes.text, this.extend_description );
 
         Messenger<string>.Broadcast("show_pie_chart_item_info",this.labelNodes.text);
 

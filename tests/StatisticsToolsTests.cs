@@ -1,6 +1,7 @@
 // Statistics (issue 12) and the tool pages (issue 14) through the app, against a server stand-in seeded with a ROOT user and a plain one.
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -143,7 +144,7 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		Assert.True(Player.RunUntil(() => UnityEngine.Object.FindObjectOfType<UIPage_3D_BottomMenu>().timerWait <= 0, 5));
 	}
 
-	// Issue 14: a created target's questions, asked in the target chat, are listed on its history page.
+	// Issue 14: a created target's questions, asked in the target chat, are listed on its history page; the target's page stacks its root rows and reads its weights on a device with a decimal comma too.
 	[Fact]
 	public void TargetHistoryListsTheQuestionsOfTheTargetChat()
 	{
@@ -160,6 +161,10 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		TouchConsole.Run("type", "Page_NewEditTarget", "input_word_label", "бизнес");
 		Tap("Page_NewEditTarget", "SaveTarget");
 		Assert.True(App.WaitFor(() => App.Shown("Page_NewEditTarget").Contains("Text: 20.0%"), 10), App.Screen());
+		// The root rows stand one under the other in their list, whatever the scale of the screen.
+		Transform roots = TouchConsole.Page("Page_NewEditTarget").GetComponent<UIPage_NET>().roots_container.container;
+		Assert.Equal(5, roots.childCount);
+		Assert.Equal(new[] { 0f, -30f, -60f, -90f, -120f }, Enumerable.Range(0, 5).Select(i => (float)Math.Round(roots.GetChild(i).localPosition.y, 3)));
 		MenuReady();
 		Tap("Page_3D_BottomMenu", "GotoTargetChat");
 		// The question shows on the face first, then in the chat.
@@ -170,6 +175,48 @@ public class StatisticsToolsTests : IClassFixture<RootBackend>, IDisposable
 		Tap("Page_TargetList/бизнес", "OpenDialog");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_History"), 5), App.Screen());
 		Assert.Contains("Text: Что мешает цели «бизнес»?", App.Shown("Page_3D_History"));
+		// On a device whose numbers take a decimal comma (Russian) the target's page reads the server's weights all the same.
+		MenuReady();
+		Tap("Page_3D_BottomMenu", "Menu_Targets");
+		Assert.True(App.WaitFor(() => App.Shown("Page_TargetList").Contains("Text: бизнес"), 10), App.Screen());
+		CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+		Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
+		try
+		{
+			TouchConsole.Run("tap", "Page_TargetList/бизнес", "ShowTargetInfo", "бизнес");
+			Func<string[]> weights = () => TouchConsole.Page("Page_NewEditTarget").GetComponent<UIPage_NET>().words_container.container.Cast<Transform>()
+				.Select(row => row.GetComponent<NETWordsNode>().word_perc_label.text).ToArray();
+			Assert.True(App.WaitFor(() => App.IsOpen("Page_NewEditTarget") && weights().SequenceEqual(Enumerable.Repeat("20,0%", 5)), 10), App.Screen());
+		}
+		finally
+		{
+			Thread.CurrentThread.CurrentCulture = culture;
+		}
+	}
+
+	// The statistics page's calendar opens on this month; a day tapped and then closed without choosing leaves the date it was given as it was.
+	[Fact]
+	public void CalendarOpensOnThisMonthAndLeavesTheGivenDateUntilADayIsChosen()
+	{
+		LogIn("alice", "secret");
+		MainController.stat_controller.ShowStatisticList();
+		Assert.True(App.WaitFor(() => App.IsOpen("Page_Statistic"), 5), App.Screen());
+		// At once, before the licence's refusal of the roots takes the pages.
+		Tap("Page_Statistic", "CalendarFrom");
+		string month = "labelDate: " + Caltevex.Localization.GetString("CALENDAR_MONTH_" + DateTime.Now.Month) + "\n" + DateTime.Now.Year + "\n";
+		Assert.True(App.WaitFor(() => App.IsOpen("Calendar") && App.Shown("Calendar").Contains(month), 5), App.Screen());
+		Tap("Calendar", "Close");
+		// Once the licence's refusal has taken the pages, a calendar shown with a date of its caller's.
+		Assert.True(App.WaitFor(() => !App.IsOpen("Calendar") && App.IsOpen("Modal_Message"), 30), App.Screen());
+
+		DC_Date date = new DC_Date(new DateTime(2024, 5, 20));
+		EventDispatcher.SendEvent(EventName.WindowShow, "Calendar", 0, date);
+		Assert.True(App.WaitFor(() => App.IsOpen("Calendar") && App.Shown("Calendar").Contains("labelSelectDay: 20\n"), 5), App.Screen());
+		TouchConsole.Run("tap", "Calendar", "SelectDay", "3");
+		Assert.True(App.WaitFor(() => App.Shown("Calendar").Contains("labelSelectDay: 3\n"), 5), App.Screen());
+		Tap("Calendar", "Close");
+		Assert.True(App.WaitFor(() => !App.IsOpen("Calendar"), 5), App.Screen());
+		Assert.Equal(new[] { 2024, 5, 20 }, new[] { date.year, date.month, date.day });
 	}
 
 	// Issue 14: the Answer page asks the Answer agent and shows its reply.
