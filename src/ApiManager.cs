@@ -36,9 +36,9 @@ public class ApiManager : MonoBehaviour {
 		}
 
 
-		// The payload travels as the string value of the job's single argument, so its double
-		// quotes are escaped to keep the outer JSON intact.
-		data = data.Replace ("\"", "\\\"");
+		// The payload travels as the string value of the job's single argument, so its backslashes
+		// and double quotes are escaped to keep the outer JSON intact.
+		data = data.Replace ("\\", "\\\\").Replace ("\"", "\\\"");
 
 
 		string nameArg = "inputData";

@@ -131,7 +131,7 @@ public class Login : MonoBehaviour
 
 		    Server.sourceJobUid++;
 		    string jobUid = Server.sourceAgentUid + "." + Server.sourceJobUid;
-            string message = "{\"jsonBody\" : {\"callMethod\" : \"ANISOCHRONOUS\",\"sourceTimeStart\" : \"2016-03-25-14:23:09.818\",\"sourceTimeEnd\" : \"2000-01-01 00:00:00.000\",\"clientUid\" : \"" + Server.sourceAgentUid + "\",\"method\" : {\"args\" : [{\"name\" : \"inputData\",\"type\" : \"STRING\",\"value\" : \"" + UIPage_3D_PassRecover.pass + "\"    }   ],\"argument\" : \"\",\"roles\" : [],\"name\" : \"updateUserPassword\",\"agentName\" : \"OpenfirePluginAgent\",\"fullName\" : \"OpenfirePluginAgent.updateUserPassword\",\"description\" : \"\",\"returnType\" : \"STRING\"},  \"targetTimeStart\" : \"2000-01-01 00:00:00.000\",\"busTimeStart\" : \"2000-01-01 00:00:00.000\",\"login\" : \"" + UIPage_3D_PassRecover.login + "\",\"sourceAgentUid\" : \"\",\"targetAgentUid\" : \"\",\"result\" : \"\",\"uid\" : \"" + jobUid + "\",\"errorString\" : \"\",\"sourceJobUid\" : \"\",\"busTimeSend\" : \"2000-01-01 00:00:00.000\",\"targetJobUid\" : \"\",\"busTimeEnd\" : \"2000-01-01 00:00:00.000\",\"status\" : \"SET\",\"targetTimeEnd\" : \"2000-01-01 00:00:00.000\"}, \"jsonType\" : \"job\"}";
+            string message = "{\"jsonBody\" : {\"callMethod\" : \"ANISOCHRONOUS\",\"sourceTimeStart\" : \"2016-03-25-14:23:09.818\",\"sourceTimeEnd\" : \"2000-01-01 00:00:00.000\",\"clientUid\" : \"" + Server.sourceAgentUid + "\",\"method\" : {\"args\" : [{\"name\" : \"inputData\",\"type\" : \"STRING\",\"value\" : \"" + UIPage_3D_PassRecover.pass.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"    }   ],\"argument\" : \"\",\"roles\" : [],\"name\" : \"updateUserPassword\",\"agentName\" : \"OpenfirePluginAgent\",\"fullName\" : \"OpenfirePluginAgent.updateUserPassword\",\"description\" : \"\",\"returnType\" : \"STRING\"},  \"targetTimeStart\" : \"2000-01-01 00:00:00.000\",\"busTimeStart\" : \"2000-01-01 00:00:00.000\",\"login\" : \"" + UIPage_3D_PassRecover.login.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",\"sourceAgentUid\" : \"\",\"targetAgentUid\" : \"\",\"result\" : \"\",\"uid\" : \"" + jobUid + "\",\"errorString\" : \"\",\"sourceJobUid\" : \"\",\"busTimeSend\" : \"2000-01-01 00:00:00.000\",\"targetJobUid\" : \"\",\"busTimeEnd\" : \"2000-01-01 00:00:00.000\",\"status\" : \"SET\",\"targetTimeEnd\" : \"2000-01-01 00:00:00.000\"}, \"jsonType\" : \"job\"}";
             Server.Send(message, "OpenfirePluginAgent.updateUserPassword");
 
             UIPage_3D_PassRecover.code = null;
@@ -148,9 +148,9 @@ public class Login : MonoBehaviour
         DC_RegisterLocal registerLocal = (DC_RegisterLocal) args[0];
 
         string jsonData = DataClass.ToJson(registerLocal);
-        jsonData = jsonData.Replace(" ", "%20");
+        jsonData = Uri.EscapeDataString(jsonData);
 
-        string request = "http://" + server + ":9090/plugins/caltevexRegistration/registration?newRegistration=" + jsonData;
+        string request = "https://" + server + ":9091/plugins/caltevexRegistration/registration?newRegistration=" + jsonData;
 
         RomanStaticInfo.ErrorLog("Try to register in " + server);
         Debug.LogError("Call Register " + request.Remove(request.IndexOf('?')));
@@ -162,7 +162,7 @@ public class Login : MonoBehaviour
         DC_RegisterVK registerVK = (DC_RegisterVK) args[0];
 
         string jsonData = DataClass.ToJson(registerVK);
-        jsonData = jsonData.Replace(" ", "%20");
+        jsonData = Uri.EscapeDataString(jsonData);
 
         string request = "https://debug.app.example:9091/plugins/caltevexRegistration/registration?newRegistration=" + jsonData;
 

@@ -198,8 +198,8 @@ public class Main : MonoBehaviour
 
 	void CheckConfig(string text)
 	{
-		string json = text.Substring(text.IndexOf("{"));
-		json = json.Remove(json.IndexOf("}") + 1);
+		string json = text.Substring(Math.Max(text.IndexOf("{"), 0));
+		json = json.Substring(0, json.IndexOf("}") + 1);
 
 		DC_StartConfig config = DataClass.ToObject<DC_StartConfig>(json);
 

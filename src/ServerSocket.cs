@@ -136,7 +136,7 @@ public class ServerSocket : MonoBehaviour
                 {
                     string recData = Encoding.UTF8.GetString(_dataBuffer, 0, position);
 
-                    receiveResult.Add(recData);
+                    lock (receiveResult) receiveResult.Add(recData);
                     // сокращаем data
                     position += 1;
                     this.numberOfBytesRead -= position;
@@ -206,8 +206,11 @@ public class ServerSocket : MonoBehaviour
 
     public string GetFirstItemOfCommandList()
     {
-        string data = receiveResult[0]; receiveResult.RemoveAt(0);
-        return data;
+        lock (receiveResult)
+        {
+            string data = receiveResult[0]; receiveResult.RemoveAt(0);
+            return data;
+        }
     }
     #endregion
 }

@@ -203,8 +203,8 @@ public class UIModal_AvatarEditor : MonoBehaviour
 
         try
         {
-            int width = 0;
-            int height = 0;
+            int width = (int)crop.width;
+            int height = (int)crop.height;
             float ratio = 0f;
 
             if (crop.width > 200)

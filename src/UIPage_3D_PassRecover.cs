@@ -131,7 +131,7 @@ public class UIPage_3D_PassRecover : MonoBehaviour
 
 		wait = false;
 		
-		if(!tmp.Contains("Ошибка"))
+		if(www.error == null && !tmp.Contains("Ошибка"))
 		{
 			buttonSend.gameObject.SetActive(false);
 			success.SetActive(true);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Caltevex;
 using UnityEngine;
 using UnityEngine.UI;
@@ -403,8 +404,8 @@ public class UIPage_FindFriends : MonoBehaviour
             //координаты юзера получены
             string response = Lib.DecodeJsonString(job.result);
             var curGeoPosition = DataClass.ToObject<DC_Geoposition>(response);
-            cityCoords.lat = curGeoPosition.latitude.ToString();
-            cityCoords.lng = curGeoPosition.longitude.ToString();
+            cityCoords.lat = curGeoPosition.latitude.ToString(CultureInfo.InvariantCulture);
+            cityCoords.lng = curGeoPosition.longitude.ToString(CultureInfo.InvariantCulture);
         }
     }
 

@@ -199,13 +199,13 @@ public class UserModel : IComparable<UserModel>
                 else
                 {
                     //смотрим на непрочитанные!
-                    if (user_chat.unread_messages_count != 0)
+                    if (user_chat.unread_messages_count != 0 && obj.user_chat.unread_messages_count == 0)
                     {
                         return -1;
                     }
                     else
                     {
-                        if (obj.user_chat.unread_messages_count > 0)
+                        if (obj.user_chat.unread_messages_count > 0 && user_chat.unread_messages_count == 0)
                         {
                             return 1;
                         }

@@ -122,10 +122,11 @@ public class AccountTests : IDisposable
 		Assert.True(App.WaitFor(() => !App.IsOpen("Page_3D_PrivacyPolicy"), 5));
 		// The page's own check: a password under 7 letters keeps the button off.
 		Assert.Contains("buttonRegister (disabled)", App.Shown("Page_3D_Register"));
-		Passwords("Page_3D_Register", "carolpass");
+		// A password with a hash sign reaches the server whole.
+		Passwords("Page_3D_Register", "carol#pass");
 		Do("tap", "Page_3D_Register", "Send");
 		Assert.Contains("carol зарегистрирован", Modal("Modal_Login"));
-		LogIn("carol", "carolpass");
+		LogIn("carol", "carol#pass");
 	}
 
 	[Fact]
@@ -142,14 +143,27 @@ public class AccountTests : IDisposable
 		Do("tap", "Page_3D_Login", "PasswordRecover");
 		Assert.True(App.WaitFor(() => App.IsOpen("Page_3D_PassRecover"), 5));
 		Do("type", "Page_3D_PassRecover", "labelLogin", "bob");
+		// No network: the request for the code fails, and the page still offers to send it.
+		Environment.SetEnvironmentVariable("WWW_REDIRECT", "http://127.0.0.1:9");
+		try
+		{
+			Do("tap", "Page_3D_PassRecover", "GetCode");
+			Modal("Modal_Message");
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("WWW_REDIRECT", Backend.Http);
+		}
+		Assert.Contains("button buttonSend", App.Shown("Page_3D_PassRecover"));
 		Do("tap", "Page_3D_PassRecover", "GetCode");
 		Assert.Contains("Код восстановления отправлен", Modal("Modal_Message"));
 		Do("type", "Page_3D_PassRecover", "labelCode", Stored("bob", "activationCode"));
-		Passwords("Page_3D_PassRecover", "newbobpass");
+		// A new password with a quote and a backslash reaches the server whole.
+		Passwords("Page_3D_PassRecover", "new\"bob\\pass");
 		Do("tap", "Page_3D_PassRecover", "Recover");
 		Assert.Contains("Пароль изменён", Modal("Modal_Message"));
-		Assert.Equal("newbobpass", Stored("bob", "password"));
-		Assert.Equal("newbobpass", PlayerPrefs.GetString("login_pass"));
+		Assert.Equal("new\"bob\\pass", Stored("bob", "password"));
+		Assert.Equal("new\"bob\\pass", PlayerPrefs.GetString("login_pass"));
 	}
 
 	[Fact]

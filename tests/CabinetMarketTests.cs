@@ -49,7 +49,7 @@ public class CabinetMarketTests : IDisposable
 		// alice gave no birthday: the cabinet still shows the whole profile, from the date the app's dates begin.
 		Assert.Contains("01.01.1900", App.Shown("Page_Cabinet"));
 		Do("tap", "Page_Cabinet", "EditProfile");
-		Do("type", "Page_Cabinet", "labelInputFullName", "Алиса");
+		Do("type", "Page_Cabinet", "labelInputFullName", "Алиса \"Лиса\"");
 		Do("type", "Page_Cabinet", "labelInputDate", "35");
 		Do("type", "Page_Cabinet", "labelInputMoth", "13");
 		Do("type", "Page_Cabinet", "labelInputYear", "1850");
@@ -63,6 +63,7 @@ public class CabinetMarketTests : IDisposable
 		Do("tap", "Page_Cabinet", "Save");
 		Assert.Contains("Профиль сохранён", Opened("Modal_Message"));
 		Assert.Contains("1900-12-31", Store());
+		Assert.Contains("Алиса \\\"Лиса\\\"", Store());
 		Do("tap", "Modal_Message", "Close");
 		Do("tap", "MainController", "Show_Cabinet");
 		Player.RunFor(2);

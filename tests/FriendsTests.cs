@@ -1,9 +1,11 @@
-// Friends (issue 10) through the app, behind the licence: search, groups, the card, a request, its cancel, the refused accept, chat with a message kept offline.
+// Friends (issue 10) through the app, behind the licence: search, groups, the card, a request, its cancel, the refused accept, chat with a message kept offline, the order of the messages list.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -99,11 +101,20 @@ public class FriendsTests : IDisposable
 		LocationTests.SetCity("Riverton");
 		Find("nobody", "Modal_Message", "Нет запрашиваемого юзера");
 		FindForm();
-		// Ticking the distance asks for her position again.
-		Do("check", "Page_FindFriend", "checkboxDist");
-		Player.RunFor(1);
-		Do("tap", "Page_FindFriend", "UserFind");
-		Shows("Cube Six Friends", "км");
+		// Ticking the distance asks for her position again; a device with a decimal comma sends it as well.
+		CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+		Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
+		try
+		{
+			Do("check", "Page_FindFriend", "checkboxDist");
+			Player.RunFor(1);
+			Do("tap", "Page_FindFriend", "UserFind");
+			Shows("Cube Six Friends", "км");
+		}
+		finally
+		{
+			Thread.CurrentThread.CurrentCulture = culture;
+		}
 		Assert.Contains("Text: dave", App.Shown("Cube Six Friends"));
 		Assert.DoesNotContain("Text: carol", App.Shown("Cube Six Friends"));
 		Do("tap", "Cube Six Friends/bob", "Select");
@@ -196,6 +207,46 @@ public class FriendsTests : IDisposable
 		Find("alice", "Page_FriendInfo", "button buttonSelect");
 		Assert.DoesNotContain("buttonRemove", App.Shown("Page_FriendInfo"));
 		Assert.DoesNotContain("Text: 1", App.Shown("Page_3D_BottomMenu"));
+	}
+
+	[Fact]
+	public void MessagesListShowsTheNewestOfTwoUnreadFirst()
+	{
+		var bob = new nsoftware.IPWorks.Xmpp { IMServer = "localhost" };
+		var carol = new nsoftware.IPWorks.Xmpp { IMServer = "localhost" };
+		bob.Connect("bob", "secret2");
+		carol.Connect("carol", "secret3");
+		try
+		{
+			// alice asks bob, then carol, and takes each request back: both stay in her list.
+			LogIn("alice", "secret");
+			foreach (string login in new[] { "bob", "carol" })
+			{
+				Find(login, "Page_FriendInfo", "labelWords: Новичок");
+				Do("tap", "Page_FriendInfo", "AddFriend");
+				Shows("Page_FriendInfo", "buttonRemove: Отменить заявку");
+				Do("tap", "Page_FriendInfo", "FriendRemove");
+				Shows("Modal_Message", "Заявка в друзья отменена");
+				Do("tap", "Modal_Message", "Close");
+			}
+			// While she is away, bob writes, then carol.
+			App.Close();
+			Assert.True(App.Open(), App.Screen());
+			Say(bob, Base64("привет от боба"));
+			Thread.Sleep(1500);
+			Say(carol, Base64("привет от кэрол"));
+			LogIn("alice", "secret");
+			Assert.True(App.WaitFor(() => MainModel.instance.friends["bob@localhost"].user_chat.unread_messages_count == 1 && MainModel.instance.friends["carol@localhost"].user_chat.unread_messages_count == 1, 10));
+			Do("tap", "MainController", "Show_FriendMessages");
+			Shows("Page_3D_FriendMessages", "carol");
+			string shown = App.Shown("Page_3D_FriendMessages");
+			Assert.True(shown.IndexOf("carol") < shown.IndexOf("bob"), shown);
+		}
+		finally
+		{
+			bob.Disconnect();
+			carol.Disconnect();
+		}
 	}
 
 	[Fact]

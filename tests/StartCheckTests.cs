@@ -1,5 +1,8 @@
-// Start-up check error paths (issue 7, Main.CheckConfig): the configuration's message, a client version mismatch, an unreachable configuration.
+// Start-up check error paths (issue 7, Main.CheckConfig): the configuration's message, a client version mismatch, an unreachable configuration, a page that is no configuration.
 using System;
+using System.Net;
+using System.Text;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -49,6 +52,42 @@ public class StartCheckTests : IDisposable
 		finally
 		{
 			Environment.SetEnvironmentVariable("WWW_REDIRECT", Backend.Http);
+		}
+	}
+
+	[Fact]
+	public void MaintenancePageInPlaceOfTheConfigIsReported()
+	{
+		// A site that answers every request with its maintenance page.
+		var site = new HttpListener();
+		site.Prefixes.Add("http://127.0.0.1:8081/");
+		site.Start();
+		new Thread(() =>
+		{
+			try
+			{
+				while (true)
+				{
+					HttpListenerResponse page = site.GetContext().Response;
+					byte[] text = Encoding.UTF8.GetBytes("<html><body>Сайт на обслуживании</body></html>");
+					page.OutputStream.Write(text, 0, text.Length);
+					page.Close();
+				}
+			}
+			catch (Exception)
+			{
+				// The site closed.
+			}
+		}) { IsBackground = true }.Start();
+		Environment.SetEnvironmentVariable("WWW_REDIRECT", "http://127.0.0.1:8081");
+		try
+		{
+			Assert.Contains("Ошибка конфигурационного файла", ModalAfterStart());
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("WWW_REDIRECT", Backend.Http);
+			site.Close();
 		}
 	}
 }
