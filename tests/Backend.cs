@@ -124,8 +124,10 @@ public static class App
 		File.Delete(Path.Combine(dataPath, "PlayerPrefs.json"));
 		Player.Reset();
 		// As a new process: the settings a login loaded stay in the app's statics, so that the next login wouldn't ask again; the Messenger's listeners of the last scene's pages,
-		// the push service's listeners of its push models, the search form's last choices and the recorder's status stay too.
+		// the push service's listeners of its push models, the search form's last choices, the recorder's status, the speech's state and Jarvis's mode stay too.
 		typeof(SpeechSave).TypeInitializer.Invoke(null, null);
+		Synthesis.busy = Synthesis.wait = Synthesis.talk = false;
+		Jarvis.mode = 0;
 		foreach (FieldInfo field in typeof(UTNotifications.Manager).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
 		{
 			field.SetValue(UTNotifications.Manager.Instance, null);

@@ -7,8 +7,8 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-[Collection("backend")]
-public class FaceCubeTargetsTests : IDisposable
+// A backend of its own: the target cube lists the words that alice sent here alone.
+public class FaceCubeTargetsTests : IClassFixture<Backend>, IDisposable
 {
 	public void Dispose()
 	{
