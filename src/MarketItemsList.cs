@@ -44,8 +44,8 @@ public class MarketItemsList : MonoBehaviour
     {
         MainModel.instance.market_model.GetMarketLicensesFromServer();
 
-        ((RectTransform)GetComponent<RectTransform>()).anchoredPosition3D = Vector3.zero;
-        ((RectTransform)GetComponent<RectTransform>()).sizeDelta = Vector2.zero;
+        GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+        GetComponent<RectTransform>().sizeDelta = Vector2.zero;
         window.IsOpen(true, args);
 
         MainModel.instance.market_model.current_market_category = MainModel.instance.market_model.recommend_category;

@@ -198,7 +198,7 @@ public class UIPage_Cabinet : MonoBehaviour
 		{
 			string result = Lib.DecodeJsonString(job.result);	
 			
-			DC_Geoposition pos = (DC_Geoposition)DataClass.ToObject<DC_Geoposition>(result);
+			DC_Geoposition pos = DataClass.ToObject<DC_Geoposition>(result);
 			
 			labelCoords.text = pos.latitude + " - " + pos.longitude;
 		}

@@ -18,7 +18,7 @@ public class UIPage_Setup : MonoBehaviour
   private void Awake()
   {
     this.window = this.transform.GetComponentInChildren<UIWindow>();
-    this.window.callHideEnd = new Action(this.Remove);
+    this.window.callHideEnd = this.Remove;
     this.checkSound.check = PlayerPrefs.GetInt(UserData.ownerUser.id + "setup_sound", 1) == 1;
     switch (PlayerPrefs.GetInt("setup_quality", 8))
     {
@@ -43,7 +43,7 @@ public class UIPage_Setup : MonoBehaviour
     this.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
     this.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
     this.window.IsOpen(true, args);
-    EventDispatcher.SendEvent(EventName.Page3DTitleShow, (object) this.title);
+    EventDispatcher.SendEvent(EventName.Page3DTitleShow, this.title);
   }
 
   public void Hide(params object[] args)
@@ -54,7 +54,7 @@ public class UIPage_Setup : MonoBehaviour
 
   private void Remove()
   {
-    UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+    UnityEngine.Object.Destroy(this.gameObject);
   }
 
   public void QualityChange(Dropdown dd)
@@ -64,17 +64,17 @@ public class UIPage_Setup : MonoBehaviour
       case 0:
         QualitySettings.SetQualityLevel(6);
         PlayerPrefs.SetInt("setup_quality", 6);
-        DebugLog.Write((object) "setup_quality 6");
+        DebugLog.Write("setup_quality 6");
         break;
       case 1:
         QualitySettings.SetQualityLevel(7);
         PlayerPrefs.SetInt("setup_quality", 7);
-        DebugLog.Write((object) "setup_quality 7");
+        DebugLog.Write("setup_quality 7");
         break;
       case 2:
         QualitySettings.SetQualityLevel(8);
         PlayerPrefs.SetInt("setup_quality", 8);
-        DebugLog.Write((object) "setup_quality 8");
+        DebugLog.Write("setup_quality 8");
         break;
     }
     PlayerPrefs.Save();
@@ -89,7 +89,7 @@ public class UIPage_Setup : MonoBehaviour
     PlayerPrefs.Save();
     MainModel.instance.push_model.SendUpdate();
     float Value = this.checkSound.check ? 1f : 0.0f;
-    EventDispatcher.SendEvent(EventName.SoundVolume, (object) Value);
+    EventDispatcher.SendEvent(EventName.SoundVolume, Value);
     if (!this.checkSetup1.check)
       LauncherConnector.instance.SendUserDataToLauncher(Login.login, string.Empty, string.Empty);
     else
