@@ -175,13 +175,13 @@ public class ScreenShotController : MonoBehaviour
         float mask_y = Mathf.Abs(mask_container.transform.position.y) - Mathf.Abs(background_image.transform.position.y);
 
         float mask_x = mask_container.transform.position.x - background_image.transform.position.x;
-        float mask_x_shift = background_image.GetComponent<RectTransform>().sizeDelta.y + mask_y - mask_container.sizeDelta.y;
+        float mask_bottom_y = background_image.GetComponent<RectTransform>().sizeDelta.y + mask_y - mask_container.sizeDelta.y;
 
         float mask_width = mask_container.sizeDelta.x;
         float mask_height = mask_container.sizeDelta.y;
 
         float crop_x = (mask_x / bg_size.x) * main_texture.width;
-        float crop_y = (mask_x_shift / bg_size.y) * main_texture.height;
+        float crop_y = (mask_bottom_y / bg_size.y) * main_texture.height;
         float crop_w = (mask_width / bg_size.x) * main_texture.width;
         float crop_h = (mask_height / bg_size.y) * main_texture.height;
 
@@ -189,7 +189,7 @@ public class ScreenShotController : MonoBehaviour
         if (main_texture.width < main_panel.rect.size.x - image_x_offset * 2
             && main_texture.height < main_panel.rect.size.y - image_y_offset * 2)
         {
-            screenshot_size = new Rect(mask_x, mask_x_shift, mask_width, mask_height);
+            screenshot_size = new Rect(mask_x, mask_bottom_y, mask_width, mask_height);
         }
         else
         {
