@@ -132,19 +132,19 @@ public class MarketModel  {
 		recommend_category = new MarketCategory();
 		recommend_category.mc_name = "Рекомендованное";
 		recommend_category.shop_items = new List<MarketItem>();
-		MarketItem rec_item_item = null;
+		MarketItem recommended_item = null;
 		foreach (MarketCategory cat in market_data.response.categories) {
 			foreach (MarketItem item in cat.shop_items) {
 				foreach (Subscription sub in item.mi_subscriptions) {
 					if(sub.ms_recommended)
 					{
-						if(rec_item_item == null || rec_item_item.mi_id != item.mi_id)
+						if(recommended_item == null || recommended_item.mi_id != item.mi_id)
 						{
-							rec_item_item = item.GetSimpleClone();
-							rec_item_item.mi_subscriptions = new List<Subscription>();
-							recommend_category.shop_items.Add( rec_item_item );
+							recommended_item = item.GetSimpleClone();
+							recommended_item.mi_subscriptions = new List<Subscription>();
+							recommend_category.shop_items.Add( recommended_item );
 						}
-						rec_item_item.mi_subscriptions.Add( sub );
+						recommended_item.mi_subscriptions.Add( sub );
 					}
 				}
 			}
