@@ -88,8 +88,8 @@ public class UIPage_Setup : MonoBehaviour
     PlayerPrefs.SetInt(UserData.ownerUser.id + MainModel.SetupFlags.ONLINE_NOTIFICATION.ToString(), this.checkSetup2.check ? 1 : 0);
     PlayerPrefs.Save();
     MainModel.instance.push_model.SendUpdate();
-    float Value = this.checkSound.check ? 1f : 0.0f;
-    EventDispatcher.SendEvent(EventName.SoundVolume, Value);
+    float volume = this.checkSound.check ? 1f : 0.0f;
+    EventDispatcher.SendEvent(EventName.SoundVolume, volume);
     if (!this.checkSetup1.check)
       LauncherConnector.instance.SendUserDataToLauncher(Login.login, string.Empty, string.Empty);
     else
