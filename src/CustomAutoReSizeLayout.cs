@@ -36,8 +36,8 @@ public class CustomAutoReSizeLayout : UpdateCycleAction {
 				resize_target.GetComponent<CustomLayoutSizeListener>().resize_callback += Resize;			
 			} else 
 			{
-				var t = resize_target.AddComponent<CustomLayoutSizeListener>();
-				t.resize_callback += Resize;
+				var listener = resize_target.AddComponent<CustomLayoutSizeListener>();
+				listener.resize_callback += Resize;
 			}
 		}
 		else if(transform.childCount > 0)

@@ -20,19 +20,19 @@ public class PanelScaler : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        float maxScreenSize = Mathf.Min(Screen.width, Screen.height);
-        if (maxScreenSize < minSize)
+        float minScreenSize = Mathf.Min(Screen.width, Screen.height);
+        if (minScreenSize < minSize)
         {
             // For example, a 1000x500 screen with minSize 625 gives scaler 0.8, width 1250 and
             // height 625.
-            float scaler = maxScreenSize / minSize;
+            float scaler = minScreenSize / minSize;
             width  = (int) (Screen.width/scaler);
             height = (int) (Screen.height/scaler);
             this.transform.localScale = new Vector3(scaler, scaler, scaler);
         }
-        else if (maxScreenSize > maxSize && Screen.dpi > 100)
+        else if (minScreenSize > maxSize && Screen.dpi > 100)
         {
-            float scaler = maxScreenSize / maxSize;
+            float scaler = minScreenSize / maxSize;
             width  = (int)(Screen.width/scaler);
             height = (int)(Screen.height/scaler);
             this.transform.localScale = new Vector3(scaler, scaler, scaler);

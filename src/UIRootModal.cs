@@ -48,17 +48,17 @@ public class UIRootModal : MonoBehaviour {
 
     private void Update()
     {
-        var minSize2 = Mathf.Min(Screen.width, Screen.height);
-        if (minSize2 < minSize)
+        var minScreenSize = Mathf.Min(Screen.width, Screen.height);
+        if (minScreenSize < minSize)
         {
-            size = minSize2/minSize;
+            size = minScreenSize/minSize;
             width = (int) (Screen.width/size);
             height = (int) (Screen.height/size);
             transform.localScale = new Vector3(size, size, size);
         }
-        else if (minSize2 > maxSize && Screen.dpi > 10)
+        else if (minScreenSize > maxSize && Screen.dpi > 10)
         {
-            size = minSize2/maxSize;
+            size = minScreenSize/maxSize;
             width = (int) (Screen.width/size);
             height = (int) (Screen.height/size);
             transform.localScale = new Vector3(size, size, size);
