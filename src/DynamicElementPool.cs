@@ -55,7 +55,7 @@ public class DynamicElementPool : MonoBehaviour
             int current_count = current_elements_count[key];
             if (dictionary[key].Count == 0)
             {
-                go = (GameObject)Instantiate(element_sample[key]);
+                go = Instantiate(element_sample[key]);
             }
             else
             {

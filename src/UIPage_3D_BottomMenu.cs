@@ -93,7 +93,7 @@ public class UIPage_3D_BottomMenu : MonoBehaviour
 			EventDispatcher.SendEvent (EventName.Request, Agent.DIALOG, Method.STOP_PLAY_LECTURE, "{}");
 		}
 		EventDispatcher.SendEvent (EventName.ButtonBackHide);
-		BottomMenuButton bmb = (BottomMenuButton)(int)args [0];
+		BottomMenuButton bmb = (BottomMenuButton)args [0];
 		iconSelected.gameObject.SetActive (true);
 		switch (bmb) {
 		case BottomMenuButton.Market:
