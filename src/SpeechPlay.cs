@@ -75,7 +75,7 @@ public class SpeechPlay : MonoBehaviour
             // Reads past the end of the data produce silence instead of an exception.
             if (((this.position * 2) + 44) < this.decodedBytes.Length)
             {
-                value = (float)System.BitConverter.ToInt16(this.decodedBytes, (this.position * 2) + 44);
+                value = System.BitConverter.ToInt16(this.decodedBytes, (this.position * 2) + 44);
             }
 
             // Scales a sample to roughly -1..1, so 16384 becomes about 0.5.

@@ -48,7 +48,7 @@ public class SynthTextTyping : BaseMeshEffect {
 			letters.Add( letter.index, letter );
 		}
 		curIndex = -1;
-		speedTyping = (int)((float)letters.Count / data.soundLength * 55);
+		speedTyping = (int)(letters.Count / data.soundLength * 55);
 	}
 
 	private void SpeechBreak() {

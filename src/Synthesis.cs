@@ -190,17 +190,17 @@ public class Synthesis : MonoBehaviour {
 			if( firstEndIndex == -1 || firstEndIndex == 0 && w == 0 ) {
 				data.words[w].volume = minVolume;
 			} else if( w <= firstEndIndex ) {
-				data.words[w].volume = (int)((float)((100 - minVolume) * (w + 1)) / (float)(firstEndIndex + 1)) + minVolume;
+				data.words[w].volume = (int)((float)((100 - minVolume) * (w + 1)) / (firstEndIndex + 1)) + minVolume;
 			} else {
-				data.words[w].volume = (int)((float)((100 - minVolume) * (firstEndIndex + 1)) / (float)(w + 1)) + minVolume;
+				data.words[w].volume = (int)((float)((100 - minVolume) * (firstEndIndex + 1)) / (w + 1)) + minVolume;
 			}
 			if( data.words[w].pauseTime > 0 ) continue;
 			if( firstEndIndex == -1 || firstEndIndex == 0 && w == 0 ) {
 				data.words[w].pauseTime = startPause;
 			} else if( w <= firstEndIndex ) {
-				data.words[w].pauseTime = (int)((float)((maxPause - startPause) * (w + 1)) / (float)(firstEndIndex + 1)) + startPause;
+				data.words[w].pauseTime = (int)((float)((maxPause - startPause) * (w + 1)) / (firstEndIndex + 1)) + startPause;
 			} else {
-				data.words[w].pauseTime = (int)((float)((maxPause - startPause) * (firstEndIndex + 1)) / (float)(w + 1)) + startPause;
+				data.words[w].pauseTime = (int)((float)((maxPause - startPause) * (firstEndIndex + 1)) / (w + 1)) + startPause;
 			}
 		}
 
