@@ -41,8 +41,7 @@ public class SynthHead : MonoBehaviour
     {
         // _head is a separate object under the same parent, so it can lag behind headDirect
         // instead of moving with it.
-        GameObject g = new GameObject();
-        _head = g.transform;
+        _head = new GameObject().transform;
 
         _head.parent = transform.parent; 
 

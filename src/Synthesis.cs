@@ -49,8 +49,7 @@ public class Synthesis : MonoBehaviour {
 		synthData.text = mess.text;
 		synthData.parsed = mess.parsed;
 		if( args.Length > 1 ) {
-			UIDialogListItem item = (UIDialogListItem)args[1];
-			synthData.item = item;
+			synthData.item = (UIDialogListItem)args[1];
 		}
 		synthData.textNoTags = Regex.Replace( synthData.text, @"<.*?>", string.Empty );
 		if( mess.subject == null )
