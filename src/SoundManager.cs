@@ -49,10 +49,10 @@ public class SoundManager : MonoBehaviour
 
         DebugLog.Write(DebugLogType.Sound, soundName + " " + delay);
 
-        AudioSource clip = Resources.Load<AudioSource>("Sounds/" + soundName);
-        if (clip != null) 
+        AudioSource prefab = Resources.Load<AudioSource>("Sounds/" + soundName);
+        if (prefab != null) 
         {
-            AudioSource source = Caltevex.Lib.AddObject<AudioSource>(clip, transform);
+            AudioSource source = Caltevex.Lib.AddObject<AudioSource>(prefab, transform);
             source.name = soundName;
             sounds.Add(source);
             source.volume *= soundVolume;

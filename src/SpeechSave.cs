@@ -103,11 +103,11 @@ public class SpeechSave : MonoBehaviour
 
             if(speechSaving)
             {
-                byte[] bSamples2 = ToByteArray(samples);
+                byte[] sampleBytes = ToByteArray(samples);
 
-                byte[] newBytes = new byte[this.bytes.Length + bSamples2.Length];
+                byte[] newBytes = new byte[this.bytes.Length + sampleBytes.Length];
                 System.Array.Copy(this.bytes, newBytes, this.bytes.Length);
-                System.Array.Copy(bSamples2, 0, newBytes, this.bytes.Length, bSamples2.Length);
+                System.Array.Copy(sampleBytes, 0, newBytes, this.bytes.Length, sampleBytes.Length);
 
                 this.bytes = newBytes;
             }
@@ -139,7 +139,7 @@ public class SpeechSave : MonoBehaviour
 
         // The Base64 audio sits between start and end markers. The Sphinx variants also prefix the
         // language model name between their own markers.
-        string BASE64 = "|base64EncodeStringStart|" + System.Convert.ToBase64String(this.bytes) + "|base64EncodeStringEnd|";
+        string base64 = "|base64EncodeStringStart|" + System.Convert.ToBase64String(this.bytes) + "|base64EncodeStringEnd|";
         string text = string.Empty;
 
         string lang = "ru-ru";
@@ -149,19 +149,19 @@ public class SpeechSave : MonoBehaviour
         switch(Chat.setup.typeASR)
         {
             case TypeASR.Yandex:
-                text = BASE64;
+                text = base64;
                 EventDispatcher.SendEvent(EventName.Request, Agent.JAVA_ARS_AGENT, Method.GET_YANDEX_ASR, text);
                 
                 break;
 
             case TypeASR.Sphinx:
-                text = "|modelNameStart|" + lang + "|modelNameEnd|" + BASE64;
+                text = "|modelNameStart|" + lang + "|modelNameEnd|" + base64;
                 EventDispatcher.SendEvent(EventName.Request, Agent.JAVA_ARS_AGENT, Method.GET_SPHINX_ASR, text);
                 
                 break;
 
             case TypeASR.PocketSphinx:
-                text = "|modelNameStart|" + lang + "|modelNameEnd|" + BASE64;
+                text = "|modelNameStart|" + lang + "|modelNameEnd|" + base64;
                 EventDispatcher.SendEvent(EventName.Request, Agent.JAVA_ARS_AGENT, Method.GET_POCKET_SPHINX_ASR, text);
                 
                 break;

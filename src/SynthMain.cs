@@ -117,12 +117,12 @@ public class SynthMain : MonoBehaviour
 
                 foreach(string _dur in dur)
                 {
-                    string[] a = Caltevex.Lib.ParseStr(_dur, " ");
+                    string[] parts = Caltevex.Lib.ParseStr(_dur, " ");
 
                     DC_SynthPhoneme phoneme = new DC_SynthPhoneme();
 
-                    phoneme.text = a[1];
-                    phoneme.time = System.Convert.ToSingle(a[0], CultureInfo.InvariantCulture);
+                    phoneme.text = parts[1];
+                    phoneme.time = System.Convert.ToSingle(parts[0], CultureInfo.InvariantCulture);
 
                     // Needs synthDatas from Init, and any failure here, including a malformed
                     // line, goes to the catch below.

@@ -205,9 +205,9 @@ public class Synthesis : MonoBehaviour {
 
 		string pausesView = string.Empty;
 		string volumesView = string.Empty;
-		foreach( DC_SynthWord wsynDa in data.words.Values ) {
-			pausesView = pausesView + " <color=yellow>" + wsynDa.pauseTime + "</color> " + wsynDa.word;
-			volumesView = volumesView + " <color=yellow>" + wsynDa.volume + "</color> " + wsynDa.word;
+		foreach( DC_SynthWord synthWord in data.words.Values ) {
+			pausesView = pausesView + " <color=yellow>" + synthWord.pauseTime + "</color> " + synthWord.word;
+			volumesView = volumesView + " <color=yellow>" + synthWord.volume + "</color> " + synthWord.word;
 		}
 
 		DebugLog.Write( DebugLogType.Synthesis, "Subject: " + data.subject + " " + firstEndIndex );
@@ -216,13 +216,13 @@ public class Synthesis : MonoBehaviour {
 	}
 
 	private SynthPause GetPause( string word ) {
-		SynthPause sp = synthMain.pauses[0];
-		if( word.Length == 0 ) return sp;
-		foreach( SynthPause sp1 in synthMain.pauses ) {
-			if( sp1.ID.Contains( word ) )
-				return sp1;
+		SynthPause defaultPause = synthMain.pauses[0];
+		if( word.Length == 0 ) return defaultPause;
+		foreach( SynthPause pause in synthMain.pauses ) {
+			if( pause.ID.Contains( word ) )
+				return pause;
 		}
-		return sp;
+		return defaultPause;
 	}
 
 	private void JobResult( object[] args ) {

@@ -71,8 +71,8 @@ public class UISpeech : MonoBehaviour
         {
             var res = Lib.DecodeJsonString(job.result);
             var xmlRes = XDocument.Parse(res);
-            var array = xmlRes.Root;
-            var elements = array.Elements();
+            var root = xmlRes.Root;
+            var elements = root.Elements();
 
             foreach (XElement element in elements)
             {
