@@ -49,8 +49,7 @@ public class Synthesis : MonoBehaviour {
 		synthData.text = mess.text;
 		synthData.parsed = mess.parsed;
 		if( args.Length > 1 ) {
-			UIDialogListItem item = (UIDialogListItem)args[1];
-			synthData.item = item;
+			synthData.item = (UIDialogListItem)args[1];
 		}
 		synthData.textNoTags = Regex.Replace( synthData.text, @"<.*?>", string.Empty );
 		if( mess.subject == null )
@@ -190,25 +189,25 @@ public class Synthesis : MonoBehaviour {
 			if( firstEndIndex == -1 || firstEndIndex == 0 && w == 0 ) {
 				data.words[w].volume = minVolume;
 			} else if( w <= firstEndIndex ) {
-				data.words[w].volume = (int)((float)((100 - minVolume) * (w + 1)) / (float)(firstEndIndex + 1)) + minVolume;
+				data.words[w].volume = (int)((float)((100 - minVolume) * (w + 1)) / (firstEndIndex + 1)) + minVolume;
 			} else {
-				data.words[w].volume = (int)((float)((100 - minVolume) * (firstEndIndex + 1)) / (float)(w + 1)) + minVolume;
+				data.words[w].volume = (int)((float)((100 - minVolume) * (firstEndIndex + 1)) / (w + 1)) + minVolume;
 			}
 			if( data.words[w].pauseTime > 0 ) continue;
 			if( firstEndIndex == -1 || firstEndIndex == 0 && w == 0 ) {
 				data.words[w].pauseTime = startPause;
 			} else if( w <= firstEndIndex ) {
-				data.words[w].pauseTime = (int)((float)((maxPause - startPause) * (w + 1)) / (float)(firstEndIndex + 1)) + startPause;
+				data.words[w].pauseTime = (int)((float)((maxPause - startPause) * (w + 1)) / (firstEndIndex + 1)) + startPause;
 			} else {
-				data.words[w].pauseTime = (int)((float)((maxPause - startPause) * (firstEndIndex + 1)) / (float)(w + 1)) + startPause;
+				data.words[w].pauseTime = (int)((float)((maxPause - startPause) * (firstEndIndex + 1)) / (w + 1)) + startPause;
 			}
 		}
 
 		string pausesView = string.Empty;
 		string volumesView = string.Empty;
-		foreach( DC_SynthWord wsynDa in data.words.Values ) {
-			pausesView = pausesView + " <color=yellow>" + wsynDa.pauseTime + "</color> " + wsynDa.word;
-			volumesView = volumesView + " <color=yellow>" + wsynDa.volume + "</color> " + wsynDa.word;
+		foreach( DC_SynthWord synthWord in data.words.Values ) {
+			pausesView = pausesView + " <color=yellow>" + synthWord.pauseTime + "</color> " + synthWord.word;
+			volumesView = volumesView + " <color=yellow>" + synthWord.volume + "</color> " + synthWord.word;
 		}
 
 		DebugLog.Write( DebugLogType.Synthesis, "Subject: " + data.subject + " " + firstEndIndex );
@@ -217,13 +216,13 @@ public class Synthesis : MonoBehaviour {
 	}
 
 	private SynthPause GetPause( string word ) {
-		SynthPause sp = synthMain.pauses[0];
-		if( word.Length == 0 ) return sp;
-		foreach( SynthPause sp1 in synthMain.pauses ) {
-			if( sp1.ID.Contains( word ) )
-				return sp1;
+		SynthPause defaultPause = synthMain.pauses[0];
+		if( word.Length == 0 ) return defaultPause;
+		foreach( SynthPause pause in synthMain.pauses ) {
+			if( pause.ID.Contains( word ) )
+				return pause;
 		}
-		return sp;
+		return defaultPause;
 	}
 
 	private void JobResult( object[] args ) {
