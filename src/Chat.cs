@@ -121,7 +121,7 @@ public class Chat : MonoBehaviour {
     private string userDialogName;
     private string last_user_message;
     private bool chat_view_inited;
-    private List<object[]> recieve_message_args = new List<object[]>();
+    private List<object[]> receive_message_args = new List<object[]>();
 
     public static int unread_messages_count = 0;
 
@@ -323,10 +323,10 @@ public class Chat : MonoBehaviour {
     }
     public void InitChatView()
     {
-        if (!chat_view_inited && recieve_message_args!=null)
+        if (!chat_view_inited && receive_message_args!=null)
         {
             chat_view_inited = true;
-            foreach (var args in recieve_message_args)
+            foreach (var args in receive_message_args)
             {
                 RosterReceiveMessage(args);
             }
@@ -343,7 +343,7 @@ public class Chat : MonoBehaviour {
         string user = (string)args[0];
         if (!chat_view_inited)
         {
-            recieve_message_args.Add(args);
+            receive_message_args.Add(args);
             return;
         }
         string message = (string)args[1];
@@ -700,8 +700,8 @@ public class Chat : MonoBehaviour {
         if (isHistoryComing)
         {
             isHistoryComing = false;
-            if (System.DateTime.Now.Day > MainModel.instance.friends[_currentUser.id].user_chat.GetLastMesageDate().Day ||
-                System.DateTime.Now.Month > MainModel.instance.friends[_currentUser.id].user_chat.GetLastMesageDate().Month)
+            if (System.DateTime.Now.Day > MainModel.instance.friends[_currentUser.id].user_chat.GetLastMessageDate().Day ||
+                System.DateTime.Now.Month > MainModel.instance.friends[_currentUser.id].user_chat.GetLastMessageDate().Month)
             {
                 DC_ChatItem chat_item = new DC_ChatItem();
                 chat_item.raw_date = System.DateTime.Now;

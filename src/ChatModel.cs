@@ -221,7 +221,7 @@ public class ChatModel {
 		return null;
 	}
 
-	public DateTime GetLastMesageDate() {
+	public DateTime GetLastMessageDate() {
 		if (raw_history == null || raw_history.items == null) {
 			RomanStaticInfo.ErrorLog(" Raw History IS Null");
 			return DateTime.MinValue;

@@ -126,7 +126,7 @@ public class ChatModelV2
 		return null;
 	}
 
-	public DateTime GetLastMesageDate()
+	public DateTime GetLastMessageDate()
 	{
 		List<DC_ChatItem> items = is_history_loaded ? history : current_messages;
 		if (items.Count > 0)

@@ -21,7 +21,7 @@ public class SpellCheckCore : MonoBehaviour
     private int input_text_char_length;
     private int current_correction_word_counter;
     private float selector_check_timeout = 10;
-    private bool all_error_words_alowed;
+    private bool all_error_words_allowed;
     private bool error_word_selected;
     private bool changes_from_correction_button;
 
@@ -54,7 +54,7 @@ public class SpellCheckCore : MonoBehaviour
         {
             DeleteCorrectionButtons();
             low_text_controller.Purge();
-            all_error_words_alowed = true;
+            all_error_words_allowed = true;
 
         }
     }
