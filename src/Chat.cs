@@ -302,11 +302,11 @@ public class Chat : MonoBehaviour {
             EventDispatcher.SendEvent(EventName.LogFileAdd, "> To system: " + message);
         }
         byte[] bytesToEncode = Encoding.UTF8.GetBytes(message);
-        string text1 = System.Convert.ToBase64String(bytesToEncode);
+        string encoded_message = System.Convert.ToBase64String(bytesToEncode);
 
         if (currentUser != null)
         {
-            XMPP.Send(currentUser.id, text1);
+            XMPP.Send(currentUser.id, encoded_message);
         }
         DC_ChatItem chat_item = new DC_ChatItem();
         chat_item.system = false;
@@ -722,8 +722,8 @@ public class Chat : MonoBehaviour {
         if (currentUser != null)
         {
             byte[] bytesToEncode = Encoding.UTF8.GetBytes(message);
-            string text1 = System.Convert.ToBase64String(bytesToEncode);
-            XMPP.Send(currentUser.id, text1);
+            string encoded_message = System.Convert.ToBase64String(bytesToEncode);
+            XMPP.Send(currentUser.id, encoded_message);
             if (args.Length == 1)
             {
                 SystemDialogAnswer system_answer = DataClass.ToObject<SystemDialogAnswer>(message);
@@ -756,20 +756,20 @@ public class Chat : MonoBehaviour {
     private void ChatPresence(object[] args)
     {
         string user = (string)args[0];
-        int i = (int)args[1];
-        string t = (string)args[2];
+        int status_id = (int)args[1];
+        string status_text = (string)args[2];
 
-        DC_UserRoster currentUser = new DC_UserRoster();
+        DC_UserRoster roster_user = new DC_UserRoster();
         if (!listUsers.ContainsKey(user))
         {
-            currentUser.jid = user + "@" + Login.server;
-            currentUser.name = user;
-            listUsers.Add(currentUser.name, currentUser);
+            roster_user.jid = user + "@" + Login.server;
+            roster_user.name = user;
+            listUsers.Add(roster_user.name, roster_user);
         }
-        currentUser = listUsers[user];
-        currentUser.statusID = i;
-        currentUser.statusText = t;
-        EventDispatcher.SendEvent(EventName.ChatStatusChanged, currentUser);
+        roster_user = listUsers[user];
+        roster_user.statusID = status_id;
+        roster_user.statusText = status_text;
+        EventDispatcher.SendEvent(EventName.ChatStatusChanged, roster_user);
     }
 }
 

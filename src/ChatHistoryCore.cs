@@ -169,14 +169,14 @@ public class ChatHistoryCore
         }
         XmlNamespaceManager nsm = new XmlNamespaceManager(node.OwnerDocument.NameTable);
         nsm.AddNamespace("ns", "urn:xmpp:archive");
-        XmlNodeList chat_not_have = node.SelectNodes(".//ns:chat", nsm);
+        XmlNodeList chat_nodes = node.SelectNodes(".//ns:chat", nsm);
 
-        max_chat_lists = chat_not_have.Count - 1;
+        max_chat_lists = chat_nodes.Count - 1;
 
         current_chat_page = 0;
 
         int current_node_index = 0;
-        if (chat_not_have.Count == 0)
+        if (chat_nodes.Count == 0)
         {
             chat_history_callback(null, true, true);
             return;
@@ -185,7 +185,7 @@ public class ChatHistoryCore
         {
             DebugLog.Write(DebugLogType.ChatHistory, "ProcessIqChatList ", " node.InnerXml ", node.InnerXml);
         }
-        foreach (XmlNode item in chat_not_have)
+        foreach (XmlNode item in chat_nodes)
         {
             HistoryMiniNode mini = new HistoryMiniNode();
             mini.xml = item;
@@ -340,15 +340,15 @@ public class ChatHistoryCore
             XmlNode item = node.ChildNodes[i];
             if (current_chat_jid.IndexOf("devtester") > -1)
             {
-                string is64bit = string.Empty;
+                string decoded_text = string.Empty;
                 try
                 {
                     byte[] byteArrayFromBase64 = System.Convert.FromBase64String(item.InnerText);
-                    is64bit = System.Text.Encoding.UTF8.GetString(byteArrayFromBase64);
+                    decoded_text = System.Text.Encoding.UTF8.GetString(byteArrayFromBase64);
                 }
                 catch
                 {
-                    is64bit = item.InnerText;
+                    decoded_text = item.InnerText;
                 }
                 string dateText = string.Empty;
                 if (item != null)
@@ -356,7 +356,7 @@ public class ChatHistoryCore
                     try
                     {
                         dateText = time_zone.ToLocalTime(local_date_start + TimeSpan.FromSeconds(int.Parse(item.Attributes["secs"].Value))).ToString("u");
-                        DebugLog.Write(DebugLogType.ChatHistory, "==== Chat Message ", " [" + dateText + "] - " + is64bit, " ==== ");
+                        DebugLog.Write(DebugLogType.ChatHistory, "==== Chat Message ", " [" + dateText + "] - " + decoded_text, " ==== ");
                     }
                     catch
                     {

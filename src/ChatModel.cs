@@ -131,8 +131,8 @@ public class ChatModel {
 		string income_message_additional_info = income_message.additional_info;
 		DateTime history_message_raw_date = history_message.raw_date;
 		if (income_message.text == history_message.text) {
-			DateTime dat = CreateDateFromOfflineString(income_message_additional_info);
-			TimeSpan span = dat.Subtract(history_message_raw_date);
+			DateTime income_date = CreateDateFromOfflineString(income_message_additional_info);
+			TimeSpan span = income_date.Subtract(history_message_raw_date);
 			if (span.Hours == 0 && span.Minutes == 0 && span.Seconds < 4 && span.Seconds > -4) {
 				return false;
 			}
@@ -334,11 +334,11 @@ public class ChatModel {
 	}
 
 	private void CheckAllHistoryLoaded() {
-		bool flag = true;
+		bool all_loaded = true;
 		foreach (KeyValuePair<string, UserModel> pair in MainModel.instance.friends) {
-			flag = flag && (pair.Value.user_chat.is_history_loaded);
+			all_loaded = all_loaded && (pair.Value.user_chat.is_history_loaded);
 		}
-		if (flag) {
+		if (all_loaded) {
 			Chat.is_history_inited = true;
 		}
 	}

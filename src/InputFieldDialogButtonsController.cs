@@ -138,7 +138,7 @@ public class InputFieldDialogButtonsController : MonoBehaviour
             EventDispatcher.SendEvent(EventName.ChatSendMessage, "chs:t");
 
 
-            foreach (string obj in current_omonim.cases)
+            foreach (string omonim_case in current_omonim.cases)
             {
                 UIButton button = Lib.AddObject(system_dialog_button, input_field_container.transform);
                 button.transform.SetParent(transform);
@@ -150,7 +150,7 @@ public class InputFieldDialogButtonsController : MonoBehaviour
 
 
                 UIButton button_info = button.GetComponent<UIButton>();
-                button_info.text = obj;
+                button_info.text = omonim_case;
                 button_info.value = current_omonim.position.ToString();
                 buttons.Add(button_info);
 
@@ -516,9 +516,9 @@ public class InputFieldDialogButtonsController : MonoBehaviour
 
         if (buttons != null)
         {
-            foreach (UIButton obj in buttons)
+            foreach (UIButton button in buttons)
             {
-                Destroy(obj.gameObject);
+                Destroy(button.gameObject);
             }
 
             buttons = null;

@@ -12,8 +12,8 @@ public class Parsing : MonoBehaviour
 
     void ParsingAsk(object[] args)
     {
-        string result = "{\"txt\":\"" + ((string)args[0]).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",\"fixOmonims\":1}";
-        EventDispatcher.SendEvent(EventName.Request, new object[] { Agent.PARSING, Method.ASK_PERFECT_QUESTION, result });
+        string request = "{\"txt\":\"" + ((string)args[0]).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",\"fixOmonims\":1}";
+        EventDispatcher.SendEvent(EventName.Request, new object[] { Agent.PARSING, Method.ASK_PERFECT_QUESTION, request });
     }
 
 

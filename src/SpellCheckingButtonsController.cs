@@ -33,16 +33,16 @@ public class SpellCheckingButtonsController : MonoBehaviour
         inited = true;
         current_buttons = new List<Caltevex.UIButton>();
         button_sample.gameObject.SetActive(true);
-        Caltevex.UIButton node = null;
+        Caltevex.UIButton button = null;
         foreach (SpellCheckServerWordNode correction_node in current_node.values)
         {
-            node = Lib.AddObject<Caltevex.UIButton>(button_sample, transform);
-            node.text = correction_node.word;
-            current_buttons.Add(node);
+            button = Lib.AddObject<Caltevex.UIButton>(button_sample, transform);
+            button.text = correction_node.word;
+            current_buttons.Add(button);
         }
-        node = Lib.AddObject<Caltevex.UIButton>(button_sample, transform);
-        node.text = "Оставить свой вариант";
-        current_buttons.Add(node);
+        button = Lib.AddObject<Caltevex.UIButton>(button_sample, transform);
+        button.text = "Оставить свой вариант";
+        current_buttons.Add(button);
         button_sample.gameObject.SetActive(false);
         ResizeButtons();
         _is_buttons_have = true;

@@ -66,8 +66,8 @@ public class UIChat : MonoBehaviour {
 	}
 	//=========================================================
 	void ChatInputMessage(object[] args) {
-		string s = (string)args[0];
-		labelInput.SetInputText(s);
+		string message = (string)args[0];
+		labelInput.SetInputText(message);
 		SendMessage();
 	}
 	//=========================================================
@@ -126,21 +126,21 @@ public class UIChat : MonoBehaviour {
 		}
 
 		if(Input.GetKeyUp(KeyCode.F5)) {
-			DC_ChatItem ddd = new DC_ChatItem();
-			ddd.system = true;
-			ddd.info = "System 1";
-			ddd.datetime = Lib.GetDateTime();
-			ddd.text = "System System System System System System System System System System System System F5";
-			dialogList.AddItem(ddd);
+			DC_ChatItem chat_item = new DC_ChatItem();
+			chat_item.system = true;
+			chat_item.info = "System 1";
+			chat_item.datetime = Lib.GetDateTime();
+			chat_item.text = "System System System System System System System System System System System System F5";
+			dialogList.AddItem(chat_item);
 		}
 
 		if(Input.GetKeyUp(KeyCode.F6)) {
-			DC_ChatItem ddd = new DC_ChatItem();
-			ddd.system = false;
-			ddd.info = "User 1";
-			ddd.datetime = Lib.GetDateTime();
-			ddd.text = "User User User User User User User User User User User User F6";
-			dialogList.AddItem(ddd);
+			DC_ChatItem chat_item = new DC_ChatItem();
+			chat_item.system = false;
+			chat_item.info = "User 1";
+			chat_item.datetime = Lib.GetDateTime();
+			chat_item.text = "User User User User User User User User User User User User F6";
+			dialogList.AddItem(chat_item);
 		}
 	}
 }

@@ -365,13 +365,13 @@ public class UIPage_Dialog : MonoBehaviour {
 	}
     
     private void ChatAddMessage(object[ ] args) {
-		DC_ChatItem ci = (DC_ChatItem)args[0];
-        dialogList.AddItem(ci);
+		DC_ChatItem chat_item = (DC_ChatItem)args[0];
+        dialogList.AddItem(chat_item);
     }
 
 	private void ChatAddSystemDialog (object[] args) {
-		DC_SystemMessage ci = (DC_SystemMessage)args [0];
-		dialogList.AddSystemDialogItem(ci);
+		DC_SystemMessage message = (DC_SystemMessage)args [0];
+		dialogList.AddSystemDialogItem(message);
 	}
 
     private void SetChatHistoryNextPage(object[ ] args) {
