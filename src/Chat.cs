@@ -261,8 +261,8 @@ public class Chat : MonoBehaviour {
             {
                 switch (user.statusID)
                 {
-                    case 1: return true;
-                    case 0: return false;
+                    case ChatUsers.USER_ONLINE: return true;
+                    case ChatUsers.USER_OFFLINE: return false;
                     default: return false;
                 }
             }

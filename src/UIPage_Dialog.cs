@@ -82,7 +82,7 @@ public class UIPage_Dialog : MonoBehaviour {
 	}
 
 	private void ChangeChatStateVisual (object[] args) {
-		if ((int)args [0] == 0) {
+		if ((ChatState)args [0] == ChatState.TYPING) {
 			typing_status_icon.gameObject.SetActive (true);
 		} else {
 			typing_status_icon.gameObject.SetActive (false);
