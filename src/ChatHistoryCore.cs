@@ -71,7 +71,7 @@ public class ChatHistoryCore
 
         current_chat_page = 0;
 
-        start_need_time = CorrectDayTime(DateTime.Now.AddDays((double)day_offset), true);
+        start_need_time = CorrectDayTime(DateTime.Now.AddDays(day_offset), true);
         if (day_offset == 0)
         {
 

@@ -26,7 +26,7 @@ public class Parsing : MonoBehaviour
 
         string jsonStr = Lib.DecodeJsonString(job.result);
 
-        DC_Parsing parsingAnswer = (DC_Parsing)DataClass.ToObject<DC_Parsing>(jsonStr);
+        DC_Parsing parsingAnswer = DataClass.ToObject<DC_Parsing>(jsonStr);
 
         EventDispatcher.SendEvent(EventName.ParsingAnswer, new object[] { parsingAnswer });
     }

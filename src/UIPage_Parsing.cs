@@ -29,7 +29,7 @@ public class UIPage_Parsing : MonoBehaviour
     this.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
     this.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
     this.window.IsOpen(true, args);
-    EventDispatcher.SendEvent(EventName.SplitterSetIndex, (object) 1);
+    EventDispatcher.SendEvent(EventName.SplitterSetIndex, 1);
     EventDispatcher.SendEvent(EventName.SplitterOn);
   }
 
@@ -40,7 +40,7 @@ public class UIPage_Parsing : MonoBehaviour
 
   private void Remove()
   {
-    UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+    UnityEngine.Object.Destroy(this.gameObject);
   }
 
   public void ParsingAsk()
@@ -48,7 +48,7 @@ public class UIPage_Parsing : MonoBehaviour
     if (this.labelInput.text == string.Empty)
       return;
     EventDispatcher.SendEvent(EventName.LoadingShow);
-    EventDispatcher.SendEvent(EventName.ParsingAsk, (object) this.labelInput.text);
+    EventDispatcher.SendEvent(EventName.ParsingAsk, this.labelInput.text);
   }
 
   private void ParsingAnswer(params object[] args)
@@ -73,7 +73,7 @@ public class UIPage_Parsing : MonoBehaviour
   {
     if (this.dataParsing == null)
       return;
-    EventDispatcher.SendEvent(EventName.WindowShow, (object) "Page_Tree", (object) 0, (object) this.dataParsing);
+    EventDispatcher.SendEvent(EventName.WindowShow, "Page_Tree", 0, this.dataParsing);
   }
 
   public void ClearText()
