@@ -121,7 +121,7 @@ public class Chat : MonoBehaviour {
     private string userDialogName;
     private string last_user_message;
     private bool chat_view_inited;
-    private List<object[]> recieve_message_args = new List<object[]>();
+    private List<object[]> receive_message_args = new List<object[]>();
 
     public static int unread_messages_count = 0;
 
@@ -261,8 +261,8 @@ public class Chat : MonoBehaviour {
             {
                 switch (user.statusID)
                 {
-                    case 1: return true;
-                    case 0: return false;
+                    case ChatUsers.USER_ONLINE: return true;
+                    case ChatUsers.USER_OFFLINE: return false;
                     default: return false;
                 }
             }
@@ -302,11 +302,11 @@ public class Chat : MonoBehaviour {
             EventDispatcher.SendEvent(EventName.LogFileAdd, "> To system: " + message);
         }
         byte[] bytesToEncode = Encoding.UTF8.GetBytes(message);
-        string text1 = System.Convert.ToBase64String(bytesToEncode);
+        string encoded_message = System.Convert.ToBase64String(bytesToEncode);
 
         if (currentUser != null)
         {
-            XMPP.Send(currentUser.id, text1);
+            XMPP.Send(currentUser.id, encoded_message);
         }
         DC_ChatItem chat_item = new DC_ChatItem();
         chat_item.system = false;
@@ -323,10 +323,10 @@ public class Chat : MonoBehaviour {
     }
     public void InitChatView()
     {
-        if (!chat_view_inited && recieve_message_args!=null)
+        if (!chat_view_inited && receive_message_args!=null)
         {
             chat_view_inited = true;
-            foreach (var args in recieve_message_args)
+            foreach (var args in receive_message_args)
             {
                 RosterReceiveMessage(args);
             }
@@ -343,7 +343,7 @@ public class Chat : MonoBehaviour {
         string user = (string)args[0];
         if (!chat_view_inited)
         {
-            recieve_message_args.Add(args);
+            receive_message_args.Add(args);
             return;
         }
         string message = (string)args[1];
@@ -700,8 +700,8 @@ public class Chat : MonoBehaviour {
         if (isHistoryComing)
         {
             isHistoryComing = false;
-            if (System.DateTime.Now.Day > MainModel.instance.friends[_currentUser.id].user_chat.GetLastMesageDate().Day ||
-                System.DateTime.Now.Month > MainModel.instance.friends[_currentUser.id].user_chat.GetLastMesageDate().Month)
+            if (System.DateTime.Now.Day > MainModel.instance.friends[_currentUser.id].user_chat.GetLastMessageDate().Day ||
+                System.DateTime.Now.Month > MainModel.instance.friends[_currentUser.id].user_chat.GetLastMessageDate().Month)
             {
                 DC_ChatItem chat_item = new DC_ChatItem();
                 chat_item.raw_date = System.DateTime.Now;
@@ -722,8 +722,8 @@ public class Chat : MonoBehaviour {
         if (currentUser != null)
         {
             byte[] bytesToEncode = Encoding.UTF8.GetBytes(message);
-            string text1 = System.Convert.ToBase64String(bytesToEncode);
-            XMPP.Send(currentUser.id, text1);
+            string encoded_message = System.Convert.ToBase64String(bytesToEncode);
+            XMPP.Send(currentUser.id, encoded_message);
             if (args.Length == 1)
             {
                 SystemDialogAnswer system_answer = DataClass.ToObject<SystemDialogAnswer>(message);
@@ -756,20 +756,20 @@ public class Chat : MonoBehaviour {
     private void ChatPresence(object[] args)
     {
         string user = (string)args[0];
-        int i = (int)args[1];
-        string t = (string)args[2];
+        int status_id = (int)args[1];
+        string status_text = (string)args[2];
 
-        DC_UserRoster currentUser = new DC_UserRoster();
+        DC_UserRoster roster_user = new DC_UserRoster();
         if (!listUsers.ContainsKey(user))
         {
-            currentUser.jid = user + "@" + Login.server;
-            currentUser.name = user;
-            listUsers.Add(currentUser.name, currentUser);
+            roster_user.jid = user + "@" + Login.server;
+            roster_user.name = user;
+            listUsers.Add(roster_user.name, roster_user);
         }
-        currentUser = listUsers[user];
-        currentUser.statusID = i;
-        currentUser.statusText = t;
-        EventDispatcher.SendEvent(EventName.ChatStatusChanged, currentUser);
+        roster_user = listUsers[user];
+        roster_user.statusID = status_id;
+        roster_user.statusText = status_text;
+        EventDispatcher.SendEvent(EventName.ChatStatusChanged, roster_user);
     }
 }
 

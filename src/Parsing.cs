@@ -12,8 +12,8 @@ public class Parsing : MonoBehaviour
 
     void ParsingAsk(object[] args)
     {
-        string result = "{\"txt\":\"" + ((string)args[0]).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",\"fixOmonims\":1}";
-        EventDispatcher.SendEvent(EventName.Request, new object[] { Agent.PARSING, Method.ASK_PERFECT_QUESTION, result });
+        string request = "{\"txt\":\"" + ((string)args[0]).Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",\"fixOmonims\":1}";
+        EventDispatcher.SendEvent(EventName.Request, new object[] { Agent.PARSING, Method.ASK_PERFECT_QUESTION, request });
     }
 
 
@@ -26,7 +26,7 @@ public class Parsing : MonoBehaviour
 
         string jsonStr = Lib.DecodeJsonString(job.result);
 
-        DC_Parsing parsingAnswer = (DC_Parsing)DataClass.ToObject<DC_Parsing>(jsonStr);
+        DC_Parsing parsingAnswer = DataClass.ToObject<DC_Parsing>(jsonStr);
 
         EventDispatcher.SendEvent(EventName.ParsingAnswer, new object[] { parsingAnswer });
     }
