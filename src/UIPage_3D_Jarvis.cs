@@ -101,12 +101,12 @@ public class UIPage_3D_Jarvis : MonoBehaviour
 
 	private void InputFieldChanged(object[] args)
 	{
-		UIInputField uIInputField = (UIInputField)args[0];
+		UIInputField inputField = (UIInputField)args[0];
 
-		if (inputRoot != uIInputField)
+		if (inputRoot != inputField)
 			return;
 
-		EnterRoot(uIInputField);
+		EnterRoot(inputField);
 	}
 	
 	private void JarvisInputRoots(object[] args)

@@ -41,9 +41,9 @@ public class UIPage_3D_TargetHelper : MonoBehaviour
 	
 	void CubeItemAim(object[] args)
 	{		
-		CubeItem con = (CubeItem)args[0];
+		CubeItem item = (CubeItem)args[0];
 		
-		CubeItemFriendStatistic cubeStat = (CubeItemFriendStatistic)con.GetComponent<CubeItemFriendStatistic>();
+		CubeItemFriendStatistic cubeStat = (CubeItemFriendStatistic)item.GetComponent<CubeItemFriendStatistic>();
 		if(cubeStat == null) return;
 		
 		labelGroupDesc.gameObject.SetActive(true);
