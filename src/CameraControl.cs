@@ -18,7 +18,7 @@ public class CameraControl : MonoBehaviour
             mousePosition = Input.mousePosition;
 
         if (Input.mouseScrollDelta.y != 0 && active)
-            ZoomDelta((float)zoom * -Input.mouseScrollDelta.y / 5);
+            ZoomDelta(zoom * -Input.mouseScrollDelta.y / 5);
 
         pivot.localPosition = new Vector3(0, 0, -zoom);
 

@@ -116,7 +116,7 @@ public class CameraManager : MonoBehaviour
 	                }
 	            }
                 if (Cube.active && !guiOver)
-                    ZoomDelta((float)zoomCube * -Input.mouseScrollDelta.y / 5);
+                    ZoomDelta(zoomCube * -Input.mouseScrollDelta.y / 5);
             }
         }
         if (Input.touchCount == 2 && Cube.active  && !guiOver) 

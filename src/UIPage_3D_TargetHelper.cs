@@ -43,7 +43,7 @@ public class UIPage_3D_TargetHelper : MonoBehaviour
 	{		
 		CubeItem item = (CubeItem)args[0];
 		
-		CubeItemFriendStatistic cubeStat = (CubeItemFriendStatistic)item.GetComponent<CubeItemFriendStatistic>();
+		CubeItemFriendStatistic cubeStat = item.GetComponent<CubeItemFriendStatistic>();
 		if(cubeStat == null) return;
 		
 		labelGroupDesc.gameObject.SetActive(true);

@@ -55,7 +55,7 @@ public class UIPage_TargetList : MonoBehaviour
     for (int index = 0; index < this.targets_container.transform.childCount; ++index)
     {
       Transform child = this.targets_container.transform.GetChild(index);
-      child.position = new Vector3(0.0f, (float) (-index * 30), 0.0f);
+      child.position = new Vector3(0.0f, -index * 30, 0.0f);
     }
     this.target_node.gameObject.SetActive(false);
     EventDispatcher.SendEvent(EventName.LoadingHide);
@@ -63,12 +63,12 @@ public class UIPage_TargetList : MonoBehaviour
 
   private void ClearTargetsContainer()
   {
-    if ((UnityEngine.Object) this.targets_container == (UnityEngine.Object) null)
+    if (this.targets_container == null)
       RomanStaticInfo.ErrorLog("---targets_container is null---");
-    if ((UnityEngine.Object) this.targets_container.transform == (UnityEngine.Object) null)
+    if (this.targets_container.transform == null)
       RomanStaticInfo.ErrorLog("---targets_container.transform is null---");
     foreach (Transform transform in this.targets_container.transform)
-      UnityEngine.Object.Destroy((UnityEngine.Object) transform.gameObject);
+      UnityEngine.Object.Destroy(transform.gameObject);
   }
 
   private IEnumerator PlaceTargetsToScene()
@@ -78,7 +78,7 @@ public class UIPage_TargetList : MonoBehaviour
       yield return new WaitForSeconds(0.5f);
       UITargetNode node = Lib.AddObject<UITargetNode>(this.target_node, this.targets_container.transform);
       node.SetData(MainModel.instance.user_base_info.userTargets.Count - this.targets_count, MainModel.instance.user_base_info.userTargets[i]);
-      node.transform.position = new Vector3(0.0f, (float) (-i * 30), 0.0f);
+      node.transform.position = new Vector3(0.0f, -i * 30, 0.0f);
     }
     this.target_node.gameObject.SetActive(false);
   }
@@ -94,6 +94,6 @@ public class UIPage_TargetList : MonoBehaviour
 
   private void Remove()
   {
-    UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+    UnityEngine.Object.Destroy(this.gameObject);
   }
 }
