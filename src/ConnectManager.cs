@@ -220,7 +220,7 @@ public class ConnectManager : MonoBehaviour
     {
         string txt = text.Substring(text.IndexOf("{"));
         txt = txt.Remove(txt.IndexOf("}") + 1);
-        DC_StartConfig startConfig = (DC_StartConfig)DataClass.ToObject<DC_StartConfig>(txt);
+        DC_StartConfig startConfig = DataClass.ToObject<DC_StartConfig>(txt);
 
         if (startConfig == null)
         {

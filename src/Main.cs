@@ -284,7 +284,7 @@ public class Main : MonoBehaviour
 
 		DebugLog.Write(go.name);
 
-		GameObject model = (GameObject)Instantiate(go);
+		GameObject model = Instantiate(go);
 
 		model.transform.parent = targetHead;
 		model.transform.localPosition = Vector3.zero;
