@@ -8,7 +8,6 @@ public class CheckRole : MonoBehaviour
 
 	void Awake()
 	{
-		string s = accessLevel.ToString();
 		if(actionDenied == RoleAction.Hide) {
 			bool accessIsOk = false;
 			foreach(Role role in accessLevel) {

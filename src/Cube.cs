@@ -117,14 +117,12 @@ public class Cube : MonoBehaviour
     private int GetIDByRoot(string root)
     {
         string roots = "абгдеузхтйКлмнсНпцкршТ";
-        int result = roots.IndexOf(root) + 1;
-        return result;
+        return roots.IndexOf(root) + 1;
     }
     private string GetRootByID(int id)
     {
         string roots = "абгдеузхтйКлмнсНпцкршТ";
-        string result = roots.Substring(id - 1, 1);
-        return result;
+        return roots.Substring(id - 1, 1);
     }
     private int GetMeshID(string meshName)
     {
@@ -133,8 +131,7 @@ public class Cube : MonoBehaviour
         {
             return 0;
         }
-        int result = Convert.ToInt32(parts[1]);
-        return result;
+        return Convert.ToInt32(parts[1]);
     }
 
     void Update()

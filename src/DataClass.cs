@@ -9,8 +9,7 @@ public class DataClass {
     {
         try
         {
-            T res = JsonFx.Json.JsonReader.Deserialize<T> (json);
-            return res;
+            return JsonFx.Json.JsonReader.Deserialize<T> (json);
         }
         catch (Exception) {
             return default(T);

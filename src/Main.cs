@@ -256,8 +256,7 @@ public class Main : MonoBehaviour
 
 	IEnumerator LoadHead(string filePath, string headName)
 	{
-		string path = filePath;
-		AssetBundleCreateRequest request = AssetBundle.LoadFromFileAsync(path);
+		AssetBundleCreateRequest request = AssetBundle.LoadFromFileAsync(filePath);
 		yield return request;
 		CreateHead(request.assetBundle, headName);
 

@@ -65,7 +65,6 @@ public class Server : MonoBehaviour
 
         if (authorization)
         {
-            string str = Lib.DecodeJsonString(data);
             try
             {
                 EventDispatcher.SendEvent(EventName.ReceiveData, new object[] {data});
