@@ -373,7 +373,7 @@ public class ApiManager : MonoBehaviour {
 		if (data.jsonType == "manifest") {
 			
 			
-			DataBusMamifest(DataClass.ToObject<DC_ReceiveManifest> (json));
+			DataBusManifest(DataClass.ToObject<DC_ReceiveManifest> (json));
 			
 			return;
 		} 
@@ -381,7 +381,7 @@ public class ApiManager : MonoBehaviour {
 		
 	}
 	
-	void DataBusMamifest(DC_ReceiveManifest data){
+	void DataBusManifest(DC_ReceiveManifest data){
 		
 		EventDispatcher.SendEvent (EventName.ReceiveGetManifest, data.jsonBody);
 		

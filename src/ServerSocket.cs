@@ -145,7 +145,7 @@ public class ServerSocket : MonoBehaviour
             }
             GetSslSocketChunk();
         }
-        catch (Exception qqq)
+        catch (Exception e)
         {
             errorConnect = true;
             errorString =  "Ошибка SslAsyncRead";
