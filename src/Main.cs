@@ -256,8 +256,7 @@ public class Main : MonoBehaviour
 
 	IEnumerator LoadHead(string filePath, string headName)
 	{
-		string path = filePath;
-		AssetBundleCreateRequest request = AssetBundle.LoadFromFileAsync(path);
+		AssetBundleCreateRequest request = AssetBundle.LoadFromFileAsync(filePath);
 		yield return request;
 		CreateHead(request.assetBundle, headName);
 
@@ -284,7 +283,7 @@ public class Main : MonoBehaviour
 
 		DebugLog.Write(go.name);
 
-		GameObject model = (GameObject)Instantiate(go);
+		GameObject model = Instantiate(go);
 
 		model.transform.parent = targetHead;
 		model.transform.localPosition = Vector3.zero;
