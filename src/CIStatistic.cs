@@ -70,7 +70,7 @@ public class CIStatistic : MonoBehaviour {
 	string GetGroupByID(int id) {
 		string groups = "-,мудрец,бизнес,секс,собеседник,мыслитель,активность,красота,информатор,телохранитель,инвестиции,еда,-,опасность,творчество,профессионал,начальник,раздражители,юмор,семья,-,советник";
 		string[] list = Lib.ParseStr (groups, ",");
-		string group = list [(int)id - 1];
+		string group = list [id - 1];
 		return group;
 	}
 

@@ -51,11 +51,11 @@ public class LineGraphCore : MonoBehaviour
         max_height = lineY.rect.size.y;
         float xx = 40;
         max_childs = total_line_statistic_data[0].Count;
-        x_step = max_width / (float)(max_childs - 1);
+        x_step = max_width / (max_childs - 1);
         max_point = 0;
         for (int i = 0; i < max_childs; i++)
         {
-            RectTransform point = (RectTransform)Lib.AddObject<RectTransform>(over_line, all_dynamic_elements_container.transform);
+            RectTransform point = Lib.AddObject<RectTransform>(over_line, all_dynamic_elements_container.transform);
             point.anchoredPosition = new Vector3(xx - 5, -50);
             point.sizeDelta = new Vector2(10, max_height);
             point.GetComponent<OverLineIteration>().category = i;
@@ -97,11 +97,11 @@ public class LineGraphCore : MonoBehaviour
             max_height = lineY.rect.size.y;
             float xx = 50;
             max_childs = total_line_statistic_data[0].Count;
-            x_step = max_width / (float)(max_childs - 1);
+            x_step = max_width / (max_childs - 1);
             max_point = 0;
             for (int i = 0; i < max_childs; i++)
             {
-                RectTransform point = (RectTransform)Lib.AddObject<RectTransform>(over_line, all_dynamic_elements_container.transform);
+                RectTransform point = Lib.AddObject<RectTransform>(over_line, all_dynamic_elements_container.transform);
                 point.anchoredPosition = new Vector3(xx - 20, -50);
                 point.sizeDelta = new Vector2(40, max_height);
                 point.GetComponent<OverLineIteration>().category = i;
@@ -156,15 +156,15 @@ public class LineGraphCore : MonoBehaviour
             float xx = 40;
             int d = 0;//day number
                       //Create Separate Container for UI points and Line
-            RectTransform container = (RectTransform)Lib.AddObject<RectTransform>(point_line_container, graph_container.transform);
+            RectTransform container = Lib.AddObject<RectTransform>(point_line_container, graph_container.transform);
             container.offsetMax = new Vector2(0, 0);
             container.offsetMin = new Vector2(0, 0);
             graph_containers.Add(container.GetComponent<LineGraphContainer>());
             float angle = 0;
             for (int j = 0; j < lst.Count; j++)
             {
-                RectTransform node = (RectTransform)Lib.AddObject<RectTransform>(graph_point, container);
-                float yy = ((float)lst[j].short_info.percent / (float)max_point) * max_height + 50; // + box container length + 50
+                RectTransform node = Lib.AddObject<RectTransform>(graph_point, container);
+                float yy = (lst[j].short_info.percent / max_point) * max_height + 50; // + box container length + 50
                 node.anchoredPosition = new Vector3(xx, yy);
                 node.GetComponent<DotValue>().short_info = lst[j].short_info;
                 container.GetComponent<LineGraphContainer>().element_id = lst[j].short_info.root_link_label;
@@ -198,8 +198,8 @@ public class LineGraphCore : MonoBehaviour
                 }
                 if (j < lst.Count - 1)
                 {
-                    float yy2 = ((float)lst[j + 1].short_info.percent / (float)max_point) * max_height + 50; // + box container length + 50
-                    RectTransform line = (RectTransform)Lib.AddObject<RectTransform>(graph_line, container);
+                    float yy2 = (lst[j + 1].short_info.percent / max_point) * max_height + 50; // + box container length + 50
+                    RectTransform line = Lib.AddObject<RectTransform>(graph_line, container);
                     line.anchoredPosition = new Vector3(xx, yy);
                     angle = GetAngle(xx, yy, xx + x_step, yy2);
                     line.transform.rotation = Quaternion.Euler(new Vector3(0, 0, angle));
@@ -306,7 +306,7 @@ public class LineGraphCore : MonoBehaviour
             {
                 if (c % skipper == 0)
                 {
-                    point = (RectTransform)Lib.AddObject<RectTransform>(day_title, all_dynamic_elements_container.transform);
+                    point = Lib.AddObject<RectTransform>(day_title, all_dynamic_elements_container.transform);
                     point.transform.rotation = Quaternion.Euler(new Vector3(0, 0, 90));
                     point.anchoredPosition = new Vector2(xx - (point.sizeDelta.y / 2) - 10, -35);
                     point.GetComponent<Text>().text = str.date;
@@ -314,7 +314,7 @@ public class LineGraphCore : MonoBehaviour
             }
             else
             {
-                point = (RectTransform)Lib.AddObject<RectTransform>(day_title, all_dynamic_elements_container.transform);
+                point = Lib.AddObject<RectTransform>(day_title, all_dynamic_elements_container.transform);
                 point.transform.rotation = Quaternion.Euler(new Vector3(0, 0, 90));
                 point.anchoredPosition = new Vector2(xx - (point.sizeDelta.y / 2) - 10, -35);
                 point.GetComponent<Text>().text = str.date;
@@ -358,7 +358,7 @@ public class LineGraphCore : MonoBehaviour
             });
             foreach (RectTransform point in day[iteration.category])
             {
-                RectTransform label = (RectTransform)Lib.AddObject<RectTransform>(pos_label, transform);
+                RectTransform label = Lib.AddObject<RectTransform>(pos_label, transform);
                 newX = point.anchoredPosition.x - label.sizeDelta.x < 0 ? point.anchoredPosition.x : point.anchoredPosition.x - label.sizeDelta.x;
                 newY = point.anchoredPosition.y + label.sizeDelta.y;
                 label.anchoredPosition = new Vector2(newX, START_Y);

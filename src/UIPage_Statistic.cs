@@ -160,8 +160,8 @@ public class UIPage_Statistic : MonoBehaviour
             this.compare_friend_title_txt.text = "Сравнение статистики с пользователем";
 
             this.line_graph_button.gameObject.SetActive(false);
-            ((RectTransform)this.pie_graph_button.GetComponent<RectTransform>()).sizeDelta = new Vector2(200,((RectTransform)this.pie_graph_button.GetComponent<RectTransform>()).sizeDelta.y);
-            ((RectTransform)this.ddd_button.GetComponent<RectTransform>()).sizeDelta = new Vector2(200,((RectTransform)this.ddd_button.GetComponent<RectTransform>()).sizeDelta.y);
+            this.pie_graph_button.GetComponent<RectTransform>().sizeDelta = new Vector2(200,this.pie_graph_button.GetComponent<RectTransform>().sizeDelta.y);
+            this.ddd_button.GetComponent<RectTransform>().sizeDelta = new Vector2(200,this.ddd_button.GetComponent<RectTransform>().sizeDelta.y);
             graph_controller.gameObject.SetActive(false);
 
             this.selfDropList.SetActive(false);
