@@ -22,16 +22,16 @@ public class UIPage_StatisticInfo : MonoBehaviour
     this.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
     this.window.IsOpen(true, args);
     Chat.opened = true;
-    EventDispatcher.SendEvent(EventName.BottomMenu3DButton, (object) true);
-    EventDispatcher.Add(EventName.ShowLineStatistic, new Action<object[]>(this.ShowLineStatistic));
+    EventDispatcher.SendEvent(EventName.BottomMenu3DButton, true);
+    EventDispatcher.Add(EventName.ShowLineStatistic, this.ShowLineStatistic);
     if (MainModel.instance.stat_model.is_line_statistic_show)
     {
       this.pie_graph.gameObject.SetActive(false);
       this.line_graph.gameObject.SetActive(true);
       if (!MainModel.instance.stat_model.is_friend_compare)
       {
-        EventDispatcher.SendEvent(EventName.BottomMenuStatisticPie, (object) true);
-        EventDispatcher.SendEvent(EventName.BottomMenuStatisticLine, (object) false);
+        EventDispatcher.SendEvent(EventName.BottomMenuStatisticPie, true);
+        EventDispatcher.SendEvent(EventName.BottomMenuStatisticLine, false);
       }
       MainModel.instance.stat_model.CheckLineStatisticBufferExist();
     }
@@ -46,24 +46,24 @@ public class UIPage_StatisticInfo : MonoBehaviour
   public void Hide(params object[] args)
   {
     Chat.opened = false;
-    Messenger<string>.RemoveListener("show_pie_chart_item_info", new Callback<string>(this.ShowPieChartInfo));
-    Messenger<string>.RemoveListener("hide_pie_chart_item_info", new Callback<string>(this.HidePieChartInfo));
-    EventDispatcher.SendEvent(EventName.BottomMenu3DButton, (object) false);
+    Messenger<string>.RemoveListener("show_pie_chart_item_info", this.ShowPieChartInfo);
+    Messenger<string>.RemoveListener("hide_pie_chart_item_info", this.HidePieChartInfo);
+    EventDispatcher.SendEvent(EventName.BottomMenu3DButton, false);
     this.window.IsOpen(false, args);
   }
 
   private void Remove()
   {
-    UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+    UnityEngine.Object.Destroy(this.gameObject);
   }
 
   private void Awake()
   {
     this.window = this.transform.GetComponentInChildren<UIWindow>();
-    this.window.callHideEnd = new Action(this.Remove);
-    EventDispatcher.Add(EventName.SetupRootStatisticInfo, new Action<object[]>(this.SetupRootStatisticInfo));
-    Messenger<string>.AddListener("show_pie_chart_item_info", new Callback<string>(this.ShowPieChartInfo));
-    Messenger<string>.AddListener("hide_pie_chart_item_info", new Callback<string>(this.HidePieChartInfo));
+    this.window.callHideEnd = this.Remove;
+    EventDispatcher.Add(EventName.SetupRootStatisticInfo, this.SetupRootStatisticInfo);
+    Messenger<string>.AddListener("show_pie_chart_item_info", this.ShowPieChartInfo);
+    Messenger<string>.AddListener("hide_pie_chart_item_info", this.HidePieChartInfo);
   }
 
   private void ShowPieChartInfo(string root)
@@ -120,10 +120,10 @@ public class UIPage_StatisticInfo : MonoBehaviour
   {
     EventDispatcher.SendEvent(EventName.WindowHide);
     EventDispatcher.SendEvent(EventName.Window3DHide);
-    EventDispatcher.SendEvent(EventName.SplitterSetIndex, (object) 0);
+    EventDispatcher.SendEvent(EventName.SplitterSetIndex, 0);
     EventDispatcher.SendEvent(EventName.SplitterOff);
     EventDispatcher.SendEvent(EventName.CubeShow);
-    EventDispatcher.SendEvent(EventName.CubeInterfaceShow, (object) "Cube MainMenu", (object) 0.5f);
+    EventDispatcher.SendEvent(EventName.CubeInterfaceShow, "Cube MainMenu", 0.5f);
   }
 
   public void ChoseLineGraph()
