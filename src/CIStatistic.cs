@@ -63,20 +63,17 @@ public class CIStatistic : MonoBehaviour {
 	
 	int GetIDByRoot(string root) {
 		string roots =  "абгдеузхтйКлмнсНпцкршТ";
-		int id = roots.IndexOf(root)+1;
-		return id;
+		return roots.IndexOf(root)+1;
 	}
 
 	string GetGroupByID(int id) {
 		string groups = "-,мудрец,бизнес,секс,собеседник,мыслитель,активность,красота,информатор,телохранитель,инвестиции,еда,-,опасность,творчество,профессионал,начальник,раздражители,юмор,семья,-,советник";
 		string[] list = Lib.ParseStr (groups, ",");
-		string group = list [id - 1];
-		return group;
+		return list [id - 1];
 	}
 
 	string GetRootByID(int id) {
 		string roots = "абгдеузхтйКлмнсНпцкршТ";
-		string root = roots.Substring(id-1, 1);
-		return root;
+		return roots.Substring(id-1, 1);
 	}
 }

@@ -251,15 +251,13 @@ public class LineGraphCore : MonoBehaviour
     }
     void SelectGraphNode(object[] args)
     {
-        List<DC_RootLineStatisticShortInfo> small;
         foreach (var lst in total_line_statistic_data)
         {
             if (lst[0].short_info.root_link_label == (string)args[0])
             {
-                small = lst;
                 if (!selected_line_statistic_data.ContainsKey((string)args[0]))
                 {
-                    selected_line_statistic_data.Add((string)args[0], small);
+                    selected_line_statistic_data.Add((string)args[0], lst);
                 }
                 break;
             }

@@ -333,8 +333,7 @@ public class StatisticData
         public static int GetIDByRoot (string root)
         {
 	        string rus_letters_upper = "абгдеузхтйКлмнсНпцкршТ";
-	        int index_letter = rus_letters_upper.IndexOf(root) +1;
-	        return index_letter;
+	        return rus_letters_upper.IndexOf(root) +1;
         }
         
 

@@ -89,8 +89,7 @@ public class StatisticModel
 
 	string GetCurrentBufferID()
 	{
-		string id = current_category.ToString()+"_"+current_date_from.ToString()+current_date_to.ToString()+"_"+statistic_type.ToString();
-		return id;
+		return current_category.ToString()+"_"+current_date_from.ToString()+current_date_to.ToString()+"_"+statistic_type.ToString();
 	}
 
 	#region Create Statistic Info

@@ -63,8 +63,7 @@ public class UICalendar : MonoBehaviour {
 		labelSelectDay.gameObject.SetActive(false);
 		labelDate.text = Localization.GetString("CALENDAR_MONTH_" + date.month) + "\n" + date.year;
 
-		System.DateTime dateTime = new System.DateTime();
-		dateTime = System.Convert.ToDateTime("11/01/" + date.year);
+		System.DateTime dateTime = System.Convert.ToDateTime("11/01/" + date.year);
 		System.DayOfWeek dow = dateTime.Month == 1 ? 
 			System.Convert.ToDateTime("01/" + date.month + "/" + date.year).DayOfWeek :
 			System.Convert.ToDateTime(date.month + "/01/" + date.year).DayOfWeek;
