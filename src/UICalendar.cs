@@ -67,21 +67,21 @@ public class UICalendar : MonoBehaviour {
 		System.DayOfWeek dow = dateTime.Month == 1 ? 
 			System.Convert.ToDateTime("01/" + date.month + "/" + date.year).DayOfWeek :
 			System.Convert.ToDateTime(date.month + "/01/" + date.year).DayOfWeek;
-		int d1 = (int)dow - 1;
-		if(d1 < 0) d1 = 6;
+		int firstWeekday = (int)dow - 1;
+		if(firstWeekday < 0) firstWeekday = 6;
 
-		int d2 = System.DateTime.DaysInMonth(date.year, date.month);
+		int daysInMonth = System.DateTime.DaysInMonth(date.year, date.month);
 
-		int d3 = 1;
+		int day = 1;
 
 		for(int i=1; i<=42; i++) {
-			if(i > d1 && d3 <= d2) {
+			if(i > firstWeekday && day <= daysInMonth) {
 				days[i].gameObject.SetActive(true);
-				days[i].text = d3.ToString();
-				days[i].value = d3.ToString();
-				if(d3 == dateSelect.day && date.month == dateSelect.month && date.year == dateSelect.year)
+				days[i].text = day.ToString();
+				days[i].value = day.ToString();
+				if(day == dateSelect.day && date.month == dateSelect.month && date.year == dateSelect.year)
 					SelectDay(days[i]);
-				d3++;
+				day++;
 			} else {
 				days[i].gameObject.SetActive(false);
 			}

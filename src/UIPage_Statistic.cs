@@ -767,15 +767,15 @@ public class UIPage_Statistic : MonoBehaviour
 
         DateTime now = System.DateTime.Now;
 
-        DateTime yesterday = System.DateTime.Now.AddDays(-7);
+        DateTime before7days = System.DateTime.Now.AddDays(-7);
 
         DateTime before30days = System.DateTime.Now.AddDays(-30);
 
         DateTime before365days = System.DateTime.Now.AddDays(-365);
 
-        string f = string.Empty;
+        string date_from = string.Empty;
 
-        string t = string.Empty;
+        string date_to = string.Empty;
 
         if( dd.value != 0 )
         {
@@ -783,24 +783,24 @@ public class UIPage_Statistic : MonoBehaviour
             if(dd.value == 1)
             {
 
-                f = yesterday.ToString("s") + "Z";
-                t = now.ToString("s") + "Z";
+                date_from = before7days.ToString("s") + "Z";
+                date_to = now.ToString("s") + "Z";
 
             }
 
             if(dd.value == 2)
             {
 
-                f = before30days.ToString("s") + "Z";
-                t = now.ToString("s") + "Z";
+                date_from = before30days.ToString("s") + "Z";
+                date_to = now.ToString("s") + "Z";
 
             }
 
             if(dd.value == 3)
             {
 
-                f = before365days.ToString("s") + "Z";
-                t = now.ToString("s") + "Z";
+                date_from = before365days.ToString("s") + "Z";
+                date_to = now.ToString("s") + "Z";
 
             }
 
@@ -809,14 +809,14 @@ public class UIPage_Statistic : MonoBehaviour
         if( dd.value == 0 )
         {
 
-            f = now.ToString("s") + "Z";
-            t = now.ToString("s") + "Z";
+            date_from = now.ToString("s") + "Z";
+            date_to = now.ToString("s") + "Z";
 
         }
 
-        MainModel.instance.stat_model.current_date_from = start_analysis_date = f;
+        MainModel.instance.stat_model.current_date_from = start_analysis_date = date_from;
 
-        MainModel.instance.stat_model.current_date_to = end_analysis_date = t;
+        MainModel.instance.stat_model.current_date_to = end_analysis_date = date_to;
 
         if( this.analysis_statistic_container.gameObject.activeSelf )
         {

@@ -72,9 +72,9 @@ public class UIPage_StatisticInfo : MonoBehaviour
     {
       if (slice.name == root)
       {
-        Image component = slice.GetComponent<WMG_Pie_Graph_Slice>().objectToColor.GetComponent<Image>();
-        this.current_element_color = component.color;
-        component.color = this.selected_element_color;
+        Image image = slice.GetComponent<WMG_Pie_Graph_Slice>().objectToColor.GetComponent<Image>();
+        this.current_element_color = image.color;
+        image.color = this.selected_element_color;
         break;
       }
     }
