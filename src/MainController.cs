@@ -445,7 +445,7 @@ public class MainController
 		if (MainModel.instance.stat_model != null)
 		{
 			MainModel.instance.stat_model.is_friend_compare = false;
-			MainModel.instance.stat_model.is_random_statistick = false;
+			MainModel.instance.stat_model.is_random_statistic = false;
 			MainModel.instance.stat_model.is_friend_data_loading = false;
 			MainModel.instance.stat_model.friend_name = string.Empty;
 			MainModel.instance.stat_model.send_phrase = string.Empty;

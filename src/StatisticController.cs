@@ -17,9 +17,9 @@ public class StatisticController {
 		EventDispatcher.SendEvent(EventName.CubeHide);
 		EventDispatcher.SendEvent(EventName.CubeInterfaceHide);
 		EventDispatcher.SendEvent(EventName.WindowShow, "Page_Statistic", 0.5f);
-		if (MainModel.instance.stat_model.is_random_statistick) {
-			MainModel.instance.stat_model.is_random_statistick = false;
-			MainModel.instance.stat_model.GenerateRandomChoise();
+		if (MainModel.instance.stat_model.is_random_statistic) {
+			MainModel.instance.stat_model.is_random_statistic = false;
+			MainModel.instance.stat_model.GenerateRandomChoice();
 		}
 		EventDispatcher.SendEvent(EventName.RefreshBottomMenu);
 		MainController.current_window = "Page_StatisticInfo";
@@ -38,10 +38,10 @@ public class StatisticController {
 		EventDispatcher.SendEvent(EventName.CubeHide);
 		EventDispatcher.SendEvent(EventName.CubeInterfaceHide);
 		EventDispatcher.SendEvent(EventName.WindowShow, "Page_Statistic", 0.5f);
-		if (MainModel.instance.stat_model.is_random_statistick)
+		if (MainModel.instance.stat_model.is_random_statistic)
 		{
-			MainModel.instance.stat_model.is_random_statistick = false;
-			MainModel.instance.stat_model.GenerateRandomChoise();
+			MainModel.instance.stat_model.is_random_statistic = false;
+			MainModel.instance.stat_model.GenerateRandomChoice();
 		}
 		EventDispatcher.SendEvent(EventName.RefreshBottomMenu);
 		MainController.current_window = "Page_StatisticInfo";

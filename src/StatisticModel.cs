@@ -34,7 +34,7 @@ public class StatisticModel
 	}
 
 	public ExtendsStatisticType statistic_type = ExtendsStatisticType.BASE;
-	public bool is_random_statistick = false;
+	public bool is_random_statistic = false;
 
 	public bool is_friend_compare = false;
 	public bool is_friend_data_loading = false;
@@ -63,14 +63,14 @@ public class StatisticModel
 
 	//For Line Graph
 	Dictionary<string ,List<DC_RootTableShortInfo>> buffered_line_statistic_menu = new Dictionary<string, List<DC_RootTableShortInfo>>();
-	Dictionary<string ,List<List<DC_RootLineStatisticShortInfo>>> bufferd_line_statistic = new Dictionary<string, List<List<DC_RootLineStatisticShortInfo>>>();
+	Dictionary<string ,List<List<DC_RootLineStatisticShortInfo>>> buffered_line_statistic = new Dictionary<string, List<List<DC_RootLineStatisticShortInfo>>>();
 
 	public DC_RootStatisticLineArrayContainer line_statistic_container;
 
 	List<List<DC_RootStatisticInfoItem>> line_statistic_sorted_days ;
 	List<DC_RootTableShortInfo> line_statistic_unique_roots_short_info;
 
-	List<DC_RootStatisticInfoItem> line_statistic_all_unque_roots;
+	List<DC_RootStatisticInfoItem> line_statistic_all_unique_roots;
 
 	//Short Data Stats Info
 	Dictionary<DC_EmotionInfo.EmotionType , DC_EmotionInfo> emotions;
@@ -1277,7 +1277,7 @@ public class StatisticModel
 		
 		bool is_extends_for_roots_loaded = true;
 
-		foreach(DC_RootStatisticInfoItem info_item in line_statistic_all_unque_roots)
+		foreach(DC_RootStatisticInfoItem info_item in line_statistic_all_unique_roots)
 		{
 			if (GetBufferedExtendRootInfo(info_item.root) == null)
 			{
@@ -1290,7 +1290,7 @@ public class StatisticModel
 		{
 			string roots = string.Empty;
 			
-			foreach(DC_RootStatisticInfoItem info_item in line_statistic_all_unque_roots)
+			foreach(DC_RootStatisticInfoItem info_item in line_statistic_all_unique_roots)
 			{
 				roots += "\"" + info_item.root + "\",";
 			}
@@ -1311,7 +1311,7 @@ public class StatisticModel
 			
 			line_statistic_unique_roots_short_info = new List<DC_RootTableShortInfo>();
 			
-			foreach (DC_RootStatisticInfoItem unique_root_item in line_statistic_all_unque_roots)
+			foreach (DC_RootStatisticInfoItem unique_root_item in line_statistic_all_unique_roots)
 			{
 				short_info = new DC_RootTableShortInfo();
 				
@@ -1362,7 +1362,7 @@ public class StatisticModel
 			line_statistic_unique_roots_short_info = new List<DC_RootTableShortInfo>();
 			
 			
-			foreach (DC_RootStatisticInfoItem unique_root_item in line_statistic_all_unque_roots)
+			foreach (DC_RootStatisticInfoItem unique_root_item in line_statistic_all_unique_roots)
 			{
 				
 				string label_item = unique_root_item.GetRootNameByStat(statistic_type);
@@ -1727,7 +1727,7 @@ public class StatisticModel
 			
 			line_statistic_unique_roots_short_info = new List<DC_RootTableShortInfo>();
 			
-			foreach (DC_RootStatisticInfoItem unique_root_item in line_statistic_all_unque_roots)
+			foreach (DC_RootStatisticInfoItem unique_root_item in line_statistic_all_unique_roots)
 			{
 				short_info = new DC_RootTableShortInfo();
 				short_info.root_link_label = unique_root_item.GetRootNameByStat(statistic_type);					
@@ -1781,7 +1781,7 @@ public class StatisticModel
 			
 			line_statistic_unique_roots_short_info = new List<DC_RootTableShortInfo>();
 			
-			foreach (DC_RootStatisticInfoItem unique_root_item in line_statistic_all_unque_roots)
+			foreach (DC_RootStatisticInfoItem unique_root_item in line_statistic_all_unique_roots)
 			{
 				short_info = new DC_RootTableShortInfo();
 				short_info.root_link_label = unique_root_item.root;						
@@ -1834,7 +1834,7 @@ public class StatisticModel
 
 			line_statistic_unique_roots_short_info = new List<DC_RootTableShortInfo>();
 			
-			foreach (DC_RootStatisticInfoItem unique_root_item in line_statistic_all_unque_roots)
+			foreach (DC_RootStatisticInfoItem unique_root_item in line_statistic_all_unique_roots)
 			{
 				short_info = new DC_RootTableShortInfo();
 				short_info.root_link_label = MainModel.instance.tips.GetRootMainStat(unique_root_item.root);				
@@ -1911,7 +1911,7 @@ public class StatisticModel
 	{
 		is_line_statistic_show = true;	
 
-		if (bufferd_line_statistic.ContainsKey(GetCurrentBufferID()))
+		if (buffered_line_statistic.ContainsKey(GetCurrentBufferID()))
 			return;
 
 		is_line_statistic_call = true;
@@ -1994,7 +1994,7 @@ public class StatisticModel
 	void SortLineStatisticData()
 	{
 		RomanStaticInfo.Log("Sort ");
-		line_statistic_all_unque_roots = new List<DC_RootStatisticInfoItem>();
+		line_statistic_all_unique_roots = new List<DC_RootStatisticInfoItem>();
 		
 		line_statistic_sorted_days = new List<List<DC_RootStatisticInfoItem>>();
 		
@@ -2004,9 +2004,9 @@ public class StatisticModel
 			
 			foreach (DC_RootStatisticInfoItem info_item in line_statistic_array_by_date.roots)
 			{
-				if (!StatisticData.CheckUniqueRootInList(info_item.root, line_statistic_all_unque_roots))
+				if (!StatisticData.CheckUniqueRootInList(info_item.root, line_statistic_all_unique_roots))
 				{
-					line_statistic_all_unque_roots.Add(info_item);
+					line_statistic_all_unique_roots.Add(info_item);
 				}
 			}
 		}
@@ -2016,9 +2016,9 @@ public class StatisticModel
 		{
 			List<DC_RootStatisticInfoItem> temp_list = new List<DC_RootStatisticInfoItem>();
 			
-			foreach (DC_RootStatisticInfoItem unque_root in line_statistic_all_unque_roots)
+			foreach (DC_RootStatisticInfoItem unique_root in line_statistic_all_unique_roots)
 			{
-				DC_RootStatisticInfoItem temp = StatisticData.CheckLineGraphRootPresence(line_statistic_array_by_date, unque_root.root);
+				DC_RootStatisticInfoItem temp = StatisticData.CheckLineGraphRootPresence(line_statistic_array_by_date, unique_root.root);
 				
 				if (temp != null)
 				{
@@ -2029,13 +2029,13 @@ public class StatisticModel
 					
 					DC_RootStatisticInfoItem null_info = new DC_RootStatisticInfoItem();
 					
-					null_info.root = unque_root.root;
-					null_info.root_id = unque_root.root_id;
-					null_info.freq = unque_root.freq;
+					null_info.root = unique_root.root;
+					null_info.root_id = unique_root.root_id;
+					null_info.freq = unique_root.freq;
 					null_info.weight = 0;
 					
-					null_info.extend_info = unque_root.extend_info;
-					null_info.lemmas = unque_root.lemmas;
+					null_info.extend_info = unique_root.extend_info;
+					null_info.lemmas = unique_root.lemmas;
 					
 					temp_list.Add(null_info);
 				}
@@ -2052,13 +2052,13 @@ public class StatisticModel
 		extendInf = extendInf.Substring(0 , extendInf.Length - 1);
 		extendInf += "]}";
 		
-		QueueServerRequestData requset_data = new QueueServerRequestData();
-		requset_data.queueAgent = Agent.STATISTIC;
-		requset_data.queueMethod = "getRootByName";
-		requset_data.queueKey = Caltevex.Lib.EncodeJsonString(extendInf);
-		requset_data.timeout = 1;
+		QueueServerRequestData request_data = new QueueServerRequestData();
+		request_data.queueAgent = Agent.STATISTIC;
+		request_data.queueMethod = "getRootByName";
+		request_data.queueKey = Caltevex.Lib.EncodeJsonString(extendInf);
+		request_data.timeout = 1;
 			
-		MainModel.instance.AddQueueRequest(requset_data);
+		MainModel.instance.AddQueueRequest(request_data);
 	}
 
 	public DC_RootStatisticExtendsInfoItem GetBufferedExtendRootInfo(string id)
@@ -2083,17 +2083,17 @@ public class StatisticModel
 		statistic_type = stat_type;
 	}
 
-	public void CheckSimpleStatisticBufferExtist()
+	public void CheckSimpleStatisticBufferExist()
 	{
 
 	}
 
 	public void CheckLineStatisticBufferExist()
 	{
-		if (bufferd_line_statistic.ContainsKey(GetCurrentBufferID()))
+		if (buffered_line_statistic.ContainsKey(GetCurrentBufferID()))
 		{
 			EventDispatcher.SendEvent(EventName.SendLineStatisticShortTable , buffered_line_statistic_menu[GetCurrentBufferID()]);
-			EventDispatcher.SendEvent(EventName.ShowLineStatistic, bufferd_line_statistic[GetCurrentBufferID()]);
+			EventDispatcher.SendEvent(EventName.ShowLineStatistic, buffered_line_statistic[GetCurrentBufferID()]);
 		}
 	}
 
@@ -2150,7 +2150,7 @@ public class StatisticModel
 
 	#region RandomStatistic
 
-	public void GenerateRandomChoise()
+	public void GenerateRandomChoice()
 	{
 		int minCategory = 0;
 		int maxCategory = Enum.GetNames(typeof(ExtendsStatisticType)).Length - 1;

@@ -39,7 +39,7 @@ public class UIPage_StatisticInfo : MonoBehaviour
     {
       this.pie_graph.gameObject.SetActive(true);
       this.line_graph.gameObject.SetActive(false);
-      MainModel.instance.stat_model.CheckSimpleStatisticBufferExtist();
+      MainModel.instance.stat_model.CheckSimpleStatisticBufferExist();
     }
   }
 

@@ -30,7 +30,7 @@ public class SpellChecking : MonoBehaviour {
     private static string pure_dictionary;
     private static string user_dict;
 
-    public static SpellChecking instanse;
+    public static SpellChecking instance;
 
     public TextAsset dictionary;
 
@@ -41,7 +41,7 @@ public class SpellChecking : MonoBehaviour {
         if (pure_string.Length > 0)
             pure_dictionary = " " + pure_string;
         else {
-            instanse.LoadInternalDictionary();
+            instance.LoadInternalDictionary();
         }
 
     }
@@ -89,7 +89,7 @@ public class SpellChecking : MonoBehaviour {
     //=========================================================
 
     void Awake () {
-        instanse = this;
+        instance = this;
 	}
 
     public void LoadInternalDictionary()
