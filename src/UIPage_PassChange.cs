@@ -1,5 +1,4 @@
 using Caltevex;
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -17,7 +16,7 @@ public class UIPage_PassChange : MonoBehaviour
   private void Awake()
   {
     this.window = this.transform.GetComponentInChildren<UIWindow>();
-    this.window.callHideEnd = new Action(this.Remove);
+    this.window.callHideEnd = this.Remove;
   }
 
   private void Start()
@@ -30,9 +29,9 @@ public class UIPage_PassChange : MonoBehaviour
   {
     UIPage_PassChange.showed = true;
     this.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
-    this.GetComponent<RectTransform>().sizeDelta = (Vector2) Vector3.zero;
+    this.GetComponent<RectTransform>().sizeDelta = Vector3.zero;
     this.window.IsOpen(true, args);
-    EventDispatcher.SendEvent(EventName.SoundPlay, (object) "PopupAlert");
+    EventDispatcher.SendEvent(EventName.SoundPlay, "PopupAlert");
     this.InputUpdate();
   }
 
@@ -44,12 +43,12 @@ public class UIPage_PassChange : MonoBehaviour
 
   private void Remove()
   {
-    UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+    UnityEngine.Object.Destroy(this.gameObject);
   }
 
   public void Close()
   {
-    EventDispatcher.SendEvent(EventName.WindowHide, (object) this.name);
+    EventDispatcher.SendEvent(EventName.WindowHide, this.name);
   }
 
   public void ChangePass()
@@ -58,7 +57,7 @@ public class UIPage_PassChange : MonoBehaviour
       return;
     UIPage_3D_PassRecover.login = Login.login;
     UIPage_3D_PassRecover.pass = this.labelPassword.text;
-    EventDispatcher.SendEvent(EventName.Request, (object) global::Agent.OPENFIRE_PLUGIN_AGENT, (object) global::Method.UPDATE_USER_PASSWORD, (object) this.labelPassword.text);
+    EventDispatcher.SendEvent(EventName.Request, Agent.OPENFIRE_PLUGIN_AGENT, Method.UPDATE_USER_PASSWORD, this.labelPassword.text);
     this.Close();
   }
 
@@ -96,12 +95,12 @@ public class UIPage_PassChange : MonoBehaviour
     {
       EventSystem current = EventSystem.current;
       GameObject gameObject = current.currentSelectedGameObject;
-      if ((UnityEngine.Object) gameObject != (UnityEngine.Object) null)
+      if (gameObject != null)
         gameObject = gameObject.transform.parent.gameObject;
       for (int index = 0; index < this.tabObjs.Count; ++index)
       {
         GameObject tabObj = this.tabObjs[index];
-        if ((UnityEngine.Object) tabObj == (UnityEngine.Object) gameObject)
+        if (tabObj == gameObject)
         {
           if (index == this.tabObjs.Count - 1)
             current.SetSelectedGameObject(this.tabObjs[0].GetComponent<UIInputField>().skin.gameObject, new BaseEventData(current));
@@ -115,14 +114,14 @@ public class UIPage_PassChange : MonoBehaviour
       return;
     EventSystem current1 = EventSystem.current;
     GameObject gameObject1 = current1.currentSelectedGameObject;
-    if ((UnityEngine.Object) gameObject1 != (UnityEngine.Object) null)
+    if (gameObject1 != null)
       gameObject1 = gameObject1.transform.parent.gameObject;
     else
       return;
     for (int index = 0; index < this.tabObjs.Count; ++index)
     {
       GameObject tabObj = this.tabObjs[index];
-      if ((UnityEngine.Object) tabObj == (UnityEngine.Object) gameObject1)
+      if (tabObj == gameObject1)
       {
         if (index == this.tabObjs.Count - 1)
           this.ChangePass();
