@@ -72,7 +72,7 @@ public class UIPage_3D_PassChange : MonoBehaviour
 
 	public void InputUpdate()
 	{
-		bool b = true;
+		bool valid = true;
 
 		if (labelPassword.text.Length >= 7)
 		{
@@ -83,7 +83,7 @@ public class UIPage_3D_PassChange : MonoBehaviour
 		{
 			labelPassword.skin.icons[0].gameObject.SetActive(false);
 			labelPassword.skin.icons[1].gameObject.SetActive(true);
-			b = false;
+			valid = false;
 		}
 
 		if (labelPassword2.text == labelPassword.text && labelPassword2.text != string.Empty)
@@ -95,10 +95,10 @@ public class UIPage_3D_PassChange : MonoBehaviour
 		{
 			labelPassword2.skin.icons[0].gameObject.SetActive(false);
 			labelPassword2.skin.icons[1].gameObject.SetActive(true);
-			b = false;
+			valid = false;
 		}
 
-		buttonChange.disabled = !b;
+		buttonChange.disabled = !valid;
 	}
 
 

@@ -125,13 +125,13 @@ public class UIPage_3D_PassRecover : MonoBehaviour
 		else
 			msgText = www.error.Replace("+", " ");
         
-		string tmp = System.Uri.UnescapeDataString(msgText);
+		string unescaped = System.Uri.UnescapeDataString(msgText);
 		
 		EventDispatcher.SendEvent(EventName.WindowModalShow, WindowName.MODAL_MESSAGE, 0, msgText);
 
 		wait = false;
 		
-		if(www.error == null && !tmp.Contains("Ошибка"))
+		if(www.error == null && !unescaped.Contains("Ошибка"))
 		{
 			buttonSend.gameObject.SetActive(false);
 			success.SetActive(true);
@@ -162,7 +162,7 @@ public class UIPage_3D_PassRecover : MonoBehaviour
 	//--------------------------------------------------------------
 	public void InputUpdate()
 	{
-		bool test = true;
+		bool valid = true;
 
 		//labelLogin
 		if (labelLogin.text.Length >= 3)
@@ -174,7 +174,7 @@ public class UIPage_3D_PassRecover : MonoBehaviour
 		{
 			labelLogin.skin.icons[0].gameObject.SetActive(false);
 			labelLogin.skin.icons[1].gameObject.SetActive(true);
-			test = false;
+			valid = false;
 		}
 		
 		//labelCode
@@ -187,7 +187,7 @@ public class UIPage_3D_PassRecover : MonoBehaviour
 		{
 			labelCode.skin.icons[0].gameObject.SetActive(false);
 			labelCode.skin.icons[1].gameObject.SetActive(true);
-			test = false;
+			valid = false;
 		}
 
 		//labelPassword
@@ -200,7 +200,7 @@ public class UIPage_3D_PassRecover : MonoBehaviour
 		{
 			labelPassword.skin.icons[0].gameObject.SetActive(false);
 			labelPassword.skin.icons[1].gameObject.SetActive(true);
-			test = false;
+			valid = false;
 		}
 
 		//labelPassword2
@@ -213,10 +213,10 @@ public class UIPage_3D_PassRecover : MonoBehaviour
 		{
 			labelPassword2.skin.icons[0].gameObject.SetActive(false);
 			labelPassword2.skin.icons[1].gameObject.SetActive(true);
-			test = false;
+			valid = false;
 		}
 
-		buttonRecover.disabled = !test;
+		buttonRecover.disabled = !valid;
 	}
 	//--------------------------------------------------------------
 	//

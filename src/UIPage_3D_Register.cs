@@ -143,7 +143,7 @@ public class UIPage_3D_Register : MonoBehaviour
 	//--------------------------------------------------------------
 	public void InputUpdate()
 	{
-		bool test = true;
+		bool valid = true;
 
 		//labelLogin
 		Regex regex = new Regex(@"^[a-z0-9]+$");
@@ -168,7 +168,7 @@ public class UIPage_3D_Register : MonoBehaviour
 				labelLogin.skin.icons[1].gameObject.SetActive(false);
 			}
 
-			test = false;
+			valid = false;
 		}
 
 		//labelPassword
@@ -190,7 +190,7 @@ public class UIPage_3D_Register : MonoBehaviour
 				labelPassword.skin.icons[1].gameObject.SetActive(false);
 			}
 
-			test = false;
+			valid = false;
 		}
 		
 		//labelPassword2
@@ -212,7 +212,7 @@ public class UIPage_3D_Register : MonoBehaviour
 				labelPassword2.skin.icons[1].gameObject.SetActive(false);
 			}
 
-			test = false;
+			valid = false;
 		}
 		
 		//labelName
@@ -234,12 +234,12 @@ public class UIPage_3D_Register : MonoBehaviour
 				labelName.skin.icons[1].gameObject.SetActive(false);
 			}
 
-			test = false;
+			valid = false;
 		}
 		
 		//labelEmail
-		bool test2 = Regex.IsMatch(labelEmail.text, @"^(?("")("".+?(?<!\\)""@)|(([0-9a-z]((\.(?!\.))|[-!#\$%&'\*\+/=\?\^`\{\}\|~\w])*)(?<=[0-9a-z])@))(?(\[)(\[(\d{1,3}\.){3}\d{1,3}\])|(([0-9a-z][-\w]*[0-9a-z]*\.)+[a-z0-9][\-a-z0-9]{0,22}[a-z0-9]))$", RegexOptions.IgnoreCase);
-		if (test2)
+		bool isEmail = Regex.IsMatch(labelEmail.text, @"^(?("")("".+?(?<!\\)""@)|(([0-9a-z]((\.(?!\.))|[-!#\$%&'\*\+/=\?\^`\{\}\|~\w])*)(?<=[0-9a-z])@))(?(\[)(\[(\d{1,3}\.){3}\d{1,3}\])|(([0-9a-z][-\w]*[0-9a-z]*\.)+[a-z0-9][\-a-z0-9]{0,22}[a-z0-9]))$", RegexOptions.IgnoreCase);
+		if (isEmail)
 		{
 			labelEmail.skin.icons[0].gameObject.SetActive(true);
 			labelEmail.skin.icons[1].gameObject.SetActive(false);
@@ -257,13 +257,13 @@ public class UIPage_3D_Register : MonoBehaviour
 				labelEmail.skin.icons[1].gameObject.SetActive(false);
 			}
 
-			test = false;
+			valid = false;
 		}
 
 		if (!checkboxPolicy.check)
-			test = false;
+			valid = false;
 
-		buttonRegister.disabled = !test;
+		buttonRegister.disabled = !valid;
 	}
 	//--------------------------------------------------------------
 	//

@@ -63,7 +63,7 @@ public class UIPage_PassChange : MonoBehaviour
 
   public void InputUpdate()
   {
-    bool flag = true;
+    bool valid = true;
     if (this.labelPassword.text.Length >= 7)
     {
       this.labelPassword.skin.icons[0].gameObject.SetActive(true);
@@ -73,7 +73,7 @@ public class UIPage_PassChange : MonoBehaviour
     {
       this.labelPassword.skin.icons[0].gameObject.SetActive(false);
       this.labelPassword.skin.icons[1].gameObject.SetActive(true);
-      flag = false;
+      valid = false;
     }
     if (this.labelPassword2.text == this.labelPassword.text && this.labelPassword2.text != string.Empty)
     {
@@ -84,9 +84,9 @@ public class UIPage_PassChange : MonoBehaviour
     {
       this.labelPassword2.skin.icons[0].gameObject.SetActive(false);
       this.labelPassword2.skin.icons[1].gameObject.SetActive(true);
-      flag = false;
+      valid = false;
     }
-    this.buttonChange.disabled = !flag;
+    this.buttonChange.disabled = !valid;
   }
 
   private void Update()
@@ -94,13 +94,13 @@ public class UIPage_PassChange : MonoBehaviour
     if (Input.GetKeyUp(KeyCode.Tab))
     {
       EventSystem current = EventSystem.current;
-      GameObject gameObject = current.currentSelectedGameObject;
-      if (gameObject != null)
-        gameObject = gameObject.transform.parent.gameObject;
+      GameObject selected = current.currentSelectedGameObject;
+      if (selected != null)
+        selected = selected.transform.parent.gameObject;
       for (int index = 0; index < this.tabObjs.Count; ++index)
       {
         GameObject tabObj = this.tabObjs[index];
-        if (tabObj == gameObject)
+        if (tabObj == selected)
         {
           if (index == this.tabObjs.Count - 1)
             current.SetSelectedGameObject(this.tabObjs[0].GetComponent<UIInputField>().skin.gameObject, new BaseEventData(current));
@@ -112,21 +112,21 @@ public class UIPage_PassChange : MonoBehaviour
     }
     if (!Input.GetKeyUp(KeyCode.Return) && !Input.GetKeyUp(KeyCode.KeypadEnter))
       return;
-    EventSystem current1 = EventSystem.current;
-    GameObject gameObject1 = current1.currentSelectedGameObject;
-    if (gameObject1 != null)
-      gameObject1 = gameObject1.transform.parent.gameObject;
+    EventSystem eventSystem = EventSystem.current;
+    GameObject focused = eventSystem.currentSelectedGameObject;
+    if (focused != null)
+      focused = focused.transform.parent.gameObject;
     else
       return;
     for (int index = 0; index < this.tabObjs.Count; ++index)
     {
       GameObject tabObj = this.tabObjs[index];
-      if (tabObj == gameObject1)
+      if (tabObj == focused)
       {
         if (index == this.tabObjs.Count - 1)
           this.ChangePass();
         else
-          current1.SetSelectedGameObject(this.tabObjs[index + 1].GetComponent<UIInputField>().skin.gameObject, new BaseEventData(current1));
+          eventSystem.SetSelectedGameObject(this.tabObjs[index + 1].GetComponent<UIInputField>().skin.gameObject, new BaseEventData(eventSystem));
         break;
       }
     }
