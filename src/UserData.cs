@@ -22,7 +22,7 @@ public class UserData : MonoBehaviour
 
     public static CustomImage avatar_data;
     public static DC_Group selectedGroup;
-    public static UserData instanse;
+    public static UserData instance;
 
     bool ready;
 
@@ -63,7 +63,7 @@ public class UserData : MonoBehaviour
     //---Private functions---
     private void Awake()
     {
-        instanse = this;
+        instance = this;
         ownerUser = new DC_User();
         listWaitAvatar = new Dictionary<string, object>();
         
@@ -181,13 +181,13 @@ public class UserData : MonoBehaviour
 
         if (users_for_hash_request != string.Empty)
         {
-            QueueServerRequestData q = new QueueServerRequestData();
-            q.queueAgent = Agent.NODE_JS_AGENT;
-            q.queueMethod = Method.GET_AVATAR_HASHES;
-            q.queueKey = "{\"userNames\":\"" + users_for_hash_request + Login.login + "\"}";
-            q.timeout = 0.1f;
+            QueueServerRequestData request = new QueueServerRequestData();
+            request.queueAgent = Agent.NODE_JS_AGENT;
+            request.queueMethod = Method.GET_AVATAR_HASHES;
+            request.queueKey = "{\"userNames\":\"" + users_for_hash_request + Login.login + "\"}";
+            request.timeout = 0.1f;
 
-            MainModel.instance.AddQueueRequest(q);
+            MainModel.instance.AddQueueRequest(request);
         }
     }
 
@@ -218,13 +218,13 @@ public class UserData : MonoBehaviour
     {
         string key = "{\"username\":\"" + Login.login + "\"}";
 
-        QueueServerRequestData q = new QueueServerRequestData();
-        q.queueAgent = Agent.NODE_JS_AGENT;
-        q.queueMethod = Method.GET_AVATAR;
-        q.queueKey = key;
-        q.timeout = 0.1f;
+        QueueServerRequestData request = new QueueServerRequestData();
+        request.queueAgent = Agent.NODE_JS_AGENT;
+        request.queueMethod = Method.GET_AVATAR;
+        request.queueKey = key;
+        request.timeout = 0.1f;
 
-        MainModel.instance.AddQueueRequest(q);
+        MainModel.instance.AddQueueRequest(request);
     }
 
     private void SaveUserAvatar(string data)
@@ -462,9 +462,9 @@ public class UserData : MonoBehaviour
     public static void AddToFriend(string id, string group)
     {
         DC_User user = GetFriendByID(id);
-        int groupID_ = 11;
+        int groupID = 11;
 
-        try { if (group != null && group != string.Empty) groupID_ = System.Convert.ToInt32(group); }
+        try { if (group != null && group != string.Empty) groupID = System.Convert.ToInt32(group); }
         catch (System.Exception) { }
 
         if (user.info.status == UserStatus.Request_In)
@@ -474,11 +474,11 @@ public class UserData : MonoBehaviour
         }
         else
         {
-            EventDispatcher.SendEvent(EventName.Request, Agent.JAVA_AGENT, Method.SEND_FRIEND_REQUEST, "{\"friendLogin\":\"" + user.name + "\",\"groupId\":" + groupID_ + "}");
+            EventDispatcher.SendEvent(EventName.Request, Agent.JAVA_AGENT, Method.SEND_FRIEND_REQUEST, "{\"friendLogin\":\"" + user.name + "\",\"groupId\":" + groupID + "}");
             EventDispatcher.SendEvent(EventName.WindowModalShow, WindowName.MODAL_MESSAGE, 0, user.name + "\n" + "Отправлен запрос в друзья");
         }
 
-        instanse.StartCoroutine(instanse.SendFriendsChanged(user.id, "friends_changed", UserData.ownerUser.id));
+        instance.StartCoroutine(instance.SendFriendsChanged(user.id, "friends_changed", UserData.ownerUser.id));
     }
 
     public static void RemoveFriend(string id, bool showModal = true)
@@ -499,7 +499,7 @@ public class UserData : MonoBehaviour
             }
         }
 
-        instanse.StartCoroutine(instanse.SendFriendsChanged(user.id, "friends_changed", UserData.ownerUser.id));
+        instance.StartCoroutine(instance.SendFriendsChanged(user.id, "friends_changed", UserData.ownerUser.id));
     }
 
     private IEnumerator SendFriendsChanged(string userID, string commandName, object commandValue)
@@ -555,8 +555,8 @@ public class UserData : MonoBehaviour
 
     public static DC_User GetFriendByName(string userName)
     {
-        string userID_ = userName + "@" + server;
-        return GetFriendByID(userID_);
+        string userID = userName + "@" + server;
+        return GetFriendByID(userID);
     }
 
     public static DC_User GetFriendByID(string userID)

@@ -51,9 +51,9 @@ public class UserModel : IComparable<UserModel>
         if (user_info.info.status == UserStatus.System)
         {
             user_info.avatar = new CustomImage(50, 50);
-            user_info.avatar.image_bytes = UserData.instanse.system_avatars[0].GetRawTextureData();
-            user_info.avatar.sprite = Sprite.Create(UserData.instanse.system_avatars[0],
-                                                    new Rect(0f, 0f, UserData.instanse.system_avatars[0].width, UserData.instanse.system_avatars[0].height),
+            user_info.avatar.image_bytes = UserData.instance.system_avatars[0].GetRawTextureData();
+            user_info.avatar.sprite = Sprite.Create(UserData.instance.system_avatars[0],
+                                                    new Rect(0f, 0f, UserData.instance.system_avatars[0].width, UserData.instance.system_avatars[0].height),
                                                     new Vector2(0, 0));
             user_info.avatar.can_use = true;
             EventDispatcher.SendEvent(EventName.UserAvatarLoadedFromServer, user_info.id);
