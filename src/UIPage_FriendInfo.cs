@@ -39,7 +39,7 @@ public class UIPage_FriendInfo : MonoBehaviour {
 	private DC_SearchForFriends data;
 	private DC_Receive_GetRootsData userData;
 	private List<DC_UserStatisticItem> userStatistics;
-	private Texture2D avatar_text;
+	private Texture2D avatar_texture;
 	private Sprite avatar_sprite;	
 	private int index;
 	private bool active;
@@ -90,8 +90,8 @@ public class UIPage_FriendInfo : MonoBehaviour {
 		}
 		
 		if(currentFriend.data == null){
-			string a = "{\"login\":\"" + currentFriend.name + "\"}";
-			EventDispatcher.SendEvent(EventName.Request, Agent.NODE_JS_AGENT, Method.GET_SIMPLE_USER_INFO, a);
+			string json = "{\"login\":\"" + currentFriend.name + "\"}";
+			EventDispatcher.SendEvent(EventName.Request, Agent.NODE_JS_AGENT, Method.GET_SIMPLE_USER_INFO, json);
 		} else {
 			labelFullName.text = currentFriend.data.username;
 			DateTime birthday;
@@ -181,8 +181,8 @@ public class UIPage_FriendInfo : MonoBehaviour {
 		
 		if(job.method.agentName == Agent.NODE_JS_AGENT && job.method.name == Method.GET_BIG_AVATAR) {
 			string responseText = Lib.DecodeJsonString(job.result);
-			UserAvatarServerResponse obj = DataClass.ToObject<UserAvatarServerResponse>(responseText);
-			ShowBigAvatar(obj.response);
+			UserAvatarServerResponse serverResponse = DataClass.ToObject<UserAvatarServerResponse>(responseText);
+			ShowBigAvatar(serverResponse.response);
 		}
 		
 		if(job.method.agentName == Agent.NODE_JS_AGENT && job.method.name == Method.GET_SIMPLE_USER_INFO) {
@@ -273,23 +273,23 @@ public class UIPage_FriendInfo : MonoBehaviour {
 			}
 			else{
 				EventDispatcher.SendEvent(EventName.LoadingShow);
-				QueueServerRequestData obj = new QueueServerRequestData();
-				obj.queueAgent = Agent.NODE_JS_AGENT;
-				obj.queueMethod = Method.GET_BIG_AVATAR;
-				obj.queueKey = arg;
-				obj.timeout = 0.1f;
-				MainModel.instance.AddQueueRequest(obj);
+				QueueServerRequestData request = new QueueServerRequestData();
+				request.queueAgent = Agent.NODE_JS_AGENT;
+				request.queueMethod = Method.GET_BIG_AVATAR;
+				request.queueKey = arg;
+				request.timeout = 0.1f;
+				MainModel.instance.AddQueueRequest(request);
 			}
 			
 		}
 		else{
 			EventDispatcher.SendEvent(EventName.LoadingShow);
-			QueueServerRequestData obj = new QueueServerRequestData();
-			obj.queueAgent = Agent.NODE_JS_AGENT;
-			obj.queueMethod = Method.GET_BIG_AVATAR;
-			obj.queueKey = arg;
-			obj.timeout = 0.1f;
-			MainModel.instance.AddQueueRequest(obj);
+			QueueServerRequestData request = new QueueServerRequestData();
+			request.queueAgent = Agent.NODE_JS_AGENT;
+			request.queueMethod = Method.GET_BIG_AVATAR;
+			request.queueKey = arg;
+			request.timeout = 0.1f;
+			MainModel.instance.AddQueueRequest(request);
 		}
 	}
 	
@@ -312,15 +312,15 @@ public class UIPage_FriendInfo : MonoBehaviour {
 	}
 
 	private void ShowBigAvatar(string data) {		
-		Texture2D text = new Texture2D(50, 50);
+		Texture2D texture = new Texture2D(50, 50);
 		
 		if(data != string.Empty) {			
 			CustomImage tempImage = new CustomImage(50f, 50f);
 			tempImage.image_bytes = Convert.FromBase64String(data);
-			text.LoadImage(tempImage.image_bytes);
+			texture.LoadImage(tempImage.image_bytes);
 		}
 		else if(currentFriend.avatar != null && currentFriend.avatar.image_bytes != null) {
-			text.LoadImage(currentFriend.avatar.image_bytes);
+			texture.LoadImage(currentFriend.avatar.image_bytes);
 		}
 		else{
 			EventDispatcher.SendEvent(EventName.LoadingHide);
@@ -329,18 +329,18 @@ public class UIPage_FriendInfo : MonoBehaviour {
 		
 		big_avatar_container.gameObject.SetActive(true);
 		
-		big_avatar.sprite = Sprite.Create(text, new Rect(0, 0, text.width, text.height), new Vector2(0, 1));
+		big_avatar.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 1));
 		float size = 0f;
-		if(text.width > GetComponent<RectTransform>().rect.width - 10){
-			size = (float)text.height / (float)text.width;
+		if(texture.width > GetComponent<RectTransform>().rect.width - 10){
+			size = (float)texture.height / (float)texture.width;
 			big_avatar.GetComponent<RectTransform>().sizeDelta = new Vector2(GetComponent<RectTransform>().rect.width - 10, (GetComponent<RectTransform>().rect.width - 10) * size);
 		}
-		else if(text.height > GetComponent<RectTransform>().rect.height - 10){
-			size = (float)text.width / (float)text.height;
+		else if(texture.height > GetComponent<RectTransform>().rect.height - 10){
+			size = (float)texture.width / (float)texture.height;
 			big_avatar.GetComponent<RectTransform>().sizeDelta = new Vector2((GetComponent<RectTransform>().rect.height - 10) * size, GetComponent<RectTransform>().rect.height);
 		}
 		else{
-			big_avatar.GetComponent<RectTransform>().sizeDelta = new Vector2(text.width, text.height);
+			big_avatar.GetComponent<RectTransform>().sizeDelta = new Vector2(texture.width, texture.height);
 		}
 		
 		currentFriend.big_avatar = new CustomImage(50f, 50f);
