@@ -51,12 +51,10 @@ public class CISixFriends : MonoBehaviour {
 		int side = cuif.GetData().side;
 		string[] info = {};
 		if(side == 1) {
-			DC_ClientSetting info0 = UserData.GetSetting("desc_friend_green");
-			info = info0.value.Split(';');
+			info = UserData.GetSetting("desc_friend_green").value.Split(';');
 
 		} else {
-			DC_ClientSetting info1 = UserData.GetSetting("desc_friend_red");
-			info = info1.value.Split(';');
+			info = UserData.GetSetting("desc_friend_red").value.Split(';');
 		}
 		EventDispatcher.SendEvent(EventName.PageDescShow, info[0], info[1]);
 

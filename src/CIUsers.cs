@@ -80,6 +80,6 @@ public class CIUsers : MonoBehaviour {
 	}
 
 	void JobResult(object[] args) {
-		DC_Job goal = (DC_Job)args[0];
+		DC_Job job = (DC_Job)args[0];
 	}
 }

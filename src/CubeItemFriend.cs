@@ -48,7 +48,7 @@ public class CubeItemFriend : MonoBehaviour {
 			textSex = (friendData.percent * 100d).ToString ("0.0") + "%";
 		}
 
-		textDist = ((int)(friendData.distance * 10d)/10f) + "км";;
+		textDist = ((int)(friendData.distance * 10d)/10f) + "км";
 		button.skin.labels[1].transform.parent.gameObject.SetActive (UIPage_FindFriends.gSexSovmest);
 		button.skin.labels[2].transform.parent.gameObject.SetActive (UIPage_FindFriends.gDist);
 		UserData.LoadAvatar (data.username, button);
