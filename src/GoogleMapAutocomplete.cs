@@ -86,8 +86,8 @@ public class GoogleMapAutocomplete {
 		CityCoords result_city = null;
 		foreach(JSONNode item in stats["results"].Childs) {
       SelriRio.Log ("results name " + (string)item["formatted_address"]);
-			JSONNode geometr   = item["geometry"];
-			JSONNode location  = geometr ["location"];
+			JSONNode geometry   = item["geometry"];
+			JSONNode location  = geometry ["location"];
       SelriRio.Log ("lat " + (string)location["lat"] + " lng " + (string)location["lng"]);
 			if(i == 0) {
 				result_city = new CityCoords();

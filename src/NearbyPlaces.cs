@@ -20,8 +20,8 @@ public class NearbyPlaces : NearbyPlacesProps {
     #region Events
     public delegate void NearbyPlacesAvailable();
     public static event NearbyPlacesAvailable OnNearbyPlacesAvailable;
-    public delegate void NearbyPlavesFailed();
-    public static event NearbyPlavesFailed OnNearbyPlacesFailed;
+    public delegate void NearbyPlacesFailed();
+    public static event NearbyPlacesFailed OnNearbyPlacesFailed;
     #endregion
 
     #region Constructor
