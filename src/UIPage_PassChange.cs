@@ -1,5 +1,4 @@
 using Caltevex;
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -17,7 +16,7 @@ public class UIPage_PassChange : MonoBehaviour
   private void Awake()
   {
     this.window = this.transform.GetComponentInChildren<UIWindow>();
-    this.window.callHideEnd = new Action(this.Remove);
+    this.window.callHideEnd = this.Remove;
   }
 
   private void Start()
@@ -30,9 +29,9 @@ public class UIPage_PassChange : MonoBehaviour
   {
     UIPage_PassChange.showed = true;
     this.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
-    this.GetComponent<RectTransform>().sizeDelta = (Vector2) Vector3.zero;
+    this.GetComponent<RectTransform>().sizeDelta = Vector3.zero;
     this.window.IsOpen(true, args);
-    EventDispatcher.SendEvent(EventName.SoundPlay, (object) "PopupAlert");
+    EventDispatcher.SendEvent(EventName.SoundPlay, "PopupAlert");
     this.InputUpdate();
   }
 
@@ -44,12 +43,12 @@ public class UIPage_PassChange : MonoBehaviour
 
   private void Remove()
   {
-    UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+    UnityEngine.Object.Destroy(this.gameObject);
   }
 
   public void Close()
   {
-    EventDispatcher.SendEvent(EventName.WindowHide, (object) this.name);
+    EventDispatcher.SendEvent(EventName.WindowHide, this.name);
   }
 
   public void ChangePass()
@@ -58,13 +57,13 @@ public class UIPage_PassChange : MonoBehaviour
       return;
     UIPage_3D_PassRecover.login = Login.login;
     UIPage_3D_PassRecover.pass = this.labelPassword.text;
-    EventDispatcher.SendEvent(EventName.Request, (object) global::Agent.OPENFIRE_PLUGIN_AGENT, (object) global::Method.UPDATE_USER_PASSWORD, (object) this.labelPassword.text);
+    EventDispatcher.SendEvent(EventName.Request, Agent.OPENFIRE_PLUGIN_AGENT, Method.UPDATE_USER_PASSWORD, this.labelPassword.text);
     this.Close();
   }
 
   public void InputUpdate()
   {
-    bool flag = true;
+    bool valid = true;
     if (this.labelPassword.text.Length >= 7)
     {
       this.labelPassword.skin.icons[0].gameObject.SetActive(true);
@@ -74,7 +73,7 @@ public class UIPage_PassChange : MonoBehaviour
     {
       this.labelPassword.skin.icons[0].gameObject.SetActive(false);
       this.labelPassword.skin.icons[1].gameObject.SetActive(true);
-      flag = false;
+      valid = false;
     }
     if (this.labelPassword2.text == this.labelPassword.text && this.labelPassword2.text != string.Empty)
     {
@@ -85,9 +84,9 @@ public class UIPage_PassChange : MonoBehaviour
     {
       this.labelPassword2.skin.icons[0].gameObject.SetActive(false);
       this.labelPassword2.skin.icons[1].gameObject.SetActive(true);
-      flag = false;
+      valid = false;
     }
-    this.buttonChange.disabled = !flag;
+    this.buttonChange.disabled = !valid;
   }
 
   private void Update()
@@ -95,13 +94,13 @@ public class UIPage_PassChange : MonoBehaviour
     if (Input.GetKeyUp(KeyCode.Tab))
     {
       EventSystem current = EventSystem.current;
-      GameObject gameObject = current.currentSelectedGameObject;
-      if ((UnityEngine.Object) gameObject != (UnityEngine.Object) null)
-        gameObject = gameObject.transform.parent.gameObject;
+      GameObject selected = current.currentSelectedGameObject;
+      if (selected != null)
+        selected = selected.transform.parent.gameObject;
       for (int index = 0; index < this.tabObjs.Count; ++index)
       {
         GameObject tabObj = this.tabObjs[index];
-        if ((UnityEngine.Object) tabObj == (UnityEngine.Object) gameObject)
+        if (tabObj == selected)
         {
           if (index == this.tabObjs.Count - 1)
             current.SetSelectedGameObject(this.tabObjs[0].GetComponent<UIInputField>().skin.gameObject, new BaseEventData(current));
@@ -113,21 +112,21 @@ public class UIPage_PassChange : MonoBehaviour
     }
     if (!Input.GetKeyUp(KeyCode.Return) && !Input.GetKeyUp(KeyCode.KeypadEnter))
       return;
-    EventSystem current1 = EventSystem.current;
-    GameObject gameObject1 = current1.currentSelectedGameObject;
-    if ((UnityEngine.Object) gameObject1 != (UnityEngine.Object) null)
-      gameObject1 = gameObject1.transform.parent.gameObject;
+    EventSystem eventSystem = EventSystem.current;
+    GameObject focused = eventSystem.currentSelectedGameObject;
+    if (focused != null)
+      focused = focused.transform.parent.gameObject;
     else
       return;
     for (int index = 0; index < this.tabObjs.Count; ++index)
     {
       GameObject tabObj = this.tabObjs[index];
-      if ((UnityEngine.Object) tabObj == (UnityEngine.Object) gameObject1)
+      if (tabObj == focused)
       {
         if (index == this.tabObjs.Count - 1)
           this.ChangePass();
         else
-          current1.SetSelectedGameObject(this.tabObjs[index + 1].GetComponent<UIInputField>().skin.gameObject, new BaseEventData(current1));
+          eventSystem.SetSelectedGameObject(this.tabObjs[index + 1].GetComponent<UIInputField>().skin.gameObject, new BaseEventData(eventSystem));
         break;
       }
     }
