@@ -1,5 +1,4 @@
 using Caltevex;
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 

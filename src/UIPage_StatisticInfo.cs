@@ -1,5 +1,4 @@
 using Caltevex;
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
